@@ -1,0 +1,56 @@
+using UnityEngine;
+
+[System.Serializable]
+
+public class SeekTarget : MonoBehaviour {
+	
+	public float minRange;
+	
+	public float maxRange;
+	
+	private AgentBehaviour beh;
+	
+	public Transform currentTarget;
+	
+	public float updateInterval = 1f;
+	
+	public void Start (){
+		InvokeRepeating("AIUpdate",Random.Range(0,updateInterval),updateInterval);
+	}
+	
+	public void AIUpdate (){
+		if(!gameObject.active)return;
+		
+		if(!beh){
+			beh = GetComponent(typeof(AgentBehaviour)) as AgentBehaviour;
+			if(!beh)return;
+		}
+		
+		Vector3 target;
+		
+		
+		currentTarget = beh.getTarget();
+		
+		
+		if(!currentTarget)print("no currentTarget -- getTarget failed?");
+		else{
+			target = currentTarget.position - beh.agent.moveTransform.position;
+			
+			
+			
+			float dist = target.magnitude;
+			if(dist < minRange){
+				beh.targetVector = -(target.normalized);
+			}else if(dist > maxRange){
+				beh.targetVector = target.normalized;
+			}else{
+				beh.targetVector = Vector3.zero;
+			}
+		}
+		
+		
+	}
+	
+	public void Main (){}
+	
+}

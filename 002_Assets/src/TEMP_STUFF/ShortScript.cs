@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ShortScript : MonoBehaviour
+{
+	public void Update()
+	{
+		if(Input.GetKeyDown("c"))
+		Camera.main.transform.Rotate(0,Camera.main.transform.rotation.y+90,0);
+	}
+}

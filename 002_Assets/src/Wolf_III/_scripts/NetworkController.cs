@@ -1,0 +1,512 @@
+using System;
+using System.Collections;
+using Boo.Lang.Runtime;
+using UnityEngine;
+using UnityScript.Lang;
+
+[Serializable]
+public class NetworkController : MonoBehaviour
+{
+	public GameObject wolfGhost;
+
+	public GameObject wolfMate;
+
+	public float clientFailTimeout;
+
+	public bool doNetworking;
+
+	public static string gameType = "WolfQuest_1.5";
+
+	public static string gameName;
+
+	public static int mainGameLevel = 1;
+
+	public static string password = string.Empty;
+
+	public static string localWolfName;
+
+	public static bool startServer = false;
+
+	private float entityManagementInterval;
+
+	private float inactiveThreshold;
+
+	private bool getServerIP;
+
+	private string serverIP;
+
+	private ChatWindow chat;
+
+	private Hashtable playerNames;
+
+	public static object main;
+
+	private Transform localPlayer;
+
+	private GameObject oldClientWolf;
+
+	public static HostData hostData;
+
+	private MissionFSM mission;
+
+	private int playerCount;
+
+	void __initialize_fields()
+	{
+		entityManagementInterval = 0.5f;
+		inactiveThreshold = 100;
+		clientFailTimeout = 20;
+		getServerIP = false;
+		serverIP = "192.168.15.10";
+		playerNames = new Hashtable();
+		doNetworking = false;
+		playerCount = 0;
+	}
+
+	public NetworkController()
+	{
+		__initialize_fields();
+	}
+
+	public static bool IsLocalPlayer(Transform t)
+	{
+		if (t.tag == "Player")
+		{
+			if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(main, "doNetworking")))
+			{
+				return true;
+			}
+			if (t.networkView.isMine)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public static Transform GetLocalPlayer()
+	{
+		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(main, "localPlayer")))
+		{
+			int num = 0;
+			GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
+			while (true)
+			{
+				if (num >= array.Length)
+				{
+					break;
+				}
+				if (IsLocalPlayer(array[num].transform))
+				{
+					RuntimeServices.SetProperty(main, "localPlayer", array[num].transform);
+				}
+				num++;
+			}
+		}
+		return (Transform)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "localPlayer"), typeof(Transform));
+	}
+
+	public static void StartServer(string gameName, int maxPlayers, string passwd)
+	{
+		RuntimeServices.SetProperty(main, "doNetworking", true);
+		NetworkController.gameName = gameName;
+		Network.useNat = !Network.HavePublicAddress();
+		print("Server NAT: " + Network.useNat);
+		Network.InitializeServer(maxPlayers, 38038);
+		Network.incomingPassword = passwd;
+		MasterServer.RegisterHost(gameType, gameName, EncodeGameParams());
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowAlert", new object[1] { 4 }, typeof(MonoBehaviour));
+		GameObject.Find("Theme-Music").transform.parent = null;
+		startServer = true;
+		Application.LoadLevel(mainGameLevel);
+	}
+
+	public void ClientConnect()
+	{
+		Network.Connect("192.168.15.10", 38038, "testing");
+	}
+
+	public void StartServer()
+	{
+		UnityEngine.Object.Destroy(WolfWalker.singleton.gameObject);
+		Network.useNat = !Network.HavePublicAddress();
+		Network.InitializeServer(3, 38038);
+		MasterServer.RegisterHost("WolfQuest_test", "Test game", EncodeGameParams());
+	}
+
+	public static void StartClientConnection(HostData data, string passwd)
+	{
+		RuntimeServices.SetProperty(main, "password", passwd);
+		RuntimeServices.SetProperty(main, "doNetworking", true);
+		hostData = data;
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowAlert", new object[1] { 4 }, typeof(MonoBehaviour));
+		GameObject.Find("Theme-Music").transform.parent = null;
+		startServer = false;
+		Application.LoadLevel(mainGameLevel);
+	}
+
+	public float DistanceFromLocalPlayer(Vector3 pos)
+	{
+		if ((bool)localPlayer)
+		{
+			return (pos - localPlayer.position).magnitude;
+		}
+		int num = 0;
+		GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
+		while (true)
+		{
+			if (num >= array.Length)
+			{
+				break;
+			}
+			if (IsLocalPlayer(array[num].transform))
+			{
+				RuntimeServices.SetProperty(main, "localPlayer", array[num].transform);
+			}
+			num++;
+		}
+		return 0f;
+	}
+
+	public void AddStrangerWolvesToLexicon()
+	{
+		NPCPackDefinition[] array = (NPCPackDefinition[])UnityEngine.Object.FindObjectsOfType(typeof(NPCPackDefinition));
+		int num = 0;
+		while (true)
+		{
+			if (num >= array.Length)
+			{
+				break;
+			}
+			Lexicon.AddEntry(array[num].name);
+			num++;
+		}
+	}
+
+	public void SetEntityStatus(DeadState ent, bool stat)
+	{
+		if ((bool)ent.transform)
+		{
+			SkinnedMeshRenderer skinnedMeshRenderer = (SkinnedMeshRenderer)ent.GetComponentInChildren(typeof(SkinnedMeshRenderer));
+			if ((bool)skinnedMeshRenderer)
+			{
+				skinnedMeshRenderer.enabled = stat;
+			}
+			Animation animation = (Animation)ent.GetComponentInChildren(typeof(Animation));
+			if ((bool)animation)
+			{
+				animation.enabled = stat;
+			}
+		}
+	}
+
+	public void ManageEntities()
+	{
+		NetworkController networkController = this;
+		UnityEngine.Component[] array = (UnityEngine.Component[])UnityEngine.Object.FindObjectsOfType(typeof(DeadState));
+		int num = 0;
+		while (true)
+		{
+			if (num >= array.Length)
+			{
+				break;
+			}
+			if (!RuntimeServices.EqualityOperator(array[num].transform, RuntimeServices.GetProperty(main, "localPlayer")) && !((DeadState)array[num]).IsDying())
+			{
+				if (networkController.DistanceFromLocalPlayer(array[num].transform.position) > inactiveThreshold && array[num].gameObject.active)
+				{
+					networkController.SetEntityStatus((DeadState)array[num], stat: false);
+				}
+				else if (!(networkController.DistanceFromLocalPlayer(array[num].transform.position) > inactiveThreshold) && array[num].gameObject.active)
+				{
+					networkController.SetEntityStatus((DeadState)array[num], stat: true);
+				}
+			}
+			num++;
+		}
+	}
+
+	public void AlertDone(int ind)
+	{
+		if (ind == 5)
+		{
+			UnityEngine.Object.Destroy(GameObject.Find("Theme-Music"));
+			Screen.lockCursor = false;
+			Application.LoadLevel(0);
+		}
+	}
+
+	public void TimeoutCheck()
+	{
+		Transform localPlayer = GetLocalPlayer();
+		QuestAlert questAlert = (QuestAlert)UnityEngine.Object.FindObjectOfType(typeof(QuestAlert));
+		questAlert.RegisterListener(gameObject);
+		if (RuntimeServices.ToBool(RuntimeServices.Invoke(localPlayer.GetComponent(typeof(WolfCamera)), "CameraAtStart", new object[0])))
+		{
+			questAlert.ShowDialog(5);
+		}
+	}
+
+	public IEnumerator OnLevelWasLoaded(int lvl)
+	{
+		CancelInvoke("ManageEntities");
+		localPlayer = null;
+		if (!RuntimeServices.ToBool(main))
+		{
+			main = this;
+		}
+		else if (!RuntimeServices.EqualityOperator(main, this))
+		{
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		if ((bool)GameObject.Find("Chat Window"))
+		{
+			chat = (ChatWindow)GameObject.Find("Chat Window").GetComponent(typeof(ChatWindow));
+		}
+		if (!(bool)mission)
+		{
+			mission = (MissionFSM)UnityEngine.Object.FindObjectOfType(typeof(MissionFSM));
+		}
+		if (lvl == mainGameLevel && !startServer && doNetworking)
+		{
+			MasterServer.UnregisterHost();
+			mission.SetMultiPlayer();
+			AddStrangerWolvesToLexicon();
+			Lexicon.AddEntry(hostData.gameName);
+			Application.runInBackground = true;
+			print("Client NAT: " + hostData.useNat);
+			Network.useNat = hostData.useNat;
+			Network.Connect(hostData.ip, 38038, (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "password"), typeof(string)));
+			Invoke("TimeoutCheck", clientFailTimeout);
+		}
+		else if (lvl == mainGameLevel && startServer && doNetworking)
+		{
+			mission.SetMultiPlayer();
+			Application.runInBackground = true;
+			chat.print("Main game level loaded.\n");
+			if ((bool)chat)
+			{
+				chat.println("Initializing server...");
+			}
+			yield return null;
+			GameObject serverWolf = CreateNetworkWolf();
+			serverWolf.name = "WolfPlayer (Server)";
+			AddStrangerWolvesToLexicon();
+			Lexicon.AddEntry(gameName);
+			ChatWindow.main.SetGameName(gameName);
+			InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
+		}
+		else if (lvl == mainGameLevel && !doNetworking)
+		{
+			MasterServer.UnregisterHost();
+			mission.SetSinglePlayer();
+			Application.runInBackground = false;
+			yield return null;
+			CreateOfflineWolf();
+		}
+		else if (lvl == 0)
+		{
+			MasterServer.UnregisterHost();
+			doNetworking = false;
+			if (Network.connections.Length > 0)
+			{
+				Network.Disconnect(5);
+			}
+		}
+	}
+
+	public static GameObject CreateWolfMate(Vector3 pos, Quaternion rot)
+	{
+		GameObject gameObject = null;
+		if (RuntimeServices.ToBool(RuntimeServices.GetProperty(main, "doNetworking")))
+		{
+			return (GameObject)Network.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "wolfMate"), typeof(UnityEngine.Object)), pos, rot, 0);
+		}
+		gameObject = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "wolfMate"), typeof(UnityEngine.Object)), pos, rot);
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(CompassController)), "RegisterMate", new object[1] { gameObject.transform }, typeof(MonoBehaviour));
+		return gameObject;
+	}
+
+	public GameObject CreateOfflineWolf()
+	{
+		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
+		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation);
+		CompassController.main.SetTrackByObject(gameObject);
+		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));
+		return gameObject;
+	}
+
+	public GameObject CreateNetworkWolf()
+	{
+		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
+		GameObject gameObject = (GameObject)Network.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation, 0);
+		CompassController.main.SetTrackByObject(gameObject);
+		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowDialog", new object[1] { 3 }, typeof(MonoBehaviour));
+		RuntimeServices.SetProperty(main, "localPlayer", gameObject.transform);
+		return gameObject;
+	}
+
+	public static string EncodeGameParams()
+	{
+		string text = ((PlayerPrefs.GetInt("Wolf Sex", 0) != 0) ? "FL" : "ML");
+		return text + ";" + localWolfName;
+	}
+
+	public void OnApplicationQuit()
+	{
+		if (doNetworking && Network.isServer)
+		{
+			MasterServer.UnregisterHost();
+		}
+	}
+
+	public void OnGUI()
+	{
+		NetworkController networkController = this;
+		if (getServerIP)
+		{
+			GUILayout.BeginHorizontal();
+			networkController.serverIP = GUILayout.TextField(networkController.serverIP);
+			if (GUILayout.Button("Connect"))
+			{
+				networkController.getServerIP = false;
+				networkController.ClientConnect();
+			}
+			GUILayout.EndHorizontal();
+		}
+	}
+
+	public void Start()
+	{
+		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		if ((bool)GameObject.Find("Chat Window"))
+		{
+			chat = (ChatWindow)GameObject.Find("Chat Window").GetComponent(typeof(ChatWindow));
+		}
+		doNetworking = false;
+		if (!RuntimeServices.ToBool(main))
+		{
+			main = this;
+		}
+		else
+		{
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		mission = (MissionFSM)UnityEngine.Object.FindObjectOfType(typeof(MissionFSM));
+	}
+
+	public void Update()
+	{
+		NetworkController networkController = this;
+		if (!Application.isEditor)
+		{
+			return;
+		}
+		if (Input.GetKeyDown("f10"))
+		{
+			print("Start network server");
+			networkController.StartServer();
+		}
+		if (Input.GetKeyDown("f11"))
+		{
+			print("Connect to server");
+			networkController.getServerIP = true;
+		}
+		if (Input.GetKeyDown("f12"))
+		{
+			print("Creating mate");
+			WolfWalker.singleton.mate = CreateWolfMate(WolfWalker.singleton.transform.position + WolfWalker.singleton.transform.TransformDirection(Vector3.forward) * 5, WolfWalker.singleton.transform.rotation);
+			Physiology physiology = (Physiology)WolfWalker.singleton.mate.GetComponent(typeof(Physiology));
+			Physiology physiology2 = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
+			physiology.sex = ((physiology2.sex == Sex.Male) ? Sex.Female : Sex.Male);
+			physiology.creatureName = "Test mate";
+			WolfPelts wolfPelts = (WolfPelts)physiology.GetComponentInChildren(typeof(WolfPelts));
+			wolfPelts.SetPeltColor(Color.black, physiology.transform);
+			wolfPelts.SetPeltTexture(2, physiology.transform);
+		}
+	}
+
+	public void OnPlayerConnected(NetworkPlayer player)
+	{
+		chat.print("Remote player connected from: " + player.ipAddress + "\n");
+		string prefix = "Player ";
+		int num = playerCount;
+		playerCount = num + 1;
+		Debug.Log(prefix + num + " connected from " + player.ipAddress + ":" + player.port);
+	}
+
+	public void OnServerInitialized()
+	{
+		print("Initializing server...");
+		Lexicon.AddEntry(localWolfName);
+		if ((bool)chat)
+		{
+			chat.print("Server initialized and ready\n");
+		}
+	}
+
+	public IEnumerator OnPlayerDisconnected(NetworkPlayer player)
+	{
+		string playerName = (string)RuntimeServices.Coerce(playerNames[player.ipAddress], typeof(string));
+		if (playerName == null)
+		{
+			playerName = "No name";
+		}
+		chat.print("Remote player " + playerName + " disconnected\n");
+		Debug.Log("Clean up after player " + player);
+		Network.DestroyPlayerObjects(player);
+		Network.RemoveRPCs(player);
+		yield return null;
+		networkView.RPC("PlayerDisconnectMessage", RPCMode.OthersBuffered, playerName);
+	}
+
+	public void OnConnectedToServer()
+	{
+		NetworkController networkController = this;
+		Debug.Log("Connected to server, loaded level: " + Application.loadedLevel);
+		ChatWindow.main.SetGameName(hostData.gameName);
+		chat.print("Connected to server: " + hostData.gameName + "\n");
+		GameObject gameObject = networkController.CreateNetworkWolf();
+		gameObject.name = "WolfPlayer (Client)";
+		Lexicon.AddEntry(localWolfName);
+		networkController.networkView.RPC("OnRegisterClientData", RPCMode.OthersBuffered, Network.player, localWolfName);
+		InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
+	}
+
+	public void OnDisconnectedFromServer(NetworkDisconnection info)
+	{
+		Debug.Log("Disconnected from server: " + info);
+		Screen.lockCursor = false;
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowAlert", new object[1] { 4 }, typeof(MonoBehaviour));
+		UnityEngine.Object.Destroy(GameObject.Find("Theme-Music"));
+		CancelInvoke("ManageEntities");
+		Application.LoadLevel(0);
+	}
+
+	public void OnFailedToConnect(NetworkConnectionError error)
+	{
+		Debug.Log("Could not connect to server: " + error);
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowDialog", new object[1] { 5 }, typeof(MonoBehaviour));
+	}
+
+	[RPC]
+	public void PlayerDisconnectMessage(string nm)
+	{
+		chat.print(nm + " Disconnected\n");
+	}
+
+	[RPC]
+	public void OnRegisterClientData(NetworkPlayer player, string nm)
+	{
+		chat.print("Player " + nm + " registered\n");
+		playerNames[player.ipAddress] = nm;
+		Lexicon.AddEntry(nm);
+	}
+
+	public void Main()
+	{
+	}
+}

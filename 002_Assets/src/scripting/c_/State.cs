@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+[System.Serializable]
+public class State : MonoBehaviour
+{
+    public bool isDefaultState = false;
+    public bool isAlwaysActive = false;
+
+    public GenericFSM fsm;
+
+    public GameObject[] activateAgentBehaviors;
+    public bool behaviorsAreExclusive = false;
+    public GameObject[] deactivateAgentBehaviors;
+}
