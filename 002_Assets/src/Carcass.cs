@@ -42,7 +42,7 @@ public class Carcass : MonoBehaviour
 	{
 		if (this.firstBite)
 		{
-			MissionFSM.main.RegisterEvent(MissionFSM.Event.BITE_FIRST_CARCASS);
+			MissionFSM.main.RegisterEvent(MissionFSM.Event.CarcassFed);
 			this.firstBite = false;
 		}
 	}

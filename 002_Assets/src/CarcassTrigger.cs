@@ -76,7 +76,7 @@ public class CarcassTrigger : MonoBehaviour
 			{
 				if (!playerExited)
 				{
-					this.missionManager.RegisterStandaloneCarcass(this.carcassInstance.transform, this.destroyCoyoteOnEnemyDistance, ((GameObject)(this.gameObject)), (((this.spawnsCoyote) ? CreatureType.CT_COYOTE : CreatureType.CT_BEAR)));
+					this.missionManager.RegisterStandaloneCarcass(this.carcassInstance.transform, this.destroyCoyoteOnEnemyDistance, ((GameObject)(this.gameObject)), (((this.spawnsCoyote) ? CreatureType.Coyote : CreatureType.Grizzly)));
 				}
 			}
 		}

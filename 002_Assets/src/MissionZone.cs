@@ -59,7 +59,7 @@ public class MissionZone : MonoBehaviour {
 			StartCoroutine(PlaySoundOnEnter(missionStartSound) );
 		}
 		else if(myMissionType == FixedMissionType.ElkHunt && !missionManager.GetElkHuntStatus()
-				&& NetworkController.main.IsLocalPlayer(triggerCreature.transform)) {
+				&& NetworkController.IsLocalPlayer(triggerCreature.transform)) {
 			(FindObjectOfType(typeof(QuestAlert)) as QuestAlert).ShowTutorial(7);
 			StartCoroutine(PlaySoundOnEnter(missionStartSound) );
 		}
@@ -98,7 +98,7 @@ public class MissionZone : MonoBehaviour {
 		}
 
 		
-		if(compassUnit.gameObject.active && NetworkController.main.IsLocalPlayer(triggerCreature.transform) )
+		if(compassUnit.gameObject.active && NetworkController.IsLocalPlayer(triggerCreature.transform) )
 			compassUnit.SetActiveMissionIcon(gameObject);
 	}
 	
@@ -127,7 +127,7 @@ public class MissionZone : MonoBehaviour {
 	
 	public void OnZoneExit(Collider trigBy) {
 		//remove compass icon
-		if(NetworkController.main.IsLocalPlayer(triggerCreature.transform) && compassUnit.gameObject.active )
+		if(NetworkController.IsLocalPlayer(triggerCreature.transform) && compassUnit.gameObject.active )
 			compassUnit.HideActiveMissionIcon(gameObject);
 		
 		if(scentTrails)

@@ -47,7 +47,7 @@ namespace Boo.Lang.Runtime
 			int bestScore = -1;
 			foreach (MethodInfo m in t.GetMethods(Members))
 			{
-				if (m.Name != name) continue;
+				if (m.Name != name || m.IsGenericMethodDefinition) continue;
 				ParameterInfo[] ps = m.GetParameters();
 				if (ps.Length != args.Length) continue;
 				int score = 0;

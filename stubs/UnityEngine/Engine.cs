@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public static class Engine
+	public static partial class Engine
 	{
 		public const float FrameTime = 1f / 30f;
 		static readonly List<GameObject> scene = new List<GameObject>();

@@ -84,7 +84,7 @@ namespace UnityEngine
 		{
 			List<Component> list = new List<Component>();
 			foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) list.Add(c);
-			return list.ToArray();
+			return Typed(list, type);
 		}
 		public T[] GetComponents<T>() where T : class { return Array.ConvertAll(GetComponents(typeof(T)), c => c as T); }
 		public Component GetComponentInChildren(Type type)
@@ -107,7 +107,7 @@ namespace UnityEngine
 		{
 			List<Component> list = new List<Component>();
 			CollectInChildren(type, includeInactive, list);
-			return list.ToArray();
+			return Typed(list, type);
 		}
 		public T[] GetComponentsInChildren<T>() where T : class { return Array.ConvertAll(GetComponentsInChildren(typeof(T)), c => c as T); }
 		internal void CollectInChildren(Type type, bool includeInactive, List<Component> list)

@@ -56,7 +56,15 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components) if (type.IsInstanceOfType(c) && c) found.Add(c);
 			}
-			return found.ToArray();
+			return Typed<Object>(found, type);
+		}
+
+		// Unity hands back arrays of the requested type, so the game may cast them, e.g. (CreatureFSM[]).
+		internal static T[] Typed<T>(List<T> items, Type type)
+		{
+			T[] a = (T[])System.Array.CreateInstance(typeof(T).IsAssignableFrom(type) ? type : typeof(T), items.Count);
+			items.CopyTo(a);
+			return a;
 		}
 	}
 

@@ -96,6 +96,9 @@ namespace UnityEngine
 			return FromBasis(r, u, f);
 		}
 
+		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
+		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
+
 		static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
 		{
 			float trace = r.x + u.y + f.z;

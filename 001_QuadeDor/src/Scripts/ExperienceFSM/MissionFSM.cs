@@ -69,7 +69,13 @@ public class MissionFSM : StateMachine
         GrizzlyChased,          //For save data
         GrizzlyKilled,          //For save data
         DispersalMateEncountered, //For save data
-        PlayerRespawned         //Begin handling of pickup objects
+        PlayerRespawned,        //Begin handling of pickup objects
+        LoneWolfDeath,          //Another player's wolf died
+        AutoMissCritterDead,    //The auto-lock lost a critter that died
+        WindowOpen,             //Keyboard legend opened
+        WindowClose,            //Keyboard legend closed
+        AlertDisplayed,         //A quest dialog was shown
+        AlertDismissed          //A quest dialog was dismissed
     };
     
     void OnLevelWasLoaded( int lvl )
@@ -633,6 +639,13 @@ public class MissionFSM : StateMachine
             respawn = false;
             currentExplorationMusic = "Exploration-Open";
             if( music ) music.ChangeMusic( currentExplorationMusic );
+            break;
+        case Event.LoneWolfDeath:
+        case Event.AutoMissCritterDead:
+        case Event.WindowOpen:
+        case Event.WindowClose:
+        case Event.AlertDisplayed:
+        case Event.AlertDismissed:
             break;
         default:
             print("UNKNOWN EVENT REGISTERED: " + et);

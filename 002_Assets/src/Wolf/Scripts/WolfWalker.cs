@@ -328,15 +328,15 @@ public class WolfWalker : UnityEngine.MonoBehaviour
         int wolfSex = LoadSaveGame.IntPref("Wolf Sex", 0);
         if (wolfSex == 0)
         {
-            this.phys.sex = Sex.XChromosome;
+            this.phys.sex = Sex.Male;
         }
         else if (wolfSex == 1)
         {
-            this.phys.sex = Sex.YChromosome;
+            this.phys.sex = Sex.Female;
         }
         else
         {
-            this.phys.sex = Sex.XChromosome;
+            this.phys.sex = Sex.Male;
         }
 
         if (!Convert.ToBoolean(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")))
@@ -1660,6 +1660,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
             //position the new wolf
             yield return new UnityEngine.WaitForSeconds(2);
+            this.missionManager.RegisterEvent(MissionFSM.Event.PlayerRespawned);
         }
         else
         {
@@ -1720,7 +1721,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
                     this.pc.SetLock(coll.transform);
                     this.lastLock = coll.transform;
-                    if (Cursor3D.hoverCreature.isElk()) this.missionManager.RegisterEvent(MissionFSM.Event.AutoFindElk);
+                    if (Cursor3D.hoverCreature.isElk()) this.missionManager.RegisterEvent(MissionFSM.Event.ElkBiteZoneEntered);
 
 
                 }
@@ -1730,7 +1731,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
         {
             Cursor3D.singleton.activeActionZone = (ActionZone)coll.gameObject.GetComponent(typeof(ActionZone));
             this.pc.SetLock(coll.transform);
-            this.missionManager.RegisterEvent(MissionFSM.Event.AutoFindCarcass);
+            this.missionManager.RegisterEvent(MissionFSM.Event.CarcassBiteZoneEntered);
         }
 
 
@@ -1786,7 +1787,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             {
                 this.pc.ReleaseLock();
 
-                if (Cursor3D.hoverCreature && Cursor3D.hoverCreature.isElk()) this.missionManager.RegisterEvent(MissionFSM.Event.AutoLostElk);
+                if (Cursor3D.hoverCreature && Cursor3D.hoverCreature.isElk()) this.missionManager.RegisterEvent(MissionFSM.Event.ElkBiteZoneExited);
             }
             else if (!this.pc.HasLock())
             {

@@ -39,7 +39,7 @@ public class NetworkController : MonoBehaviour
 
 	private Hashtable playerNames;
 
-	public static object main;
+	public static NetworkController main;
 
 	private Transform localPlayer;
 
@@ -331,6 +331,7 @@ public class NetworkController : MonoBehaviour
 	{
 		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
 		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation);
+		LevelData.singleton.playerWolf = gameObject.transform;
 		CompassController.main.SetTrackByObject(gameObject);
 		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
 		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));
@@ -341,6 +342,7 @@ public class NetworkController : MonoBehaviour
 	{
 		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
 		GameObject gameObject = (GameObject)Network.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation, 0);
+		LevelData.singleton.playerWolf = gameObject.transform;
 		CompassController.main.SetTrackByObject(gameObject);
 		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
 		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));

@@ -58,8 +58,8 @@ public class GenericFSM : MonoBehaviour
         }
 
         state.gameObject.active = true;
-        state.SendMessage("Activate");
         activeState = state;
+        state.SendMessage("Activate");
     }
 	public void printDebug(String str)
 	{		

@@ -12,4 +12,7 @@ public class State : MonoBehaviour
     public GameObject[] activateAgentBehaviors;
     public bool behaviorsAreExclusive = false;
     public GameObject[] deactivateAgentBehaviors;
+
+    // register with the fsm, which activates the default state
+    public void Start() { fsm.StartCoroutine(fsm.AddState(this)); }
 }

@@ -26,7 +26,7 @@ public class QualityMenu : MonoBehaviour {
 	
 	// referent to other stuff
 	public OptionsMenu mainMenu;
-	public AveragedFPS fpsCounter;
+	public FPSCounterAveraged fpsCounter;
 	private Terrain theTerrain;
 	private MusicFSM volumeControl;
 	private float volumeSetting = 0.5f;
@@ -57,7 +57,7 @@ public class QualityMenu : MonoBehaviour {
 		SettingsByQualityLevel();
 		
 		mainMenu = GetComponent<OptionsMenu>();
-		fpsCounter = GetComponent<AveragedFPS>();
+		fpsCounter = GetComponent<FPSCounterAveraged>();
 		volumeControl = GameObject.Find("MusicManager").GetComponent<MusicFSM>();
 		volumeSetting = volumeControl.GetVolume();
 		newVol = volumeSetting;

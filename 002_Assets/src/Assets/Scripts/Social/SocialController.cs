@@ -681,7 +681,7 @@ public class SocialController : MonoBehaviour
         playerGo.transform.rotation = transform.Find("PlayerPos").rotation;
         playerBoid.GrowRoots();
         ToggleGUI(true);
-        mission.RegisterEvent(MissionFSM.Event.StartGrooming);
+        mission.RegisterEvent(MissionFSM.Event.SocialWolfStarted);
         Enter();
     }
 
@@ -1387,11 +1387,11 @@ public class SocialController : MonoBehaviour
                     {
                         if (GetLastNpcBehaviorAction() == SocialAction.Submissive)
                         {
-                            mission.RegisterEvent(MissionFSM.Event.WolfPoliteRetreat);
+                            mission.RegisterEvent(MissionFSM.Event.SocialWolfSubmitted);
                         }
                         else
                         {
-                            mission.RegisterEvent(MissionFSM.Event.WolfAffiliativeRetreat);
+                            mission.RegisterEvent(MissionFSM.Event.SocialWolfRan);
                         }
 
                         yield return new WaitForSeconds(3);
@@ -1536,9 +1536,9 @@ public class SocialController : MonoBehaviour
                 if (!WolfWalker.singleton.mate)
                     WolfWalker.singleton.SetMate(npcWolf);
                 GameObject.Destroy(npcGo);
-                mission.RegisterEvent(MissionFSM.Event.SocialMatedChosen);
+                mission.RegisterEvent(MissionFSM.Event.SocialMateAdded);
             }
-            mission.RegisterEvent(MissionFSM.Event.PassedSocialPack);
+            mission.RegisterEvent(MissionFSM.Event.SocialWolfEnded);
         }
         SendMessageUpwards("EndEncounter", true, SendMessageOptions.DontRequireReceiver);
         state = SocialState.None;

@@ -105,9 +105,9 @@ public class OptionsMenu : MonoBehaviour
 		
 		if(missionManager) 														// Mission blocks pause key
 			if(doGUIStuff == true)
-				missionManager.RegisterEvent(MissionFSM.Event.pause);			// Register for quests that must know when pause is pressed
+				missionManager.RegisterEvent(MissionFSM.Event.SuspendMission);			// Register for quests that must know when pause is pressed
 			else
-				missionManager.RegisterEvent(MissionFSM.Event.resume);
+				missionManager.RegisterEvent(MissionFSM.Event.ResumeMission);
 				
 		if(doGUIStuff == false) {
 			LoadSaveGame.selectLoadFile = false;

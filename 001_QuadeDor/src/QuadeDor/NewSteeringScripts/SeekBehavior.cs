@@ -1,0 +1,5 @@
+public enum SeekBehavior
+{
+	SEEK = 0,
+	ARRIVE
+}

@@ -1,0 +1,5 @@
+public enum SteeringCalculation
+{
+	WeightedTruncatedSum = 0,
+	WTRSwP
+}

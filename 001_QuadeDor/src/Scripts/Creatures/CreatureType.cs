@@ -1,0 +1,8 @@
+public enum CreatureType
+{
+	Wolf,
+	Elk,
+	Hare,
+	Coyote,
+	Grizzly
+}

@@ -1,0 +1,5 @@
+public interface IFlockMember
+{
+	void SetFlock(FlockBase flock);
+	FlockBase GetFlock();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IFlockTarget
+{
+	void SetTarget(Transform target);
+	Transform GetTarget();
+}

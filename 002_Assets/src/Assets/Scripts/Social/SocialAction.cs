@@ -1,0 +1,9 @@
+public enum SocialAction
+{
+	None = 0,
+	Run,
+	Aggressive,
+	Neutral,
+	Submissive,
+	Affiliative
+}

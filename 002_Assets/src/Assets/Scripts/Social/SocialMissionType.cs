@@ -1,0 +1,5 @@
+public enum SocialMissionType
+{
+	Territorial,
+	Affiliative
+}

@@ -1,0 +1,13 @@
+public enum SocialState
+{
+	None = 0,
+	Player,
+	PlayerAction,
+	Npc,
+	NpcAction,
+	Animate,
+	FinishAnimate,
+	Check,
+	Finish,
+	Dead
+}

@@ -1,0 +1,5 @@
+public enum SocialTurn
+{
+	Player,
+	Npc
+}

@@ -1,0 +1,5 @@
+public enum CreatureClass
+{
+	PlayerWolf,
+	Prey
+}

@@ -1,0 +1,10 @@
+public enum FlashStyle
+{
+	Grow,
+	Bounce,
+	Blink,
+	Wiggle,
+	Gold,
+	Green,
+	Red
+}

@@ -1,0 +1,9 @@
+public enum PhysiologyCheckType
+{
+	IsGoodHealth,
+	IsLowHealth,
+	IsLowEnergy,
+	IsPanicked,
+	IsAggressive,
+	IsAfraid
+}

@@ -1,0 +1,54 @@
+// The start: what Unity's player does for the game. Builds the levels, runs frames, passes on typed input, shows the screen.
+using System;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		Levels.Install();
+		Engine.LoadLevelNow(0);
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+			if (!Run(line)) break;
+	}
+
+	// Runs one command line; false on quit.
+	public static bool Run(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return true;
+		string rest = line.Trim().Substring(words[0].Length).Trim();
+		switch (words[0])
+		{
+			case "frames": Frames(words.Length > 1 ? int.Parse(words[1]) : 1); break;
+			case "wait":
+				for (float s = Float(words[1]); s > 0 && !Engine.QuitRequested; s -= Engine.FrameTime)
+				{
+					Engine.Step();
+					Thread.Sleep((int)(Engine.FrameTime * 1000));
+				}
+				break;
+			case "press": Input.Press(words[1], Count(words, 2)); Frames(1); break;
+			case "axis": Input.SetAxis(words[1], Float(words[2]), Count(words, 3)); Frames(1); break;
+			case "mouse": Input.MoveMouse(Float(words[1]), Float(words[2])); Frames(1); break;
+			case "type": foreach (char c in rest) { Input.Type(c); Frames(1); } break;
+			case "click": GUI.Click(rest); Frames(1); break;
+			case "slide": GUI.Slide(int.Parse(words[1]), Float(words[2])); Frames(1); break;
+			case "screen": Console.WriteLine(Engine.ScreenText()); break;
+			case "quit": return false;
+			default: Console.WriteLine("Unknown command: " + words[0]); break;
+		}
+		return !Engine.QuitRequested;
+	}
+
+	static int Count(string[] words, int at) { return words.Length > at ? int.Parse(words[at]) : 1; }
+	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Step();
+	}
+}

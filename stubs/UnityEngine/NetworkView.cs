@@ -1,0 +1,90 @@
+// Stand-in for UnityEngine.NetworkView: the object's view id, ownership, and RPCs run on the object's scripts.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class NetworkView : Behaviour
+	{
+		static readonly Dictionary<string, MethodInfo> rpcs = new Dictionary<string, MethodInfo>();
+		NetworkViewID id;
+
+		// A view that was not network-instantiated (in a scene, or copied by Instantiate) gets a scene id when first asked.
+		public NetworkViewID viewID
+		{
+			get
+			{
+				if (!id.assigned) Assign(NetworkState.Allocate(true));
+				return id;
+			}
+		}
+		public bool isMine { get { return viewID.isMine; } }
+
+		internal void Assign(NetworkViewID newID)
+		{
+			NetworkViewID old = id;
+			id = newID;
+			NetworkState.Register(old, this);
+		}
+
+		public static NetworkView Find(NetworkViewID viewID)
+		{
+			NetworkView view = NetworkState.Find(viewID);
+			if (view == null) Debug.LogError("View ID " + viewID + " not found during lookup. Strange behaviour may occur");
+			return view;
+		}
+
+		public void RPC(string name, RPCMode mode, params object[] args)
+		{
+			args = args ?? new object[0];
+			NetworkState.Send(new NetMessage("rpc", viewID, name, args), mode);
+			if (NetworkState.ReachesSelf(mode)) Receive(name, args, new NetworkMessageInfo(Network.player));
+		}
+
+		// Runs an RPC on every script of this object that has a method so named marked [RPC].
+		internal void Receive(string name, object[] args, NetworkMessageInfo info)
+		{
+			bool found = false;
+			foreach (Component c in gameObject.components.ToArray())
+			{
+				if (!(c is MonoBehaviour) || c.destroyed) continue;
+				MethodInfo m = FindRPC(c.GetType(), name);
+				if (m == null) continue;
+				found = true;
+				ParameterInfo[] ps = m.GetParameters();
+				bool wantsInfo = ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(NetworkMessageInfo);
+				if (ps.Length != args.Length && !wantsInfo)
+				{
+					Debug.LogError("RPC '" + name + "' on " + gameObject.name + " takes " + ps.Length + " parameters, called with " + args.Length);
+					continue;
+				}
+				object[] call = new object[ps.Length];
+				for (int i = 0; i < args.Length; i++) call[i] = Messages.Convert(args[i], ps[i].ParameterType);
+				if (wantsInfo) call[ps.Length - 1] = info;
+				try
+				{
+					IEnumerator routine = m.Invoke(c, call) as IEnumerator;
+					if (routine != null) ((MonoBehaviour)c).StartCoroutine(routine);
+				}
+				catch (Exception e)
+				{
+					Engine.ReportException(e, c.GetType().Name + "." + name);
+				}
+			}
+			if (!found) Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to '" + gameObject.name + "'");
+		}
+
+		static MethodInfo FindRPC(Type type, string name)
+		{
+			string key = type.FullName + "::" + name;
+			MethodInfo found;
+			if (rpcs.TryGetValue(key, out found)) return found;
+			for (Type t = type; t != null && found == null; t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && m.IsDefined(typeof(RPC), true)) { found = m; break; }
+			return rpcs[key] = found;
+		}
+	}
+}
