@@ -1,4 +1,4 @@
-// The game's two levels and its prefabs, built in code as their scenes would have held them.
+// The game's two levels, built in code as their scenes would have held them.
 using UnityEngine;
 
 public static class Levels
@@ -6,9 +6,12 @@ public static class Levels
 	public static void Install()
 	{
 		Engine.LevelBuilder = Build;
+		Prefabs.Clear();
 	}
 
 	public static void Build(int level)
 	{
+		if (level == 0) Level0.Build();
+		else if (level == 1) Level1.Build();
 	}
 }

@@ -1,0 +1,9 @@
+// Level 1: the wild.
+using UnityEngine;
+
+public static class Level1
+{
+	public static void Build()
+	{
+	}
+}
