@@ -9,7 +9,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		Levels.Install();
-		Engine.LoadLevelNow(0);
+		Engine.StartLevel(0);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 			if (!Run(line)) break;
@@ -31,8 +31,18 @@ public static class Program
 					Thread.Sleep((int)(Engine.FrameTime * 1000));
 				}
 				break;
-			case "press": Input.Press(words[1], Count(words, 2)); Frames(1); break;
-			case "axis": Input.SetAxis(words[1], Float(words[2]), Count(words, 3)); Frames(1); break;
+			case "press":
+				bool timed = words.Length > 2 && Number(words[words.Length - 1]);
+				int pressed = timed ? int.Parse(words[words.Length - 1]) : 1;
+				Input.Press(Name(words, timed ? 1 : 0), pressed);
+				Frames(pressed);
+				break;
+			case "axis":
+				bool counted = words.Length > 3 && Number(words[words.Length - 2]);
+				int held = counted ? int.Parse(words[words.Length - 1]) : 1;
+				Input.SetAxis(Name(words, counted ? 2 : 1), Float(words[words.Length - (counted ? 2 : 1)]), held);
+				Frames(held);
+				break;
 			case "mouse": Input.MoveMouse(Float(words[1]), Float(words[2])); Frames(1); break;
 			case "type": foreach (char c in rest) { Input.Type(c); Frames(1); } break;
 			case "click": GUI.Click(rest); Frames(1); break;
@@ -44,7 +54,9 @@ public static class Program
 		return !Engine.QuitRequested;
 	}
 
-	static int Count(string[] words, int at) { return words.Length > at ? int.Parse(words[at]) : 1; }
+	// A key, button or axis name may have spaces ("Always Run", "Mouse X"): the words between the command and its numbers.
+	static string Name(string[] words, int numbers) { return string.Join(" ", words, 1, words.Length - 1 - numbers); }
+	static bool Number(string word) { float f; return float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f); }
 	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	public static void Frames(int n)

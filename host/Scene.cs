@@ -24,6 +24,14 @@ public static class Scene
 		for (int i = 0; i < count; i++) list[i] = Texture(prefix + i);
 		return list;
 	}
+	// A colour ramp the game samples by pixel (the customizer's gray and tint sliders): width pixels from one colour to the other.
+	public static Texture2D Ramp(string name, int width, Color from, Color to)
+	{
+		Texture2D ramp = new Texture2D(width, 2) { name = name };
+		for (int x = 0; x < width; x++)
+			for (int y = 0; y < 2; y++) ramp.SetPixel(x, y, Color.Lerp(from, to, x / (float)(width - 1)));
+		return ramp;
+	}
 	public static AudioClip Clip(string name) { return new AudioClip { name = name }; }
 
 	// The game's skin: window and button styles, and numbered custom styles with placeholder backgrounds.

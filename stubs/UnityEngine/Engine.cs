@@ -57,6 +57,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			GUI.Reset();
+			NetworkState.Reset();
 			Application.loadedLevel = -1;
 		}
 
@@ -164,8 +165,12 @@ namespace UnityEngine
 
 		internal static void RequestLevel(int level) { pendingLevel = level; }
 
+		// The program's first level: built as the player opens it, without OnLevelWasLoaded (as Unity).
+		public static void StartLevel(int level) { LoadLevelNow(level, false); }
+
 		// Builds a level now: everything not kept by DontDestroyOnLoad goes, the host builds level n, then OnLevelWasLoaded.
-		public static void LoadLevelNow(int level)
+		public static void LoadLevelNow(int level) { LoadLevelNow(level, true); }
+		static void LoadLevelNow(int level, bool notify)
 		{
 			pendingLevel = -1;
 			foreach (GameObject go in scene.ToArray())
@@ -176,7 +181,7 @@ namespace UnityEngine
 			{
 				if (LevelBuilder != null) LevelBuilder(level);
 			}
-			foreach (GameObject go in SceneObjects())
+			if (notify) foreach (GameObject go in SceneObjects())
 				if (go.activeFlag) foreach (Component c in go.components.ToArray()) if (!c.destroyed) Messages.CallOn(c, "OnLevelWasLoaded", level, false);
 		}
 
@@ -203,6 +208,7 @@ namespace UnityEngine
 		{
 			float dt = FrameTime * Time.timeScale;
 			Time.BeginFrame(dt);
+			NetworkState.Pump();
 			RunStarts();
 			fixedAccumulator += dt;
 			while (Time.fixedDeltaTime > 0 && fixedAccumulator >= Time.fixedDeltaTime)

@@ -9,24 +9,23 @@ namespace UnityEngine
 	public class NetworkView : Behaviour
 	{
 		static readonly Dictionary<string, MethodInfo> rpcs = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<Type, MethodInfo> serializers = new Dictionary<Type, MethodInfo>();
 		NetworkViewID id;
 
-		// A view that was not network-instantiated (in a scene, or copied by Instantiate) gets a scene id when first asked.
-		public NetworkViewID viewID
+		// A view made outside a prefab and outside Network.Instantiate is a scene view. Its id is given here, in the order
+		// views are made, so a level built the same way gives the same ids on every peer.
+		internal NetworkView()
 		{
-			get
-			{
-				if (!id.assigned) Assign(NetworkState.Allocate(true));
-				return id;
-			}
+			if (Engine.buildingAssets == 0 && !NetworkState.instantiating) Assign(NetworkState.Allocate(true));
 		}
-		public bool isMine { get { return viewID.isMine; } }
+
+		public NetworkViewID viewID { get { return id; } }
+		public bool isMine { get { return id.isMine; } }
 
 		internal void Assign(NetworkViewID newID)
 		{
-			NetworkViewID old = id;
 			id = newID;
-			NetworkState.Register(old, this);
+			NetworkState.Register(this);
 		}
 
 		public static NetworkView Find(NetworkViewID viewID)
@@ -74,6 +73,51 @@ namespace UnityEngine
 				}
 			}
 			if (!found) Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to '" + gameObject.name + "'");
+		}
+
+		// The view's state as the owner sends it: the transform, then what each script with OnSerializeNetworkView writes.
+		internal object[] WriteState(NetworkMessageInfo info)
+		{
+			List<object> state = new List<object> { transform.localPosition, transform.localRotation };
+			foreach (Component c in Serializers())
+			{
+				List<object> values = new List<object>();
+				Serialize(c, new BitStream(true, values), info);
+				state.Add(values.ToArray());
+			}
+			return state.ToArray();
+		}
+
+		internal void ReadState(object[] state, NetworkMessageInfo info)
+		{
+			transform.localPosition = (Vector3)state[0];
+			transform.localRotation = (Quaternion)state[1];
+			int next = 2;
+			foreach (Component c in Serializers())
+			{
+				object[] values = next < state.Length ? (object[])state[next++] : null;
+				if (values != null && values.Length > 0) Serialize(c, new BitStream(false, new List<object>(values)), info);
+			}
+		}
+
+		List<Component> Serializers()
+		{
+			List<Component> list = new List<Component>();
+			foreach (Component c in gameObject.components)
+			{
+				if (!(c is MonoBehaviour) || c.destroyed) continue;
+				MethodInfo m;
+				if (!serializers.TryGetValue(c.GetType(), out m))
+					serializers[c.GetType()] = m = c.GetType().GetMethod("OnSerializeNetworkView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(BitStream), typeof(NetworkMessageInfo) }, null);
+				if (m != null) list.Add(c);
+			}
+			return list;
+		}
+
+		static void Serialize(Component c, BitStream stream, NetworkMessageInfo info)
+		{
+			try { serializers[c.GetType()].Invoke(c, new object[] { stream, info }); }
+			catch (Exception e) { Engine.ReportException(e, c.GetType().Name + ".OnSerializeNetworkView"); }
 		}
 
 		static MethodInfo FindRPC(Type type, string name)

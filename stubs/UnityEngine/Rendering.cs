@@ -83,11 +83,21 @@ namespace UnityEngine
 		public int height { get { return h; } }
 	}
 
-	// A blank texture: it has a size but no pixel data, so every pixel reads as clear.
+	// A texture's pixels: clear until set (placeholder art is blank); reads clamp to the edges, as Unity's.
 	public class Texture2D : Texture
 	{
+		Color[] pixels;
 		public Texture2D(int width, int height) { w = width; h = height; }
-		public Color GetPixel(int x, int y) { return Color.clear; }
+		public Color GetPixel(int x, int y)
+		{
+			if (pixels == null) return Color.clear;
+			return pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
+		}
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (pixels == null) pixels = new Color[w * h];
+			pixels[y * w + x] = color;
+		}
 	}
 
 	public class Material : Object

@@ -19,8 +19,10 @@ namespace UnityEngine
 				Renderer r = go.GetComponent<Renderer>();
 				if (!r || !r.enabled) continue;
 				Animation anim = go.GetComponentInChildren<Animation>();
-				string clip = anim ? anim.PlayingClipName() : null;
-				s.AppendLine("  " + go.name + " at " + go.transform.position + (clip != null ? " playing " + clip : ""));
+				string clip = anim && anim.enabled ? anim.PlayingClipName() : null;
+				Transform root = go.transform.root;
+				string name = root == go.transform ? go.name : root.name + "/" + go.name;
+				s.AppendLine("  " + name + " at " + go.transform.position + (clip != null ? " playing " + clip : ""));
 			}
 			return s.ToString();
 		}

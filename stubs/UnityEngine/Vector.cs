@@ -51,11 +51,11 @@ namespace UnityEngine
 			float m = d.magnitude;
 			return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
 		}
+		// atan2 of |a x b| and a . b keeps small angles exact where acos of the dot product rounds them to 0.
 		public static float Angle(Vector3 a, Vector3 b)
 		{
-			float d = a.magnitude * b.magnitude;
-			if (d < 1e-15f) return 0;
-			return (float)(Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg);
+			if (a.sqrMagnitude < 1e-15f || b.sqrMagnitude < 1e-15f) return 0;
+			return (float)(Math.Atan2(Cross(a, b).magnitude, Dot(a, b)) * Mathf.Rad2Deg);
 		}
 		public static Vector3 Project(Vector3 v, Vector3 n)
 		{
@@ -70,7 +70,7 @@ namespace UnityEngine
 		{
 			t = Mathf.Clamp01(t);
 			float ma = a.magnitude, mb = b.magnitude;
-			if (ma < 1e-6f || mb < 1e-6f) return Lerp(a, b, t);
+			if (ma < 1e-6f || mb < 1e-6f || Angle(a, b) < 0.1f) return Lerp(a, b, t);
 			Vector3 dir = RotateDirection(a / ma, b / mb, Angle(a, b) * Mathf.Deg2Rad * t);
 			return dir * (ma + (mb - ma) * t);
 		}

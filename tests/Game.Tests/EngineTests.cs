@@ -6,7 +6,7 @@ public class EngineTests : GameTest
 	[Fact]
 	public void StartsOnLevelZero()
 	{
-		Engine.LoadLevelNow(0);
+		Engine.StartLevel(0);
 		Frames(2);
 		Assert.Equal(0, Application.loadedLevel);
 	}

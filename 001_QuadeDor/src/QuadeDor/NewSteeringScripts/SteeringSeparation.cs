@@ -42,7 +42,7 @@ public class SteeringSeparation : SteeringBase, IFlockMember {
 			BoidBase friend = visibleFriends[i] as BoidBase;
 			
 			// no need to flock away from ourselves (boid) or from null boids (why can we have those??)
-			if(friend != null && friend != this) {					
+			if(friend != null && friend != boid) {					
 				// find vector to the friend
 				Vector3 vectTo = transform.position - friend.transform.position;
 				
