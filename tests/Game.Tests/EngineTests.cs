@@ -4,10 +4,11 @@ using Xunit;
 public class EngineTests : GameTest
 {
 	[Fact]
-	public void StartsOnLevelZero()
+	public void StartsSinglePlayer()
 	{
-		Engine.StartLevel(0);
-		Frames(2);
-		Assert.Equal(0, Application.loadedLevel);
+		WolfWalker wolf = StartSinglePlayer();
+		Assert.NotNull(wolf);
+		Assert.Equal(1, Application.loadedLevel);
+		AssertNoErrors();
 	}
 }

@@ -1,6 +1,10 @@
-// The engine is one world: tests run one at a time, each from a fresh engine and its own PlayerPrefs folder.
+// The engine is one world: tests run one at a time, each from a fresh engine, fresh game statics (as a new process
+// would have them) and its own PlayerPrefs folder. Helpers drive the game as the host does.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -8,11 +12,24 @@ using Xunit;
 
 public abstract class GameTest : IDisposable
 {
+	static readonly List<KeyValuePair<FieldInfo, object>> statics = Snapshot();
 	protected readonly string prefsDir = Path.Combine(Path.GetTempPath(), "wolf-tests-" + Guid.NewGuid().ToString("N"));
+	protected readonly StringBuilder log = new StringBuilder();
+
+	static List<KeyValuePair<FieldInfo, object>> Snapshot()
+	{
+		List<KeyValuePair<FieldInfo, object>> list = new List<KeyValuePair<FieldInfo, object>>();
+		foreach (Type t in typeof(WolfWalker).Assembly.GetTypes())
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!f.IsLiteral && !f.IsInitOnly && !t.ContainsGenericParameters) list.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+		return list;
+	}
 
 	protected GameTest()
 	{
+		foreach (KeyValuePair<FieldInfo, object> s in statics) s.Key.SetValue(null, s.Value);
 		PlayerPrefs.Folder = prefsDir;
+		Debug.Output = line => log.AppendLine(line);
 		Engine.Reset();
 		Levels.Install();
 	}
@@ -20,9 +37,37 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		Engine.Reset();
+		Debug.Output = Console.WriteLine;
 		if (Directory.Exists(prefsDir)) Directory.Delete(prefsDir, true);
 	}
 
 	protected static void Frames(int n) { Program.Frames(n); }
 	protected static void Run(string command) { Program.Run(command); }
+	protected static string Screen() { return Engine.ScreenText(); }
+	// No exception, no logged error (a missing message receiver included) since the engine was reset.
+	protected void AssertNoErrors() { Assert.True(Engine.ErrorCount == 0, log.ToString()); }
+
+	// The program as it opens: the main menu.
+	protected static void OpenMenu()
+	{
+		Engine.StartLevel(0);
+		Frames(3);
+	}
+
+	// Single player from the menu into the wild, past the fly-in, the opening dialog and the keyboard legend.
+	protected static WolfWalker StartSinglePlayer()
+	{
+		OpenMenu();
+		Run("click Single Player");
+		Frames(2);
+		Run("click Play Game");
+		Frames(5);
+		Run("press space");
+		Frames(30);
+		Run("click Begin");
+		Frames(3);
+		Run("click Close");
+		Frames(3);
+		return WolfWalker.singleton;
+	}
 }
