@@ -79,6 +79,10 @@ public static partial class Level1
 		GameObject button = Scene.Make("Compass Button", unit.transform, new Vector3(0, -0.12f, 0));
 		button.AddComponent<TextMesh>().text = "Compass";
 		button.AddComponent<MeshRenderer>();
+		button.transform.localScale = new Vector3(0, 0, 1);					// on the screen: the mouse finds it by its picture
+		GUITexture face = button.AddComponent<GUITexture>();
+		face.texture = Scene.Texture("Compass Button");
+		face.pixelInset = new Rect(-32, -8, 64, 16);
 		GUIButton guiButton = button.AddComponent<GUIButton>();
 		guiButton.keyEquivalent = "k";
 		guiButton.messageReceiver = unit;

@@ -58,6 +58,7 @@ public static partial class Level1
 		CapsuleCollider body = elk.AddComponent<CapsuleCollider>();
 		body.height = 2;
 		body.center = new Vector3(0, 1, 0);
+		elk.AddComponent<NetworkView>();									// Physiology asks it who owns the elk
 		Physiology phys = elk.AddComponent<Physiology>();
 		phys.creatureName = "Elk Cow";
 		phys.creatureType = CreatureType.Elk;

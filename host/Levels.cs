@@ -7,6 +7,8 @@ public static class Levels
 	{
 		Engine.LevelBuilder = Build;
 		Prefabs.Clear();
+		Prefabs.RegisterNetworked();
+		Scene.RegisterResources();
 	}
 
 	public static void Build(int level)

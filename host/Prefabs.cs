@@ -10,6 +10,13 @@ public static partial class Prefabs
 
 	public static void Clear() { cache.Clear(); }
 
+	// The prefabs the game instantiates over the network: every peer finds them by name.
+	public static void RegisterNetworked()
+	{
+		foreach (GameObject prefab in new GameObject[] { PlayerWolf, Mate, Carcass, SmallCarcass, ScentSpoke, Elk, BullElk, Hare, Coyote, Grizzly })
+			Resources.Registered[prefab.name] = prefab;
+	}
+
 	static T Cached<T>(string key, System.Func<T> make) where T : Object
 	{
 		Object o;

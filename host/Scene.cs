@@ -34,6 +34,16 @@ public static class Scene
 	}
 	public static AudioClip Clip(string name) { return new AudioClip { name = name }; }
 
+	// The art the game loads by path from its Resources folder (Resources.Load without a type): placeholders of that name.
+	public static void RegisterResources()
+	{
+		foreach (string name in new string[] { "keyboard_singleplayer", "keyboard_multiplayer", "wolf_logo_icon",
+			"carcass_bones", "carcass_eaten", "carcass_opened", "carcass_whole" })
+			Resources.Registered[name] = Texture(name);
+		foreach (string name in new string[] { "Sounds/pop4", "Sounds/click" })
+			Resources.Registered[name] = Clip(Path.GetFileName(name));
+	}
+
 	// The game's skin: window and button styles, and numbered custom styles with placeholder backgrounds.
 	public static GUISkin Skin(string name)
 	{

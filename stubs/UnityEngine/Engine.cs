@@ -57,6 +57,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			GUI.Reset();
+			MouseEvents.Reset();
 			NetworkState.Reset();
 			Application.loadedLevel = -1;
 		}
@@ -220,6 +221,7 @@ namespace UnityEngine
 				Time.inFixedStep = false;
 			}
 			RunStarts();
+			MouseEvents.Send();
 			EachRunning("Update");
 			Invokes.Run();
 			Coroutines.Run();

@@ -19,6 +19,7 @@ namespace UnityEngine
 			name = name.ToLowerInvariant();
 			if (!held.ContainsKey(name)) down.Add(name);
 			held[name] = Math.Max(1, frames);
+			if (name == "backspace") typed += '\b';
 		}
 		public static void SetAxis(string name, float value, int frames)
 		{
@@ -45,6 +46,7 @@ namespace UnityEngine
 			typed = "";
 			foreach (string k in new List<string>(held.Keys))
 				if (--held[k] <= 0) { held.Remove(k); up.Add(k); }
+			if (held.ContainsKey("backspace")) typed = "\b";		// held, it repeats: a character a frame, as typing
 			foreach (string k in new List<string>(axisFrames.Keys))
 				if (--axisFrames[k] <= 0) { axisFrames.Remove(k); axisValue.Remove(k); }
 		}

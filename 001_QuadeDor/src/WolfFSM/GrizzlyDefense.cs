@@ -126,7 +126,7 @@ public class GrizzlyDefense : CreatureStateBase {
 		gfsm.anim["turn_left_from_standing"].wrapMode = WrapMode.Loop;
 		gfsm.anim["turn_right_from_standing"].wrapMode = WrapMode.Loop;
 		
-		Invoke ("Posturing", Random.Range(1, 2));
+		Invoke ("Posturing", Random.Range(1.0f, 2.0f));
 	}
 	
 	public void Posturing()

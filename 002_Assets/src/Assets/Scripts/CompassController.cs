@@ -48,8 +48,8 @@ public class CompassController : MonoBehaviour
 		Rect mateLocatorRect = compassOverlay.GetScreenRect();
 		
 		// This cam will only show the mate heart.
-		mateLocatorRect.yMax -= (compassTopPaddingPixels + compassCam.rect.height);	// Just view the bottom bit of the compass
-		mateLocatorRect.yMin -= (compassCam.rect.height + 16);							// Go all the way to the edge of the icon, plus a little extra
+		mateLocatorRect.yMax -= (compassTopPaddingPixels + compassCam.rect.height * Screen.height);	// Just view the bottom bit of the compass
+		mateLocatorRect.yMin -= (compassCam.rect.height * Screen.height + 16);							// Go all the way to the edge of the icon, plus a little extra
 		
 		// Gotta convert pixels to floats in a 0-1.0 range
 		mateLocatorRect.xMax = (mateLocatorRect.xMax) / Screen.width;

@@ -116,7 +116,7 @@ public class LoadSaveGame : UnityEngine.MonoBehaviour
 	  }
 
 	  UnityEngine.GUILayout.Space( 15 );
-	  if( selectLoadFile && UnityEngine.GUILayout.Button( "Load", UnityEngine.GUILayout.Width( 70 ) ) ) {
+	  if( selectLoadFile && UnityEngine.GUILayout.Button( "Load", UnityEngine.GUILayout.Width( 70 ) ) && fileChoice >= 0 ) {
 		saveName = tx[fileChoice] + ".wolfquest";
 
 		selectSaveFile = false;

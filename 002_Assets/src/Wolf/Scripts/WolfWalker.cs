@@ -972,7 +972,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     public void ResurrectMate(UnityEngine.Transform mt)
     {
         this.SetMate((Physiology)mt.GetComponent(typeof(Physiology)));
-        UnityEngine.Object.Destroy(mt);
+        UnityEngine.Object.Destroy(mt.gameObject);
 
     }
 

@@ -126,8 +126,6 @@ public class ElkAnimationController : MonoBehaviour
 				yield break;
 		}
 		
-		phys.DoAttack (rearKickInitialDamage, rearKickInstantDrain, physTarget);
-		
 		lastAttacker = attacker;
 			
 		if (isDead) {
@@ -142,6 +140,8 @@ public class ElkAnimationController : MonoBehaviour
 			isKicking = false;
 			yield break;
 		}
+		
+		phys.DoAttack (rearKickInitialDamage, rearKickInstantDrain, physTarget);
 				
 		if (!isKicking) {
 			StartCoroutine (KickSound ());

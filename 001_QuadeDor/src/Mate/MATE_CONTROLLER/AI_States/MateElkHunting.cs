@@ -55,7 +55,7 @@ public class MateElkHunting : CreatureStateBase {
 		nextAttackTimer = 0.0f;
 		
 		// Save the speed.
-		savedSpeed = boid.maxSpeed;
+		savedSpeed = seek.maxSpeed;
 	}
 	
 	// Super exists.

@@ -73,7 +73,7 @@ public class MateIdleState : CreatureStateBase {
 			
 			if (continueSniffingTimer <= 0f){
 				continueSniffingTimer = 3;
-				playerIdleSniffTime = 0;
+				playerIdleTime = 0;
 			}
 		}
 		// Are we close, haven't started, and it isn't time to stop.
@@ -108,11 +108,13 @@ public class MateIdleState : CreatureStateBase {
 			boid.SuspendMovementAnimation(false);
 		}
 		
-		lastPlayerPosition = mate.transform.position;
-		
 		if (lastPlayerPosition == mate.transform.position) {
 			playerIdleTime += Time.deltaTime;
 		}
+		else {
+			playerIdleTime = 0;
+		}
+		lastPlayerPosition = mate.transform.position;
 	}
 	
 	// Set mate to this and cache the WolfFSM.

@@ -82,6 +82,7 @@ public class QualityMenu : MonoBehaviour {
 	public void SetWolf(GameObject theWolf) {
 	    this.playerControl = theWolf.GetComponent<PlayerControlState>();
 		this.steerScale = PlayerPrefs.GetFloat("Steering Scale", playerControl.GetDefaultRotationScale());
+		playerControl.SetRotationScale(steerScale);
 	}
 	
 	

@@ -384,7 +384,7 @@ public class Cheats : MonoBehaviour {
 			yield return StartCoroutine(WaitForCheat("serial killer"));
 			var self=LevelData.getPreyHerds()[0];
 			var mem = self.GetComponentsInChildren(typeof(Physiology));
-			int victimIndex = UnityEngine.Random.Range(0,mem.Length-1);
+			int victimIndex = UnityEngine.Random.Range(0,mem.Length);
 			((Physiology)mem[victimIndex]).Kill();
 		}
 	}

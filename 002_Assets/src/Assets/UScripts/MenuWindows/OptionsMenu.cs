@@ -77,10 +77,10 @@ public class OptionsMenu : MonoBehaviour
 	public void ToggleGUI () {
 		if(doGUIStuff == false && WindowManager.isLocked == true) return;	// Another window is open, do nothing
 			
-		WindowManager.otherIsOpen = !WindowManager.otherIsOpen;			// Toggle stateinfo
 			
 		if(LoadSaveGame.selectLoadFile || LoadSaveGame.selectSaveFile)   // First cancels LoadSave open states
 			return;														// Only if no other submenu is open
+		WindowManager.otherIsOpen = !WindowManager.otherIsOpen;			// Toggle stateinfo
 		
 		if(doGUIStuff == false && walker && walker.enabled == true)		// Remember to ressurect controls
 			controlsWereOn = true;

@@ -169,6 +169,7 @@ public class MateFSM : CreatureFSM
 		WolfFSM wfsm = (WolfFSM)GetComponent (typeof(WolfFSM));
 		player = (WolfFSM)mate.GetComponent (typeof(WolfFSM));
 		playerboid = (BoidBase)mate.GetComponent (typeof(BoidBase));
+		followPlayer.SetMate (mate);
 
 		if (wfsm) {
 			wfsm.enabled = false;

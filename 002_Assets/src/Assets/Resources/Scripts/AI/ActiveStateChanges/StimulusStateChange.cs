@@ -125,7 +125,7 @@ public class OnKeyPress : MonoBehaviour
 	public void AIUpdate ()
 	{
 	    if( triggerKey == string.Empty ) return;
-		if( ( firstFrameOnly && Input.GetKeyDown(triggerKey) ) || Input.GetKey (triggerKey) )
+		if( firstFrameOnly ? Input.GetKeyDown(triggerKey) : Input.GetKey (triggerKey) )
 			state.fsm.StartCoroutine( state.fsm.ActivateState( targetState ) );
 	}
 	
