@@ -64,7 +64,7 @@ public static partial class Level1
 		DaylightSimulator simulator = daylight.AddComponent<DaylightSimulator>();
 		simulator.sunLight = sunLight;
 		simulator.timeDisplay = date.GetComponent<GUIText>();
-		simulator.longitude = -110;														// Yellowstone
+		simulator.longitude = 45;		// the tilt of the sun's daily circle (a latitude, whatever its name): Yellowstone
 		daylight.AddComponent<GameTime>();
 
 		// Adapts the physics step to the frame rate (shown with it in its text).

@@ -13,6 +13,10 @@ public static partial class Level1
 		GameObject hares = (GameObject)Object.Instantiate(Prefabs.HareFlock, spawn + new Vector3(60, 0, -60), Quaternion.identity);
 		hares.name = "Hare Warren";
 		hares.GetComponent<FlockBase>().SetMemberCount(3);
+		// A joining client gets the herds' members from the server (FlockBase spawns them offline or on the server only;
+		// while the client is still connecting it would spawn its own).
+		bool joining = NetworkController.main && NetworkController.main.doNetworking && !NetworkController.startServer;
+		elk.GetComponent<FlockBase>().spawnOnStart = hares.GetComponent<FlockBase>().spawnOnStart = !joining;
 
 		Transform crowd = CrowdHerd(spawn + new Vector3(0, 0, 60));
 		levelData.preyHerds = new Transform[] { crowd, elk.transform };		// the first is the one the "serial killer" cheat culls
@@ -48,7 +52,7 @@ public static partial class Level1
 	}
 
 	// One crowd elk. It grazes and looks up now and then; watching, it flees from a wolf that comes close and is
-	// startled into charging one that attacks it or stands right beside it; tired of fleeing, it rests with the herd.
+	// startled into charging one that attacks it or stands right beside it; tired, it rests with the herd.
 	// It always keeps its distance from the others and stays with the herd.
 	static GameObject CrowdElk(Vector3 position, Crowd crowd, Transform herdCenter)
 	{
@@ -73,9 +77,19 @@ public static partial class Level1
 		agent.minSpeed = 0.5f;
 		agent.maxTurnSpeed = 90;
 		agent.velocChange = 10;
-		elk.AddComponent<ElkRandomizeStats>();
+		elk.AddComponent<ElkRandomizeStats>().randomizeSpeed = 1;		// on the template and again on each copy: 4 to 8
 		elk.AddComponent<AdjustMaxSpeed>();
 		elk.AddComponent<OnDeathDestroyCollider>();
+		// Its gaits, for its breath: standing it recovers (energyRecoveryRate), moving tires it a little faster.
+		GaitController gaits = elk.AddComponent<GaitController>();
+		gaits.interruptPrefabs = new MomentaryGaitDefinition[0];
+		GaitDefinition stand = Scene.Make("Stand", elk.transform).AddComponent<GaitDefinition>();
+		stand.maxSpeed = 0.3f;
+		GaitDefinition move = Scene.Make("Move", elk.transform).AddComponent<GaitDefinition>();
+		move.minSpeed = 0.3f;
+		move.maxSpeed = 100;
+		move.energyLossPerSecond = 1;
+		gaits.gaits = new GaitDefinition[] { stand, move };
 
 		// The model: the neck turns the head to look at the camera, a hoof tracks its lowest step,
 		// and its bones are a ragdoll held still until needed.
@@ -118,6 +132,9 @@ public static partial class Level1
 		look.targetState = watch;
 		look.baseTime = 8;
 		look.randOffset = 3;
+		CheckPhysiology spent = graze.gameObject.AddComponent<CheckPhysiology>();
+		spent.checkType = PhysiologyCheckType.IsLowEnergy;
+		spent.targetState = rest;
 
 		watch.gameObject.AddComponent<AgentBehaviour>();
 		watch.gameObject.AddComponent<LookAround>();

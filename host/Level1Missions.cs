@@ -111,10 +111,11 @@ public static partial class Level1
 		zone.missionTrigger = trigger;
 		zone.positionIsRandom = false;											// the arena stays where it is
 
-		// The arena: the stranger appears here, the player is placed at PlayerPos, the camera watches from CamTarget.
+		// The arena: the stranger appears here facing PlayerPos, where the player is placed facing it (they close in
+		// along that line to sniff or bite); the camera watches from the side, at CamTarget.
 		GameObject arena = Scene.Make("Social Arena", trigger.transform);
-		Scene.Make("PlayerPos", arena.transform, new Vector3(-4, 0, 0)).transform.rotation = Quaternion.Euler(0, 90, 0);
-		GameObject camTarget = Scene.Make("CamTarget", arena.transform, new Vector3(-2, 3, -9));
+		Scene.Make("PlayerPos", arena.transform, new Vector3(0, 0, 4)).transform.rotation = Quaternion.Euler(0, 180, 0);
+		GameObject camTarget = Scene.Make("CamTarget", arena.transform, new Vector3(-9, 3, 2));
 		camTarget.transform.LookAt(arena.transform.position + Vector3.up);
 		SocialController social = arena.AddComponent<SocialController>();
 		social.guiSkin = skin;

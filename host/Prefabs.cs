@@ -188,7 +188,13 @@ public static partial class Prefabs
 	// The creature lays scent capsules as it goes (described by its Physiology).
 	static void ScentTrail(GameObject creature)
 	{
-		Scene.Make("Scent Trail", creature.transform).AddComponent<LayDownScentTrail>();
+		GameObject trail = Scene.Make("Scent Trail", creature.transform);
+		// The trail's particles (seen through the scent camera) live as long as its scent capsules: three minutes.
+		ParticleEmitter particles = trail.AddComponent<ParticleEmitter>();
+		particles.maxEnergy = 180;
+		particles.emit = false;									// the capsules carry the scent; no plume is drawn here
+		trail.AddComponent<ParticleRenderer>();
+		trail.AddComponent<LayDownScentTrail>();
 	}
 
 	// A carcass: tagged "Carcass" for the eaters that look for one; its "eat collider" holds the food (Carcass,

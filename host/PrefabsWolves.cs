@@ -61,6 +61,7 @@ public static partial class Prefabs
 		Zone(wolf, "ActionZone", "Wolf", new Vector3(0, 0.6f, 0.6f), 0, "Bite");	// for other players; no trigger of its own
 
 		BoidBase boid = Body(wolf, 12, Enemies(false, false, false));
+		boid.minSpeed = -10;								// backwards: WolfWalker gives a negative top speed, BoidBase keeps it down to -10
 		((SteeringSeek)wolf.GetComponent(typeof(SteeringSeek))).maxSpeed = 15;
 		Physiology phys = Phys(wolf, CreatureType.Wolf, Sex.Male, 100, 5);
 		phys.healthRecoveryRate = 0.05f;

@@ -32,7 +32,7 @@ public static class Program
 				}
 				break;
 			case "press":
-				bool timed = words.Length > 2 && Number(words[words.Length - 1]);
+				bool timed = words.Length > 2 && Number(words[words.Length - 1]) && !(words.Length == 3 && words[1] == "mouse");	// "mouse 0": a button
 				int pressed = timed ? int.Parse(words[words.Length - 1]) : 1;
 				Input.Press(Name(words, timed ? 1 : 0), pressed);
 				Frames(pressed);

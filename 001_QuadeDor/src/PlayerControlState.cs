@@ -18,8 +18,8 @@ public class PlayerControlState : CreatureStateBase {
 	public float steeringStandSnapMultiplier = 25;
 	public float rotationScale = 150;
 	public float defaultRotationScale = 150;
-	public float minRotationScale = 200;
-	public float maxRotationScale = 50;
+	public float minRotationScale = 50;
+	public float maxRotationScale = 200;
 	
 	// Stop the Boid from overriding the turn speed.
 	float originalTurnSpeed;

@@ -105,6 +105,8 @@ public class StrangerWolfTrigger : MonoBehaviour
 			if (member) member.isDead = true;
 			this.npc = null;
 		}
+		if (this.stranger.packName == "Dispersal")
+			this.missionManager.RegisterEvent(MissionFSM.Event.DispersalMateEncountered);
 		if (this.missionManager.GetMaritalStatus())
 			firstMateFound = true;
 		this.social.Shutdown();

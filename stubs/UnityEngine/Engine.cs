@@ -58,6 +58,9 @@ namespace UnityEngine
 			Input.Reset();
 			GUI.Reset();
 			MouseEvents.Reset();
+			QualitySettings.currentLevel = QualityLevel.Good;
+			RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f, 1);
+			Screen.lockCursor = false;
 			NetworkState.Reset();
 			Application.loadedLevel = -1;
 		}

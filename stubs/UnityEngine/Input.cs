@@ -12,6 +12,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> axisFrames = new Dictionary<string, int>();
 		static Vector3 mouse = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 		static string typed = "";
+		static int backspaces;					// a held backspace repeats into text fields (the OS's key repeat: ResetInputAxes keeps it)
 
 		// Host side: hold a key or virtual button (by name, any case) for some frames.
 		public static void Press(string name, int frames)
@@ -19,7 +20,7 @@ namespace UnityEngine
 			name = name.ToLowerInvariant();
 			if (!held.ContainsKey(name)) down.Add(name);
 			held[name] = Math.Max(1, frames);
-			if (name == "backspace") typed += '\b';
+			if (name == "backspace") { typed += '\b'; backspaces = Math.Max(1, frames) - 1; }
 		}
 		public static void SetAxis(string name, float value, int frames)
 		{
@@ -46,14 +47,14 @@ namespace UnityEngine
 			typed = "";
 			foreach (string k in new List<string>(held.Keys))
 				if (--held[k] <= 0) { held.Remove(k); up.Add(k); }
-			if (held.ContainsKey("backspace")) typed = "\b";		// held, it repeats: a character a frame, as typing
+			if (backspaces > 0) { typed = "\b"; backspaces--; }		// held, it repeats: a character a frame, as typing
 			foreach (string k in new List<string>(axisFrames.Keys))
 				if (--axisFrames[k] <= 0) { axisFrames.Remove(k); axisValue.Remove(k); }
 		}
 
 		internal static void Reset()
 		{
-			held.Clear(); down.Clear(); up.Clear(); axisValue.Clear(); axisFrames.Clear(); typed = "";
+			held.Clear(); down.Clear(); up.Clear(); axisValue.Clear(); axisFrames.Clear(); typed = ""; backspaces = 0;
 			mouse = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 		}
 

@@ -93,7 +93,7 @@ namespace UnityEngine
 		// The server's connections (welcomed or not yet), or the client's one to its server; links of an older session are dropped.
 		static readonly List<Link> clients = new List<Link>();
 		static Link server;
-		static int session, nextPlayer = 1, sceneLevel = int.MinValue, nextScene = 1, nextAllocated = 1;
+		static int session, nextPlayer = 1, sceneLevel = int.MinValue, nextScene = 1, nextAllocated = 1, connectFrame;
 		static float nextSend;
 		static readonly List<NetworkView> views = new List<NetworkView>();
 		static readonly Dictionary<NetworkView, byte[]> sentStates = new Dictionary<NetworkView, byte[]>();
@@ -215,6 +215,7 @@ namespace UnityEngine
 		{
 			Drop();
 			peerType = NetworkPeerType.Connecting;
+			connectFrame = Time.frameCount;
 			int attempt = session;
 			IPAddress address;
 			bool local = Array.Exists(hosts ?? new string[0], h => h == "localhost" || (IPAddress.TryParse(h, out address) && IPAddress.IsLoopback(address)));
@@ -389,10 +390,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Once a frame in the player loop: what arrived, then this peer's views' states at the send rate.
+		// Once a frame in the player loop: what arrived, then this peer's views' states at the send rate. The answer to a
+		// Connect (welcome, refusal, failure) waits for the frame after the next one, when what was loaded with the call has
+		// started (a real attempt takes a round trip at least, or a timeout).
 		public static void Pump()
 		{
-			NetworkTransport.Deliver();
+			if (peerType != NetworkPeerType.Connecting || Time.frameCount > connectFrame + 1) NetworkTransport.Deliver();
 			if (Time.realtimeSinceStartup >= nextSend && (peerType == NetworkPeerType.Client || (peerType == NetworkPeerType.Server && connections.Count > 0)))
 			{
 				nextSend = Time.realtimeSinceStartup + 1 / SendRate;

@@ -90,7 +90,7 @@ namespace UnityEngine
 			if (forward.sqrMagnitude < 1e-12f) return identity;
 			Vector3 f = forward.normalized;
 			Vector3 r = Vector3.Cross(up, f);
-			if (r.sqrMagnitude < 1e-12f) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.right, f);
+			if (r.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, f);		// forward along up: as Unity, the turn from z
 			r = r.normalized;
 			Vector3 u = Vector3.Cross(f, r);
 			return FromBasis(r, u, f);

@@ -48,11 +48,11 @@ public class MultiplayerTests : GameTest, IDisposable
 		server.BeginOutputReadLine();
 		string[] host = { "frames 3", "click Multiplayer", "frames 2", "click pelt_3", "click Female", "click GrayWolf", "press backspace 8",
 			"type Shadow", "click Save Wolf & Join Game", "frames 2", privateGame ? "click New Private Game" : "click New Open Game", "frames 2",
-			"click Your pack name", "press backspace 14", "type WolfDen", privateGame ? "type secret" : "", "click Start Game", "frames 40", "click Let's Go" };
+			"click Your pack name", "press backspace 14", "type WolfDen", privateGame ? "click " : "", privateGame ? "type secret" : "", "click Start Game", "frames 40", "click Let's Go" };
 		foreach (string line in host) server.StandardInput.WriteLine(line);
 		foreach (string line in then) server.StandardInput.WriteLine(line);
 		server.StandardInput.Flush();
-		Assert.True(WaitFor(() => Directory.Exists(Path.Combine(dir, "master")) && Directory.GetFiles(Path.Combine(dir, "master")).Length > 0, 30, false), ServerLog());
+		Assert.True(WaitFor(() => Directory.Exists(Path.Combine(dir, "master")) && Directory.GetFiles(Path.Combine(dir, "master"), "*.host").Length > 0, 30, false), ServerLog());
 	}
 
 	void StopServer()
@@ -91,20 +91,116 @@ public class MultiplayerTests : GameTest, IDisposable
 		Frames(2);
 	}
 
+	// The client's transcript, as the chat window shows it.
+	static string Transcript() { return ChatWindow.main ? ChatWindow.main.chatTranscript ?? "" : ""; }
+
+	// J3-J5: a private game is listed among the private ones only; joined with its password, each wolf is a ghost on the
+	// other game that mirrors it; chat goes both ways through the lexicon filter; far creatures are hidden; join and
+	// leave lines.
 	[Fact]
-	public void Diag()
+	public void HostsAndJoinsAPrivateGame()
 	{
-		StartServer(false, "wait 60");
+		string[] session = new string[6 * 30 + 1];
+		session[6 * 30] = "wait 60";
+		for (int i = 0; i < 6 * 30; i += 6)
+		{
+			session[i] = "wait 0.5"; session[i + 1] = "press Howl"; session[i + 2] = "axis Vertical 1 10";
+			session[i + 3] = "press Chat Toggle"; session[i + 4] = "type hello pack"; session[i + 5] = "press return";
+		}
+		StartServer(true, session);
 		OpenJoinList(false);
+		Assert.DoesNotContain("WolfDen", Screen());
+		Run("click Go Back");
+		Run("click Join Private Game");
+		Frames(2);
+		Assert.Contains("Button: WolfDen\n  Label: 1/2\n  Label: Female Leader: Shadow".Replace("\n", Environment.NewLine), Screen());
 		Run("click WolfDen");
+		Run("click ");
+		Run("type secret");
 		Run("click Join Selected Game");
-		Assert.True(WaitFor(() => GameObject.Find("WolfPlayer(Clone) -- ghost") != null, 20), log.ToString());
-		WaitFor(() => false, 3);
-		foreach (Physiology p in UnityEngine.Object.FindObjectsOfType(typeof(Physiology)))
-			Console.WriteLine(p.name + " " + p.transform.position + " mine " + p.networkView.isMine + " " + p.networkView.viewID + " hp " + p.health);
-		foreach (ElkAnimationController e in UnityEngine.Object.FindObjectsOfType(typeof(ElkAnimationController)))
-			Console.WriteLine("EAC " + e.name + " " + e.networkView.viewID + " dead " + typeof(ElkAnimationController).GetField("isDead", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(e));
-		Console.WriteLine(log);
-		Console.WriteLine("SERVER:" + ServerLog());
+		GameObject ghost = null;
+		Assert.True(WaitFor(() => (ghost = GameObject.Find("WolfPlayer(Clone) -- ghost")) && Transcript().Contains("Shadow: hello pack")
+			&& ghost.transform.position.z > 1001, 30), log + ServerLog());
+
+		// The client's own wolf in the wild; the server's as a ghost with its name, pelt and size, howling and walking.
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.Equal("WolfPlayer (Client)", WolfWalker.singleton.name);
+		Assert.True(WolfWalker.singleton.networkView.isMine);
+		Assert.False(ghost.networkView.isMine);
+		Assert.Equal("Shadow", ((PlayerNameDisplay)ghost.GetComponent(typeof(PlayerNameDisplay))).wolfName);
+		Assert.Equal(3, ((WolfPelts)ghost.GetComponentInChildren(typeof(WolfPelts))).peltIndex);
+		Assert.Equal(0.9f, ghost.transform.Find("Wolf").localScale.x, 3);
+		Assert.Contains("Audio: WolfBite plays wolf_howl", log.ToString());
+		Assert.Contains("Shadow howls a rally!", Transcript());
+
+		// Name tags ("i"), and the creatures far from this wolf hidden.
+		Run("press Player Info Toggle");
+		Assert.Contains("Label: Shadow", Screen());
+		int hidden = 0;
+		foreach (DeadState creature in UnityEngine.Object.FindObjectsOfType(typeof(DeadState)))
+		{
+			if (creature.transform == WolfWalker.singleton.transform) continue;
+			bool far = (creature.transform.position - WolfWalker.singleton.transform.position).magnitude > 100;
+			Assert.Equal(!far, ((Renderer)creature.GetComponentInChildren(typeof(SkinnedMeshRenderer))).enabled);
+			if (far) hidden++;
+		}
+		Assert.True(hidden > 0);
+		// The herds are the server's (three hares, none of this game's own), and none of its weak elk dies here only.
+		Assert.Equal(3, Array.FindAll(UnityEngine.Object.FindObjectsOfType(typeof(Physiology)), p => ((Physiology)p).isHare()).Length);
+		Assert.DoesNotContain("elk_fall", log.ToString());
+
+		// This player's chat reaches the server, without the word the lexicon lacks; the server saw the join.
+		Run("press Chat Toggle");
+		Run("type howdy follow me");
+		Run("press return");
+		Assert.True(WaitFor(() => ServerLog().Contains("GrayWolf: follow me"), 10), ServerLog());
+		Assert.Contains("GrayWolf: follow me", Transcript());
+		Assert.DoesNotContain("howdy", ServerLog());
+		Assert.Contains("Player GrayWolf registered", ServerLog());
+
+		// Leaving for the menu ("New Game") disconnects: the server tells its chat.
+		Run("click Let's Go");
+		Run("press Options");
+		Run("click New Game");
+		Assert.True(WaitFor(() => ServerLog().Contains("Remote player GrayWolf disconnected"), 10), ServerLog());
+		Assert.Equal(0, Application.loadedLevel);
+		AssertNoErrors();
+	}
+
+	// J4: a wrong password, or a listed game that is gone, shows "Connection Failed"; its button returns to the menu
+	// (and nothing waits to time out there).
+	[Theory]
+	[InlineData("wrong", false)]
+	[InlineData("secret", true)]
+	public void FailedJoinReturnsToTheMenu(string password, bool gone)
+	{
+		StartServer(true, "wait 60");
+		OpenJoinList(true);
+		Run("click WolfDen");
+		Run("click ");
+		Run("type " + password);
+		if (gone) StopServer();
+		Run("click Join Selected Game");
+		Assert.True(WaitFor(() => Screen().Contains("Label: Connection Failed"), 10), log.ToString());
+		Run("click Back to Menu");
+		Frames(2);
+		Assert.Equal(0, Application.loadedLevel);
+		Assert.Contains("Button: Multiplayer", Screen());
+		Frames(700);
+		Assert.DoesNotContain("TimeoutCheck", log.ToString());
+	}
+
+	// J6: the connection tester reports what this machine can do, and retests.
+	[Fact]
+	public void ConnectionTesterReportsAndRetests()
+	{
+		OpenMenu();
+		Assert.Contains("Label: NAT punchthrough capable. Enabling NAT punchthrough functionality.", Screen());
+		Run("click Retest connection");
+		Frames(1);
+		Assert.Contains("Redoing connection test", log.ToString());
+		Assert.Contains("Label: NAT punchthrough capable.", Screen());
+		Assert.True(Network.useNat);
+		AssertNoErrors();
 	}
 }

@@ -31,6 +31,7 @@ public abstract class GameTest : IDisposable
 		PlayerPrefs.Folder = prefsDir;
 		Debug.Output = line => log.AppendLine(line);
 		Engine.Reset();
+		UnityEngine.Random.seed = 1;
 		Levels.Install();
 	}
 

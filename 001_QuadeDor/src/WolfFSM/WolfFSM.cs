@@ -46,6 +46,12 @@ public class WolfFSM : CreatureFSM {
 		if( playerControlled && IsInState(nulls) && walker.enabled ) {
 			ChangeState(playerControl);
 		}
+		
+		// a stranger that walked off has left the scene (its encounter waits until it is gone)
+		if( !playerControlled && IsInState(seek) && seek.HasArrived() ) {
+			Destroy(exitTarget);
+			Destroy(gameObject);
+		}
 	}
 	
 	// Sent by a dead creature the wolf is biting.
@@ -54,7 +60,7 @@ public class WolfFSM : CreatureFSM {
 		walker.InterruptBite();
 	}
 	
-	// After "Run" in a social encounter: the wolf turns its back on the stranger and walks off.
+	// After "Run" in a social encounter (or a stranger told to leave): the wolf turns its back and walks off.
 	public void ExitScene() {
 		if( !enabled ) return;
 		if( !exitTarget ) exitTarget = new GameObject("Wolf Exit Target");

@@ -17,16 +17,16 @@ public class ScentController : MonoBehaviour {
 	}
 	
 	public void Update () {
-		if(camObject.active != wasActive)
+		if(WolfCamera.scentToggle != wasActive)
 		{
-			SetScentsActive(camObject.active);
-			wasActive = camObject.active;
+			SetScentsActive(WolfCamera.scentToggle);
+			wasActive = WolfCamera.scentToggle;
 		}
 	}
 	
 	public void AddScent (ScentInfo scent)
 	{
-		scent.gameObject.active = camObject.active;
+		scent.gameObject.active = WolfCamera.scentToggle;
 		allScents.Add(scent);
 	}
 	
@@ -49,7 +49,7 @@ public class ScentController : MonoBehaviour {
 	
 	public void CheckScents () {
 		
-		bool newActive = camObject.active;
+		bool newActive = WolfCamera.scentToggle;
 		for(int i = 0; i < allScents.length; i++)
 		{
 			if((ScentInfo)allScents[i] && ((ScentInfo)allScents[i]).CheckScentAge())	//if it returns true, remove that sucker from the list because the particle handling object was destroyed

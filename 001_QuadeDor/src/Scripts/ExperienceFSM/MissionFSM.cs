@@ -414,8 +414,8 @@ public class MissionFSM : StateMachine
                 if( carcassObj.collider.bounds.Contains( player.transform.position ) )
                 {
                     carcassObj.SendMessage( "Start" );
-                    carcassObj.SendMessage( "OnTriggerEnter", player.collider );
                     carcassObj.SendMessage( "ReplaceCarcassObject", sender.gameObject );
+                    carcassObj.SendMessage( "OnTriggerEnter", player.collider );
                     carcassObj.SendMessage( "DoInstantiate", true );
 
                     defendCarcass.carcass = sender;

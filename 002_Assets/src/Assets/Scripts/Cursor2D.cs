@@ -62,7 +62,7 @@ public class Cursor2D : MonoBehaviour
 			// left and press right, horizontal will be set to zero for a few frames so we force the use
 			// of the mouse or let up on the keyboards.
 			horizontal = (!pauseKeyInput) ? Input.GetAxis("Horizontal") : 0;
-			if(horizontal < 0 && lastHorizontal < horizontal || horizontal > 0  && horizontal > lastHorizontal) 
+			if(horizontal < 0 && horizontal < lastHorizontal || horizontal > 0  && horizontal > lastHorizontal) 
 				horizontal = Mathf.Clamp (horizontal, maxKeyForce * -1, maxKeyForce);
 			lastHorizontal = horizontal;
 			
@@ -102,15 +102,15 @@ public class Cursor2D : MonoBehaviour
 				if(Cursor3D.singleton.activeActionZone)
 					position = Camera.main.WorldToScreenPoint(Cursor3D.singleton.activeActionZone.transform.position);
 				else
-					position = Vector3.zero;		// This should never be seen.
+					position = new Vector3(Screen.width / 2, Screen.height / 2, 5);		// This should never be seen.
 					
 				// Keep the cursor at least 5 pixles away from the wolf so it doesn't appear glitchy
 				if(!cursor.enabled && WolfWalker.singleton)
 				{
 					Vector3 dist;
-					dist = position - WolfWalker.singleton.transform.position;
+					dist = position - Camera.main.WorldToScreenPoint(WolfWalker.singleton.transform.position);
 					if(dist.magnitude < 5)
-						position = WolfWalker.singleton.transform.position + dist.normalized * 5;
+						position = Camera.main.WorldToScreenPoint(WolfWalker.singleton.transform.position) + dist.normalized * 5;
 				}				
 			}
 			// Make sure the cursor stays within the screen.

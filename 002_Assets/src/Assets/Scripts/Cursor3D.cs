@@ -80,7 +80,7 @@ public class Cursor3D : MonoBehaviour
 			if (screenPos.z <= 0)
 				continue;
 
-			float d = new Vector2(screenPos.x - Cursor2D.position.x, screenPos.y - Cursor2D.position.y).magnitude;
+			float d = Mathf.Abs(screenPos.x - Cursor2D.position.x);	// the 2D cursor moves sideways only: a bearing
 			if (d < nearest)
 			{
 				nearest = d;

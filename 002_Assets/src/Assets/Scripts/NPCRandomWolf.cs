@@ -23,7 +23,7 @@ public class NPCRandomWolf : MonoBehaviour
 		
 		wolfPhys.naturalAggressiveness = Random.Range(
 							Mathf.Max(0, wolfPhys.naturalAggressiveness - 0.3f),
-							Mathf.Max(wolfPhys.naturalAggressiveness + 0.3f, 1));
+							Mathf.Min(wolfPhys.naturalAggressiveness + 0.3f, 1));
 
 		wolfPhys.aggressiveness = wolfPhys.naturalAggressiveness;
 		

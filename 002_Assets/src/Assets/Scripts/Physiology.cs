@@ -77,7 +77,7 @@ public class Physiology : MonoBehaviour
 	public Transform[] targetPoints;
 	
 	public void Awake() {
-		netUpdateFreq = 1 / networkUpdateFrequency;
+		netUpdateFreq = 1f / networkUpdateFrequency;
 		if (health == 0)
 			health = maxHealth;
 	
@@ -133,6 +133,7 @@ public class Physiology : MonoBehaviour
 		if(state)
 			state.SetLastAttacker(WolfWalker.singleton.transform);
 	
+		health += startDamage;		// the network state already lowered it: Damage lowers it once (and kills at 0)
 		Damage(startDamage);
 	}
 	

@@ -211,7 +211,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
         StartCoroutine_Auto(UseLowQualityModel());
 
-        SetStatBonuses();
+        if (LoadSaveGame.saveName == string.Empty) SetStatBonuses();     // a saved game being loaded gives them (LoadSaveGame.Load)
 
         //cache for bites
         wolfBiteZone = this.transform.Find("WolfBite");
@@ -316,7 +316,6 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
             this.peltIndex = LoadSaveGame.IntPref("Wolf Pelt Number", 0);
             peltScript.SetPeltTexture(LoadSaveGame.IntPref("Wolf Pelt Number", 0), this.wolfAnim.transform);
-        }
 
         float wolfSize = LoadSaveGame.FloatPref("Wolf Size", 1);
 
@@ -324,6 +323,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
         if (!wolfModel) wolfModel = this.transform.Find("Wolf_lobone");
 
         wolfModel.transform.localScale = new UnityEngine.Vector3(wolfSize, wolfSize, wolfSize);
+        }
 
         int wolfSex = LoadSaveGame.IntPref("Wolf Sex", 0);
         if (wolfSex == 0)
@@ -939,7 +939,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                     }
                     if (!isBackwards)
                     {
-                        localMovement = UnityEngine.Mathf.Lerp(1 * -1, localMovement, this.phys.getEnergyFraction());
+                        localMovement = UnityEngine.Mathf.Lerp(0, localMovement, this.phys.getEnergyFraction());
                     }
 
                     //calc the biting boost for low-energy animals
@@ -1538,10 +1538,13 @@ public class WolfWalker : UnityEngine.MonoBehaviour
         this.isDead = true;
         this.boid.SuspendMovementAnimation(true);
         this.boid.SetBoidDisabled(true);
+        if (!Convert.ToBoolean(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) || this.networkView.isMine)
+        {
         Cursor3D.singleton.activeActionZone = null;
         Cursor3D.autopilotTarget = null;
         Cursor3D.hoverCreature = null;
         Cursor3D.singleton.gameObject.SetActiveRecursively(false);
+        }
         this.audio.Stop();
         this.wolfAnim.Stop();
         this.wolfAnim.CrossFade("Fall_down_die");

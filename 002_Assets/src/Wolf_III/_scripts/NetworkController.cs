@@ -491,6 +491,8 @@ public class NetworkController : MonoBehaviour
 	public void OnFailedToConnect(NetworkConnectionError error)
 	{
 		Debug.Log("Could not connect to server: " + error);
+		CancelInvoke("TimeoutCheck");
+		((QuestAlert)UnityEngine.Object.FindObjectOfType(typeof(QuestAlert))).RegisterListener(gameObject);
 		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowDialog", new object[1] { 5 }, typeof(MonoBehaviour));
 	}
 

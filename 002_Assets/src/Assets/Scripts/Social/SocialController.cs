@@ -1017,7 +1017,7 @@ public class SocialController : MonoBehaviour
                         }
                         if ((anim.name != "Idle") && (anim.name != "Gallop") && (anim.name != "Tail_motion") && (anim.name != "Trot"))
                         {
-                            if (currentAnim.IsPlaying(anim.name))
+                            if (IsAnimating(currentAnim, anim.name))
                             {
                                 if (anim.speed > 0)
                                     playingAnim = playingAnim + 1;
@@ -1092,7 +1092,7 @@ public class SocialController : MonoBehaviour
                                 }
                             }
                         }
-                        else if (currentAnim.IsPlaying("Lunge_forward_bite"))
+                        else if (IsAnimating(currentAnim, "Lunge_forward_bite"))
                         {
                             if (turn == SocialTurn.Player)
                                 playerBoid.transform.position = bitePosition;
@@ -1186,7 +1186,7 @@ public class SocialController : MonoBehaviour
                                 }
                             }
                         }
-                        else if (currentAnim.IsPlaying("Sniff_noses"))
+                        else if (IsAnimating(currentAnim, "Sniff_noses"))
                         {
                             if (turn == SocialTurn.Player)
                                 playerBoid.transform.position = sniffPosition;
@@ -1280,7 +1280,7 @@ public class SocialController : MonoBehaviour
                                 }
                             }
                         }
-                        else if (currentAnim.IsPlaying("Food_beg"))
+                        else if (IsAnimating(currentAnim, "Food_beg"))
                         {
                             if (turn == SocialTurn.Player)
                                 playerBoid.transform.position = foodBegPosition;
@@ -1340,6 +1340,12 @@ public class SocialController : MonoBehaviour
         }
     }
 
+    // A ClampForever state holds its last frame and, as in Unity, stays playing for ever: past its end it is done.
+    private bool IsAnimating(Animation currentAnim, string name)
+    {
+        return currentAnim.IsPlaying(name) && (currentAnim[name].wrapMode != WrapMode.ClampForever || currentAnim[name].time < currentAnim[name].length);
+    }
+
     public bool FinishingAnimation()
     {
         Animation currentAnim = null;
@@ -1351,7 +1357,7 @@ public class SocialController : MonoBehaviour
         {
             foreach (UnityEngine.AnimationState anim in currentAnim)
             {
-                if ((anim.name != "Idle") && (anim.name != "Gallop") && (anim.name != "Tail_motion") && (currentAnim.IsPlaying(anim.name)))
+                if ((anim.name != "Idle") && (anim.name != "Gallop") && (anim.name != "Tail_motion") && (IsAnimating(currentAnim, anim.name)))
                     return true;
             }
         }
@@ -1385,6 +1391,7 @@ public class SocialController : MonoBehaviour
                 {
                     if (GetLastNpcAction() == SocialAction.Run)
                     {
+                        statusWaiting = true;
                         if (GetLastNpcBehaviorAction() == SocialAction.Submissive)
                         {
                             mission.RegisterEvent(MissionFSM.Event.SocialWolfSubmitted);
@@ -1398,7 +1405,6 @@ public class SocialController : MonoBehaviour
                         npcResults = "The wolf ran away";
                         npcBoid.UpRoot();
                         npcWolf.SendMessage("ExitScene");
-                        statusWaiting = true;
                         while (npcWolf)
                         {
                             yield return null;
@@ -1447,6 +1453,7 @@ public class SocialController : MonoBehaviour
         }
         if ((GetLastNpcAction() == SocialAction.Run) || (npcBehaviorLevel == 0))
         {
+            statusWaiting = true;
             npcGo.audio.volume = heartVolume;
             npcGo.audio.PlayOneShot(loseHeartSound);
             npcHeartLevel = 0;
@@ -1454,7 +1461,6 @@ public class SocialController : MonoBehaviour
             npcResults = "The wolf rejected you as a mate";
             npcBoid.UpRoot();
             npcWolf.SendMessage("ExitScene");
-            statusWaiting = true;
             while (npcWolf)
             {
                 yield return null;
@@ -1869,11 +1875,6 @@ public class SocialController : MonoBehaviour
                         }
                         else
                         {
-                            checked
-                            {
-                                if (npcBehaviorLevel > 1)
-                                    npcBehaviorLevel--;
-                            }
                             npcAction = SocialAction.Submissive;
                             reply = GetSubmissiveText();
                             SetNpcBehavior(npcAction);
@@ -2091,7 +2092,7 @@ public class SocialController : MonoBehaviour
                             isSniffReverse = false;
                             sniffPosition = npcBoid.transform.position;
                             if (sniffNosesSound != null)
-                                playerAudio.PlayOneShot(sniffNosesSound);
+                                npcAudio.PlayOneShot(sniffNosesSound);
                             break;
 
                         case 2 + 1:
@@ -2101,7 +2102,7 @@ public class SocialController : MonoBehaviour
                             isBowPlaying = true;
                             bowLastTime = 0;
                             if (grinSound != null)
-                                playerAudio.PlayOneShot(grinSound);
+                                npcAudio.PlayOneShot(grinSound);
                             break;
 
                         case 3 + 1:
@@ -2110,7 +2111,7 @@ public class SocialController : MonoBehaviour
                             isFoodBegReverse = false;
                             foodBegPosition = npcBoid.transform.position;
                             if (foodBegSound != null)
-                                playerAudio.PlayOneShot(foodBegSound);
+                                npcAudio.PlayOneShot(foodBegSound);
                             break;
                     }
                 }

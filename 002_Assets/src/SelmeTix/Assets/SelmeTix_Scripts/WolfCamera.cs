@@ -59,7 +59,7 @@ public class WolfCamera : MonoBehaviour
 
 	public static bool  scentToggle = false;
 
-	private GameObject	uiCam;
+	private static GameObject	uiCam;			// kept: a wolf spawned while a window hides the HUD cannot find it
 
 	private bool        openingFlyby = false;
 	private QuestAlert  dialogs;
@@ -86,7 +86,7 @@ public class WolfCamera : MonoBehaviour
 		if (!cameras) 
 			cameras = LevelData.getCameras();
 		
-		uiCam = GameObject.Find("UI Camera");
+		if (!uiCam) uiCam = GameObject.Find("UI Camera");
 		scentCam = (Camera)GameObject.Find("Scent Camera").GetComponent(typeof(Camera));
 		scentPlumeCam = (Camera)GameObject.Find("Scent Plume Camera").GetComponent(typeof(Camera));
 			
