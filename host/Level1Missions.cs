@@ -87,7 +87,7 @@ public static partial class Level1
 		GameObject trigger = Scene.Make("Elk Hunt Trigger", zone.transform);
 		SphereCollider area = trigger.AddComponent<SphereCollider>();
 		area.isTrigger = true;
-		area.radius = 25;
+		area.radius = 60;
 		CreatureTrigger hunt = trigger.AddComponent<CreatureTrigger>();
 		hunt.missionType = CreatureTrigger.MissionType.ElkHunt;
 		hunt.flockPrefab = Prefabs.ElkFlock.GetComponent<FlockBase>();

@@ -81,7 +81,10 @@ public static partial class Prefabs
 		AutopilotZone(hare, 3);
 
 		Body(hare, 10, Enemies(true, true, false)).enemyPanicDistance = 12;
-		Phys(hare, CreatureType.Hare, Sex.Female, 10, 1);
+		Physiology phys = Phys(hare, CreatureType.Hare, Sex.Female, 10, 1);
+		phys.goodHealthThreshold = 7.5f;										// the thresholds scaled to its health of 10
+		phys.lowHealthThreshold = 4;
+		phys.veryLowHealthThreshold = 1.5f;
 
 		hare.AddComponent<HareFSM>().debugText = DebugText(hare.transform);
 		WanderState wander = State<WanderState>(hare, 1.5f);

@@ -90,18 +90,19 @@ namespace UnityEngine
 			foreach (AnimationState s in states) if (s.name == name) s.Stop();
 		}
 
-		// The clip the text screen shows: the enabled state of the highest weight, overlays (additive) last.
+		// The clip the text screen shows: of the enabled states with weight, as Unity blends them: a higher layer
+		// before a lower one, then the higher weight; overlays (additive) last.
 		internal string PlayingClipName()
 		{
 			AnimationState best = null;
 			foreach (AnimationState s in states)
 			{
-				if (!s.enabled) continue;
+				if (!s.enabled || s.weight <= 0) continue;
 				if (best == null || Rank(s) > Rank(best)) best = s;
 			}
 			return best != null ? best.name : null;
 		}
-		static float Rank(AnimationState s) { return s.weight + (s.blendMode == AnimationBlendMode.Blend ? 10 : 0); }
+		static float Rank(AnimationState s) { return s.weight + s.layer * 10 + (s.blendMode == AnimationBlendMode.Blend ? 1000 : 0); }
 
 		internal override void Tick(float dt)
 		{

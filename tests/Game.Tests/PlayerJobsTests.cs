@@ -53,15 +53,7 @@ public class PlayerJobsTests : GameTest
 		Run("click Female");
 		Run("slide 3 0.8");								// strength up, the others down
 		Frames(2);
-		Run("click Save Wolf & Play Game");
-		Frames(5);
-		Run("press space");
-		Frames(30);
-		Run("click Begin");
-		Frames(3);
-		Run("click Close");
-		Frames(3);
-		WolfWalker wolf = WolfWalker.singleton;
+		WolfWalker wolf = Play("Save Wolf & Play Game");
 		Physiology phys = wolf.GetComponent<Physiology>();
 
 		Assert.Equal(GameObject.Find("WolfPlayerSpawn").transform.position, wolf.transform.position);

@@ -61,7 +61,13 @@ public abstract class GameTest : IDisposable
 		OpenMenu();
 		Run("click Single Player");
 		Frames(2);
-		Run("click Play Game");
+		return Play("Play Game");
+	}
+
+	// From the customizer, by its play button, into the wild as StartSinglePlayer.
+	protected static WolfWalker Play(string button)
+	{
+		Run("click " + button);
 		Frames(5);
 		Run("press space");
 		Frames(30);
