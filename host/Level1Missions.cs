@@ -70,9 +70,7 @@ public static partial class Level1
 		mission.missionStartSound = Scene.Clip(sound);
 
 		GameObject sphere = Scene.Make("Collider", zone.transform);
-		SphereCollider collider = sphere.AddComponent<SphereCollider>();
-		collider.isTrigger = true;
-		collider.radius = radius;
+		Scene.Trigger(sphere, radius);
 		sphere.AddComponent<MissionZoneTrigger>();
 
 		GameObject marker = Scene.Make("MapMarker", zone.transform);
@@ -85,9 +83,7 @@ public static partial class Level1
 	{
 		MissionZone zone = Zone("Elk Hunt Lamar Valley", spawn + new Vector3(0, 0, 200), 70, FixedMissionType.ElkHunt, "Elk Bugle");
 		GameObject trigger = Scene.Make("Elk Hunt Trigger", zone.transform);
-		SphereCollider area = trigger.AddComponent<SphereCollider>();
-		area.isTrigger = true;
-		area.radius = 60;
+		Scene.Trigger(trigger, 60);
 		CreatureTrigger hunt = trigger.AddComponent<CreatureTrigger>();
 		hunt.missionType = CreatureTrigger.MissionType.ElkHunt;
 		hunt.flockPrefab = Prefabs.ElkFlock.GetComponent<FlockBase>();
@@ -101,9 +97,7 @@ public static partial class Level1
 	{
 		MissionZone zone = Zone("Slough Creek Territory", spawn + new Vector3(250, 0, 0), 90, FixedMissionType.TerritoryChallenge, "Distant Howl");
 		GameObject trigger = Scene.Make("Slough Creek Stranger Trigger", zone.transform);
-		SphereCollider area = trigger.AddComponent<SphereCollider>();
-		area.isTrigger = true;
-		area.radius = 30;
+		Scene.Trigger(trigger, 30);
 		StrangerWolfTrigger stranger = trigger.AddComponent<StrangerWolfTrigger>();
 		stranger.npcPackPrefab = Prefabs.Pack("Slough Creek");
 		stranger.dispersalPackPrefab = Prefabs.Dispersal;
@@ -154,9 +148,7 @@ public static partial class Level1
 	static void CarcassSite(string name, Vector3 position, bool coyotes, bool grizzly)
 	{
 		GameObject site = Scene.Make(name, position);
-		SphereCollider area = site.AddComponent<SphereCollider>();
-		area.isTrigger = true;
-		area.radius = 15;
+		Scene.Trigger(site, 15);
 		CarcassTrigger trigger = site.AddComponent<CarcassTrigger>();
 		trigger.carcassPrefab = Prefabs.Carcass;
 		trigger.spawnsCoyote = coyotes;
@@ -170,9 +162,7 @@ public static partial class Level1
 	static void CreatureArea(string name, Vector3 position, CreatureTrigger.MissionType type, GameObject flock, int count)
 	{
 		GameObject area = Scene.Make(name, position);
-		SphereCollider sphere = area.AddComponent<SphereCollider>();
-		sphere.isTrigger = true;
-		sphere.radius = 20;
+		Scene.Trigger(area, 20);
 		CreatureTrigger trigger = area.AddComponent<CreatureTrigger>();
 		trigger.missionType = type;
 		trigger.flockPrefab = flock.GetComponent<FlockBase>();

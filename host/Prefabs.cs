@@ -164,9 +164,7 @@ public static partial class Prefabs
 		GameObject go = Scene.Make(name, creature.transform, position);
 		if (radius > 0)
 		{
-			SphereCollider trigger = go.AddComponent<SphereCollider>();
-			trigger.isTrigger = true;
-			trigger.radius = radius;
+			Scene.Trigger(go, radius);
 		}
 		ActionZone zone = go.AddComponent<ActionZone>();
 		zone.actions = actions;
@@ -180,9 +178,7 @@ public static partial class Prefabs
 	static void AutopilotZone(GameObject creature, float radius)
 	{
 		GameObject go = Scene.Make("Autopilot Zone", creature.transform, new Vector3(0, 0.5f, 0));
-		SphereCollider trigger = go.AddComponent<SphereCollider>();
-		trigger.isTrigger = true;
-		trigger.radius = radius;
+		Scene.Trigger(go, radius);
 	}
 
 	// The creature lays scent capsules as it goes (described by its Physiology).
@@ -205,9 +201,7 @@ public static partial class Prefabs
 		root.tag = "Carcass";
 		GameObject body = Model(root.transform, name + " Body", true);
 		GameObject eat = Scene.Make("eat collider", root.transform, new Vector3(0, 0.5f, 0));
-		SphereCollider trigger = eat.AddComponent<SphereCollider>();
-		trigger.isTrigger = true;
-		trigger.radius = 1.5f;
+		Scene.Trigger(eat, 1.5f);
 		eat.AddComponent<NetworkView>();
 		ActionZone zone = eat.AddComponent<ActionZone>();
 		zone.actions = new string[] { "Eat" };
@@ -229,9 +223,7 @@ public static partial class Prefabs
 	static GameObject MakeCarcassMission()
 	{
 		GameObject root = Scene.Make("Carcass Mission");
-		SphereCollider area = root.AddComponent<SphereCollider>();
-		area.isTrigger = true;
-		area.radius = 30;
+		Scene.Trigger(root, 30);
 		CarcassTrigger trigger = root.AddComponent<CarcassTrigger>();
 		trigger.carcassPrefab = Carcass;
 		trigger.previewPlume = Scene.Make("Carrion Plume", root.transform, new Vector3(0, 3, 0));

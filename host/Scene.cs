@@ -16,6 +16,15 @@ public static class Scene
 	public static GameObject Make(string name, Vector3 position) { return Make(name, null, position); }
 	public static GameObject Make(string name) { return Make(name, null, Vector3.zero); }
 
+	// A sphere trigger of this radius on go.
+	public static SphereCollider Trigger(GameObject go, float radius)
+	{
+		SphereCollider trigger = go.AddComponent<SphereCollider>();
+		trigger.isTrigger = true;
+		trigger.radius = radius;
+		return trigger;
+	}
+
 	// Art is not written: blank placeholders named after what they stand for.
 	public static Texture2D Texture(string name) { return new Texture2D(4, 4) { name = name }; }
 	public static Texture2D[] Textures(string prefix, int count)
