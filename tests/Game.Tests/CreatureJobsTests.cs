@@ -44,6 +44,17 @@ public class CreatureJobsTests : GameTest
 		Run("press Bite");
 	}
 
+	// The prey, worn down to this health, just ahead of the wolf, which bites it; two seconds pass.
+	static void BiteWeakened(WolfWalker wolf, Transform prey, float ahead, float health)
+	{
+		wolf.transform.rotation = Quaternion.identity;
+		prey.position = wolf.transform.position + new Vector3(0, 0, ahead);
+		Phys(prey).health = health;
+		Frames(1);
+		Bite();
+		Frames(60);
+	}
+
 	// The mate, as courtship gives one: WolfWalker.SetMate with the chosen wolf, who then leaves.
 	static MateFSM Mate(WolfWalker wolf, float x, float z)
 	{
@@ -97,14 +108,9 @@ public class CreatureJobsTests : GameTest
 		Frames(100);
 		Assert.StartsWith("Escape", State(hare));
 
-		wolf.transform.rotation = Quaternion.identity;
-		hare.position = wolf.transform.position + new Vector3(0, 0, 1.2f);
 		hare.rotation = Quaternion.Euler(0, 180, 0);
-		Phys(hare).health = 2;
 		int experience = MissionFSM.main.GetExperience();
-		Frames(1);
-		Bite();
-		Frames(60);
+		BiteWeakened(wolf, hare, 1.2f, 2);
 		Assert.False(hare);
 		Assert.Equal(1, MissionFSM.main.GetPlayerStats().haresKilled);
 		Assert.Equal(experience + 10, MissionFSM.main.GetExperience());
@@ -126,14 +132,9 @@ public class CreatureJobsTests : GameTest
 
 		Transform coyote = coyotes[0].transform;
 		wolf.transform.position = new Vector3(1500, 0, 1500);
-		wolf.transform.rotation = Quaternion.identity;
-		coyote.position = wolf.transform.position + new Vector3(0, 0, 1.8f);
-		Phys(coyote).health = 4;
 		float health = Phys(wolf).health;
 		int experience = MissionFSM.main.GetExperience();
-		Frames(1);
-		Bite();
-		Frames(60);
+		BiteWeakened(wolf, coyote, 1.8f, 4);
 		Assert.InRange(health - Phys(wolf).health, 2.5f, 4);
 		Assert.False(coyote);
 		Assert.Equal(1, MissionFSM.main.GetPlayerStats().coyotesKilled);
