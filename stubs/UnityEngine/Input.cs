@@ -27,6 +27,13 @@ namespace UnityEngine
 			axisValue[name] = value;
 			axisFrames[name] = Math.Max(1, frames);
 		}
+		// Host side: let go of a key, button or axis held until released.
+		public static void Release(string name)
+		{
+			held.Remove(name.ToLowerInvariant());
+			axisValue.Remove(name);
+			axisFrames.Remove(name);
+		}
 		public static void MoveMouse(float dx, float dy)
 		{
 			SetAxis("Mouse X", dx, 1);

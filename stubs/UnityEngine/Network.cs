@@ -82,6 +82,8 @@ namespace UnityEngine
 		public const string Loopback = "127.0.0.1";
 		public const int ServerIndex = 0;
 		const float SendRate = 15;
+		// Seconds a connection attempt waits for the server's answer before it fails.
+		const float ConnectTimeout = 10;
 		public static NetworkPeerType peerType = NetworkPeerType.Disconnected;
 		// Offline this process is its own authority: it owns the scene views and what it instantiates.
 		public static NetworkPlayer player = new NetworkPlayer(ServerIndex, 0);
@@ -94,7 +96,7 @@ namespace UnityEngine
 		static readonly List<Link> clients = new List<Link>();
 		static Link server;
 		static int session, nextPlayer = 1, sceneLevel = int.MinValue, nextScene = 1, nextAllocated = 1, connectFrame;
-		static float nextSend;
+		static float nextSend, connectDeadline;
 		static readonly List<NetworkView> views = new List<NetworkView>();
 		static readonly Dictionary<NetworkView, byte[]> sentStates = new Dictionary<NetworkView, byte[]>();
 
@@ -216,6 +218,7 @@ namespace UnityEngine
 			Drop();
 			peerType = NetworkPeerType.Connecting;
 			connectFrame = Time.frameCount;
+			connectDeadline = Time.realtimeSinceStartup + ConnectTimeout;
 			int attempt = session;
 			IPAddress address;
 			bool local = Array.Exists(hosts ?? new string[0], h => h == "localhost" || (IPAddress.TryParse(h, out address) && IPAddress.IsLoopback(address)));
@@ -392,10 +395,11 @@ namespace UnityEngine
 
 		// Once a frame in the player loop: what arrived, then this peer's views' states at the send rate. The answer to a
 		// Connect (welcome, refusal, failure) waits for the frame after the next one, when what was loaded with the call has
-		// started (a real attempt takes a round trip at least, or a timeout).
+		// started (a real attempt takes a round trip at least, or a timeout); an attempt with no answer fails at its deadline.
 		public static void Pump()
 		{
 			if (peerType != NetworkPeerType.Connecting || Time.frameCount > connectFrame + 1) NetworkTransport.Deliver();
+			if (peerType == NetworkPeerType.Connecting && Time.realtimeSinceStartup > connectDeadline) ConnectFailed(session);
 			if (Time.realtimeSinceStartup >= nextSend && (peerType == NetworkPeerType.Client || (peerType == NetworkPeerType.Server && connections.Count > 0)))
 			{
 				nextSend = Time.realtimeSinceStartup + 1 / SendRate;

@@ -75,10 +75,12 @@ namespace UnityEngine
 			if (!found) Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to '" + gameObject.name + "'");
 		}
 
-		// The view's state as the owner sends it: the transform, then what each script with OnSerializeNetworkView writes.
+		// The view's state as the owner sends it: the transform, the rigidbody's velocity, then what each script with
+		// OnSerializeNetworkView writes.
 		internal object[] WriteState(NetworkMessageInfo info)
 		{
-			List<object> state = new List<object> { transform.localPosition, transform.localRotation };
+			Rigidbody body = rigidbody;
+			List<object> state = new List<object> { transform.localPosition, transform.localRotation, body ? body.velocity : Vector3.zero };
 			foreach (Component c in Serializers())
 			{
 				List<object> values = new List<object>();
@@ -92,7 +94,8 @@ namespace UnityEngine
 		{
 			transform.localPosition = (Vector3)state[0];
 			transform.localRotation = (Quaternion)state[1];
-			int next = 2;
+			if (rigidbody) rigidbody.velocity = (Vector3)state[2];
+			int next = 3;
 			foreach (Component c in Serializers())
 			{
 				object[] values = next < state.Length ? (object[])state[next++] : null;

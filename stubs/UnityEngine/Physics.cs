@@ -25,27 +25,34 @@ namespace UnityEngine
 			Triggers(colliders);
 		}
 
+		// Only a collider that moves (with a rigidbody, or a CharacterController) can touch: those are paired with the rest.
 		static void Triggers(List<Collider> all)
 		{
 			int n = all.Count;
 			Bounds[] bounds = new Bounds[n];
 			Rigidbody[] bodies = new Rigidbody[n];
-			for (int i = 0; i < n; i++) { bounds[i] = all[i].bounds; bodies[i] = all[i].Body(); }
+			bool[] moves = new bool[n];
+			for (int i = 0; i < n; i++)
+			{
+				bounds[i] = all[i].bounds;
+				bodies[i] = all[i].Body();
+				moves[i] = bodies[i] != null || all[i] is CharacterController;
+			}
 			Dictionary<long, Collider[]> now = new Dictionary<long, Collider[]>();
 			for (int i = 0; i < n; i++)
-				for (int j = i + 1; j < n; j++)
+				for (int j = 0; j < n && moves[i]; j++)
 				{
+					if (j == i || (moves[j] && j < i)) continue;
 					Collider a = all[i], b = all[j];
-					if (!a.isTrigger && !b.isTrigger) continue;
+					if ((!a.isTrigger && !b.isTrigger) || !bounds[i].Intersects(bounds[j])) continue;
 					if (a.gameObject == b.gameObject || (bodies[i] != null && ReferenceEquals(bodies[i], bodies[j]))) continue;
-					if (bodies[i] == null && bodies[j] == null && !(a is CharacterController) && !(b is CharacterController)) continue;
-					if (!bounds[i].Intersects(bounds[j])) continue;
 					long key = Key(a, b);
 					now[key] = new Collider[] { a, b };
 					Notify(a, b, touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter");
 				}
+			// A pair that ended because one side was destroyed or switched off ends silently, as in Unity.
 			foreach (KeyValuePair<long, Collider[]> pair in touching)
-				if (!now.ContainsKey(pair.Key)) Notify(pair.Value[0], pair.Value[1], "OnTriggerExit");
+				if (!now.ContainsKey(pair.Key) && pair.Value[0].Live() && pair.Value[1].Live()) Notify(pair.Value[0], pair.Value[1], "OnTriggerExit");
 			touching = now;
 		}
 

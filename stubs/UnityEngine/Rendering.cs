@@ -166,14 +166,15 @@ namespace UnityEngine
 
 		internal override void Tick(float dt)
 		{
+			int kept = 0;
 			for (int i = 0; i < live.Count; i++)
 			{
 				Particle p = live[i];
 				p.energy -= dt;
 				p.position += p.velocity * dt;
-				if (p.energy <= 0) live.RemoveAt(i--);
-				else live[i] = p;
+				if (p.energy > 0) live[kept++] = p;
 			}
+			live.RemoveRange(kept, live.Count - kept);
 			if (!emit) { emitDebt = 0; return; }
 			emitDebt += emissionRate * dt;
 			int n = (int)emitDebt;

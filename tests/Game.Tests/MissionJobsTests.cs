@@ -87,6 +87,11 @@ public class MissionJobsTests : GameTest
 		Frames(160);
 		Assert.Equal("DefendCarcass", MissionState);
 		Assert.Equal(3, Count(typeof(CoyoteFSM)));
+
+		Phys(wolf).Damage(500);								// a death at the site is no leaving it: the Death sting plays on
+		Frames(70);
+		Assert.Equal("DefendCarcass", MissionState);
+		Assert.Equal("Death", Track);
 		AssertNoErrors();
 	}
 

@@ -120,7 +120,7 @@ public class MultiplayerTests : GameTest, IDisposable
 		Run("click Join Selected Game");
 		GameObject ghost = null;
 		Assert.True(WaitFor(() => (ghost = GameObject.Find("WolfPlayer(Clone) -- ghost")) && Transcript().Contains("Shadow: hello pack")
-			&& ghost.transform.position.z > 1001, 30), log + ServerLog());
+			&& ghost.transform.position.z > 1001 && ghost.transform.Find("Wolf_lobone").animation.IsPlaying("Trot"), 30), log + ServerLog());
 
 		// The client's own wolf in the wild; the server's as a ghost with its name, pelt and size, howling and walking.
 		Assert.Equal(1, Application.loadedLevel);
@@ -167,21 +167,23 @@ public class MultiplayerTests : GameTest, IDisposable
 		AssertNoErrors();
 	}
 
-	// J4: a wrong password, or a listed game that is gone, shows "Connection Failed"; its button returns to the menu
-	// (and nothing waits to time out there).
+	// J4: a wrong password, a listed game that is gone, or one whose host has stopped running frames, shows
+	// "Connection Failed"; its button returns to the menu (and nothing waits to time out there).
 	[Theory]
-	[InlineData("wrong", false)]
-	[InlineData("secret", true)]
-	public void FailedJoinReturnsToTheMenu(string password, bool gone)
+	[InlineData("wrong", false, false)]
+	[InlineData("secret", true, false)]
+	[InlineData("secret", false, true)]
+	public void FailedJoinReturnsToTheMenu(string password, bool gone, bool stalled)
 	{
-		StartServer(true, "wait 60");
+		StartServer(true, stalled ? "stop" : "wait 60");
+		if (stalled) Assert.True(WaitFor(() => ServerLog().Contains("Unknown command: stop"), 30, false));	// no frames after it
 		OpenJoinList(true);
 		Run("click WolfDen");
 		Run("click ");
 		Run("type " + password);
 		if (gone) StopServer();
 		Run("click Join Selected Game");
-		Assert.True(WaitFor(() => Screen().Contains("Label: Connection Failed"), 10), log.ToString());
+		Assert.True(WaitFor(() => Screen().Contains("Label: Connection Failed"), 30), log.ToString());
 		Run("click Back to Menu");
 		Frames(2);
 		Assert.Equal(0, Application.loadedLevel);

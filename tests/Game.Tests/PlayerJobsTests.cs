@@ -221,6 +221,7 @@ public class PlayerJobsTests : GameTest
 		Assert.Equal(elk.transform, control.GetLockTarget().root);
 		Assert.InRange(wolf.transform.eulerAngles.y, 20, 40);
 		Assert.Contains("GUIText: Elk", Screen());
+		Assert.Contains("GUITexture: Prey Life Meter", Screen());
 
 		Physiology hare = Creature(Prefabs.Hare, wolf, Quaternion.Euler(0, -30, 0) * wolf.transform.forward * 4, true);
 		for (int i = 0; i < 10 && Cursor3D.hoverCreature != hare; i++)
@@ -234,6 +235,7 @@ public class PlayerJobsTests : GameTest
 		Run("mouse 40 0");
 		Frames(45);
 		Assert.False(control.HasLock());
+		Assert.DoesNotContain("GUIText: Hare", Screen());				// the panel has slid off the screen
 		wolf.transform.position = coyote.transform.position + new Vector3(0, 0, 3);
 		Frames(3);
 		Assert.Equal(coyote.transform, control.GetLockTarget().root);
