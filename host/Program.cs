@@ -31,8 +31,13 @@ public static class Program
 					Thread.Sleep((int)(Engine.FrameTime * 1000));
 				}
 				break;
+			case "hold":											// until released, while other commands run
+				if (Valued(words)) Input.SetAxis(Name(words, 1), Float(words[words.Length - 1]), int.MaxValue);
+				else Input.Press(rest, int.MaxValue);
+				break;
+			case "release": Input.Release(rest); break;
 			case "press":
-				bool timed = words.Length > 2 && Number(words[words.Length - 1]) && !(words.Length == 3 && words[1] == "mouse");	// "mouse 0": a button
+				bool timed = Valued(words);
 				int pressed = timed ? int.Parse(words[words.Length - 1]) : 1;
 				Input.Press(Name(words, timed ? 1 : 0), pressed);
 				Frames(pressed);
@@ -56,6 +61,8 @@ public static class Program
 
 	// A key, button or axis name may have spaces ("Always Run", "Mouse X"): the words between the command and its numbers.
 	static string Name(string[] words, int numbers) { return string.Join(" ", words, 1, words.Length - 1 - numbers); }
+	// The last word is a number, but not that of a mouse button ("mouse 0").
+	static bool Valued(string[] words) { return words.Length > 2 && Number(words[words.Length - 1]) && !(words.Length == 3 && words[1] == "mouse"); }
 	static bool Number(string word) { float f; return float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f); }
 	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
