@@ -179,7 +179,5 @@ namespace Boo.Lang.Runtime
 		public static int NormalizeArrayIndex(Array target, int index) { return index < 0 ? index + target.Length : index; }
 
 		public static float UnboxSingle(object value) { return Convert.ToSingle(value); }
-		public static int UnboxInt32(object value) { return Convert.ToInt32(value); }
-		public static bool UnboxBoolean(object value) { return Convert.ToBoolean(value); }
 	}
 }

@@ -95,10 +95,8 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2;
 		Vector3 lastVelocity;
-		bool grounded;
 
 		public override Bounds bounds { get { return Capsule(transform, center, radius, height, 1); } }
-		public bool isGrounded { get { return grounded; } }
 		public Vector3 velocity { get { return lastVelocity; } }
 
 		// Moves by motion; the terrain stops the capsule's bottom, and standing on it reports CollidedBelow.
@@ -118,7 +116,6 @@ namespace UnityEngine
 					flags = CollisionFlags.CollidedBelow;
 				}
 			}
-			grounded = flags == CollisionFlags.CollidedBelow;
 			lastVelocity = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
 			return flags;
 		}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Transform transform { get { return go != null ? go.transform : null; } }
 		public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string tag) { return go.tag == tag; }
 
 		// Per-frame work of a built-in component (animation time, audio, particles), run by the player loop.
 		internal virtual void Tick(float dt) { }
@@ -48,9 +47,7 @@ namespace UnityEngine
 		public AudioSource audio { get { return go.audio; } }
 		public Renderer renderer { get { return go.renderer; } }
 		public Camera camera { get { return go.camera; } }
-		public Light light { get { return go.light; } }
 		public GUIText guiText { get { return go.guiText; } }
-		public GUITexture guiTexture { get { return go.guiTexture; } }
 		public NetworkView networkView { get { return go.networkView; } }
 		public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
 	}
@@ -72,8 +69,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -90,8 +85,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Invokes.Cancel(this, null); }
 		public void CancelInvoke(string methodName) { Invokes.Cancel(this, methodName); }
-		public bool IsInvoking(string methodName) { return Invokes.Has(this, methodName); }
-		public bool IsInvoking() { return Invokes.Has(this, null); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -107,11 +107,6 @@ namespace UnityEngine
 			timers.RemoveAll(t => t.owner == owner && (method == null || t.method == method));
 		}
 
-		internal static bool Has(MonoBehaviour owner, string method)
-		{
-			return timers.Exists(t => t.owner == owner && (method == null || t.method == method));
-		}
-
 		internal static void Run()
 		{
 			foreach (Timer t in timers.ToArray())

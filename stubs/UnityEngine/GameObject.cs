@@ -49,15 +49,11 @@ namespace UnityEngine
 				Engine.ActiveChanged(this);
 			}
 		}
-		public bool activeSelf { get { return activeFlag; } }
-		public bool activeInHierarchy { get { return activeFlag && !destroyed; } }
-		public void SetActive(bool value) { active = value; }
 		public void SetActiveRecursively(bool state)
 		{
 			active = state;
 			foreach (Transform child in t.children.ToArray()) child.gameObject.SetActiveRecursively(state);
 		}
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public Component AddComponent(Type type)
 		{
@@ -135,9 +131,7 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public NetworkView networkView { get { return GetComponent<NetworkView>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
@@ -162,7 +156,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.SceneObjects()) if (go.activeFlag && go.tag == tag) return go;
 			return null;
 		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();

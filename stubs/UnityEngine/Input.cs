@@ -7,7 +7,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly Dictionary<string, int> held = new Dictionary<string, int>();
-		static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
+		static readonly HashSet<string> down = new HashSet<string>();
 		static readonly Dictionary<string, float> axisValue = new Dictionary<string, float>();
 		static readonly Dictionary<string, int> axisFrames = new Dictionary<string, int>();
 		static Vector3 mouse = new Vector3(Screen.width / 2, Screen.height / 2, 0);
@@ -43,10 +43,9 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			down.Clear();
-			up.Clear();
 			typed = "";
 			foreach (string k in new List<string>(held.Keys))
-				if (--held[k] <= 0) { held.Remove(k); up.Add(k); }
+				if (--held[k] <= 0) held.Remove(k);
 			if (backspaces > 0) { typed = "\b"; backspaces--; }		// held, it repeats: a character a frame, as typing
 			foreach (string k in new List<string>(axisFrames.Keys))
 				if (--axisFrames[k] <= 0) { axisFrames.Remove(k); axisValue.Remove(k); }
@@ -54,7 +53,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			held.Clear(); down.Clear(); up.Clear(); axisValue.Clear(); axisFrames.Clear(); typed = ""; backspaces = 0;
+			held.Clear(); down.Clear(); axisValue.Clear(); axisFrames.Clear(); typed = ""; backspaces = 0;
 			mouse = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 		}
 
@@ -65,16 +64,9 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.ContainsKey(Key(key)); }
 		public static bool GetKeyDown(string name) { return down.Contains(Key(name)); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(Key(key)); }
-		public static bool GetKeyUp(string name) { return up.Contains(Key(name)); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(Key(key)); }
-		public static bool GetButton(string name) { return held.ContainsKey(Key(name)); }
 		public static bool GetButtonDown(string name) { return down.Contains(Key(name)); }
-		public static bool GetButtonUp(string name) { return up.Contains(Key(name)); }
 		public static bool GetMouseButton(int button) { return held.ContainsKey("mouse " + button); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains("mouse " + button); }
-		public static bool GetMouseButtonUp(int button) { return up.Contains("mouse " + button); }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static string inputString { get { return typed; } }
 		public static Vector3 mousePosition { get { return mouse; } }
 
@@ -87,7 +79,6 @@ namespace UnityEngine
 			if (name == "Horizontal") return Keys("right", "d") - Keys("left", "a");
 			return 0;
 		}
-		public static float GetAxisRaw(string name) { return GetAxis(name); }
 		static float Keys(string a, string b) { return held.ContainsKey(a) || held.ContainsKey(b) ? 1 : 0; }
 
 		public static void ResetInputAxes()

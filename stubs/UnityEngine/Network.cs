@@ -465,7 +465,6 @@ namespace UnityEngine
 		internal readonly bool scene;
 		readonly NetworkPlayer owningPlayer;
 		internal NetworkViewID(int id, bool scene, NetworkPlayer owner) { this.id = id; this.scene = scene; owningPlayer = owner; }
-		public static NetworkViewID unassigned { get { return default(NetworkViewID); } }
 		internal bool assigned { get { return id != 0; } }
 		public NetworkPlayer owner { get { return owningPlayer; } }
 		public bool isMine { get { return assigned && owningPlayer == NetworkState.player; } }
@@ -479,10 +478,8 @@ namespace UnityEngine
 	public struct NetworkMessageInfo
 	{
 		readonly NetworkPlayer from;
-		readonly double time;
-		internal NetworkMessageInfo(NetworkPlayer sender) { from = sender; time = Time.time; }
+		internal NetworkMessageInfo(NetworkPlayer sender) { from = sender; }
 		public NetworkPlayer sender { get { return from; } }
-		public double timestamp { get { return time; } }
 	}
 
 	// The values of one OnSerializeNetworkView, written in order by the owner and read back in order by the others.
@@ -493,7 +490,6 @@ namespace UnityEngine
 		int next;
 		internal BitStream(bool writing, List<object> values) { this.writing = writing; this.values = values; }
 		public bool isWriting { get { return writing; } }
-		public bool isReading { get { return !writing; } }
 		public void Serialize(ref bool value) { Pass(ref value); }
 		public void Serialize(ref float value) { Pass(ref value); }
 		public void Serialize(ref float value, float maxDelta) { Pass(ref value); }

@@ -11,14 +11,10 @@ namespace UnityEngine
 		public static float time;
 		public static float timeScale = 1;
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 		public static float realtimeSinceStartup;
 		public static int frameCount;
 		internal static bool inFixedStep;
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
-		public static float smoothDeltaTime { get { return frameDelta; } }
-		public static float fixedTime { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 
 		internal static void BeginFrame(float dt)
 		{
@@ -36,7 +32,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
 		// Where log lines go; standard output unless the host or a test points it elsewhere.
 		public static Action<string> Output = s => Console.WriteLine(s);
 		internal static void WriteLine(string s) { Output(s); }
@@ -59,19 +54,13 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static int loadedLevel = -1;
-		public static string loadedLevelName { get { return "Level" + loadedLevel; } }
-		public static int levelCount = 2;
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool runInBackground;
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
 		public static void LoadLevel(int index) { Engine.RequestLevel(index); }
-		public static void LoadLevel(string name) { Engine.RequestLevel(int.Parse(name.Replace("Level", ""))); }
 		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
-		public static void ExternalCall(string function, params object[] args) { Debug.Log("Application.ExternalCall " + function); }
 	}
 
 	public static class Screen
@@ -79,7 +68,6 @@ namespace UnityEngine
 		public static int width = 1024;
 		public static int height = 768;
 		public static bool lockCursor;
-		public static bool showCursor = true;
 		public static bool fullScreen;
 	}
 

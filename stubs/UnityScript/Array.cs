@@ -12,7 +12,6 @@ namespace UnityScript.Lang
 		public int length { get { return Count; } }
 		public object this[int index] { get { return List[index]; } set { List[index] = value; } }
 		public void Add(object value) { List.Add(value); }
-		public int Push(object value) { List.Add(value); return Count; }
 		public object Pop() { object o = List[Count - 1]; List.RemoveAt(Count - 1); return o; }
 		public object Shift() { object o = List[0]; List.RemoveAt(0); return o; }
 		public int Unshift(object value) { List.Insert(0, value); return Count; }
