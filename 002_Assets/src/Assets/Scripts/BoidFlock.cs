@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 
 // Flock of the legacy Boid: links in the Boids below it and holds where it started and what its boids seek and flee.
 [System.Serializable]
@@ -9,20 +8,16 @@ public class BoidFlock : MonoBehaviour
 	public Transform flockEnemy;
 	public float maxFlockRadius = 50f;
 	public float enemyPanicDistance = 20f;
-	ArrayList boids = new ArrayList();
 	Vector3 startPoint;
 
 	public void Start ()
 	{
 		startPoint = transform.position;
 		foreach(Boid boid in GetComponentsInChildren(typeof(Boid)))
-		{
 			boid.LinkIn(this);
-			boids.Add(boid);
-		}
 	}
 
 	public Vector3 StartPoint () {return startPoint;}
 
-	public void RemoveMe (Boid boid) {boids.Remove(boid);}
+	public void RemoveMe (Boid boid) {}
 }

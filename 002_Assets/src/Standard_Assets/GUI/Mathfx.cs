@@ -11,10 +11,6 @@ public static class Mathfx
 
 	public static float LerpWithStyle(float from, float to, float t, LerpStyle style)
 	{
-		switch (style)
-		{
-			default:
-				return Mathf.Lerp(from, to, t);
-		}
+		return Mathf.Lerp(from, to, t);
 	}
 }

@@ -13,7 +13,6 @@ public class Rally : MonoBehaviour
 	private GameObject caller;
 	private float rallyEndTime;
 	private ArrayList pack = new ArrayList();				// The caller and the wolves that answered
-	private Hashtable affiliations = new Hashtable();		// Affiliative acts per wolf name
 
 	// A howl: calls a rally, unless it answers one that is still on.
 	public void StartRally(GameObject wolf)
@@ -31,19 +30,11 @@ public class Rally : MonoBehaviour
 	// A howl, bow or tail wag.
 	public void RegisterAffiliativeBehavior(GameObject wolf)
 	{
-		string nm = WolfName(wolf);
-		int count = affiliations.ContainsKey(nm) ? (int)affiliations[nm] + 1 : 1;
-		affiliations[nm] = count;
-
 		if (IsRallying() && !pack.Contains(wolf)
 			&& (wolf.transform.position - caller.transform.position).magnitude < rallyRange)
 		{
 			pack.Add(wolf);
-			ChatWindow.main.println(nm + " answers " + WolfName(caller) + "'s rally (" + pack.Count + " wolves gathered)");
-		}
-		else
-		{
-			Messenger.Post(nm + " is friendly (" + count + ")");
+			ChatWindow.main.println(WolfName(wolf) + " answers " + WolfName(caller) + "'s rally (" + pack.Count + " wolves gathered)");
 		}
 	}
 

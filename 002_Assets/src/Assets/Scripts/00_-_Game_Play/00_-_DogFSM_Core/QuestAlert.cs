@@ -6,7 +6,7 @@ using System.Collections;
 public class QuestAlert : MonoBehaviour {
 
 	// The dialogs, by their index in content.
-	public enum DialogueList { Task = 0, Waypoint = 1, UseCompass = 2, MultiplayerWelcome = 3, Loading = 4, ConnectionFailed = 5, TerritoryTutorial = 6, ElkHuntTutorial = 7 }
+	public enum DialogueList { Task = 0, Waypoint = 1, UseCompass = 2 }
 
 	public DialogContent[] content;
 	public Vector2 dimensions = new Vector2(500, 400);
