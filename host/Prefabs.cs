@@ -135,6 +135,17 @@ public static partial class Prefabs
 		return state;
 	}
 
+	// The dead state: the creature falls with its death animation and leaves the carcass given (none: the body stays).
+	static DeadState Dead(GameObject creature, Transform model, string deathAnimation, GameObject carcass)
+	{
+		DeadState dead = State<DeadState>(creature, 0);
+		dead.liveCreatureAnimationModel = model.gameObject;
+		dead.deathAnimationName = deathAnimation;
+		dead.carcassPrefab = carcass;
+		dead.destroyOnDeath = new GameObject[0];
+		return dead;
+	}
+
 	// The gaits by speed, on a "Gaits" child; they cover every speed from standing to the top (and backwards).
 	static GaitController Gaits(GameObject go, params GaitDefinition[] gaits)
 	{

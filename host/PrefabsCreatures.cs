@@ -51,11 +51,7 @@ public static partial class Prefabs
 		recover.separationWeight = 0.3f;
 		State<StandingDefenseState>(elk, 0).disableBoidOnEnter = true;	// it moves itself, facing the wolf
 		State<NullState>(elk, 0).disableBoidOnEnter = true;
-		DeadState dead = State<DeadState>(elk, 0);
-		dead.carcassPrefab = Carcass;
-		dead.liveCreatureAnimationModel = model.gameObject;
-		dead.deathAnimationName = "Stumble_Die";
-		dead.destroyOnDeath = new GameObject[0];
+		Dead(elk, model, "Stumble_Die", Carcass);
 
 		Gaits(elk,
 			Gait(elk, "Idle", 0, 0.3f, 1, 0),
@@ -101,11 +97,7 @@ public static partial class Prefabs
 		escape.safeDistance = 20;
 		escape.criticalPanicDistance = 10;
 		State<NullState>(hare, 0).disableBoidOnEnter = true;
-		DeadState dead = State<DeadState>(hare, 0);
-		dead.carcassPrefab = SmallCarcass;
-		dead.liveCreatureAnimationModel = model.gameObject;
-		dead.deathAnimationName = "Die";
-		dead.destroyOnDeath = new GameObject[0];
+		Dead(hare, model, "Die", SmallCarcass);
 
 		Gaits(hare,
 			Gait(hare, "Idle", 0, 0.3f, 1, 0),
@@ -146,11 +138,7 @@ public static partial class Prefabs
 		seek.separationWeight = 0.5f;
 		seek.obstacleAvoidanceWeight = 1;
 		State<NullState>(coyote, 0).disableBoidOnEnter = true;
-		DeadState dead = State<DeadState>(coyote, 0);
-		dead.carcassPrefab = SmallCarcass;
-		dead.liveCreatureAnimationModel = model.gameObject;
-		dead.deathAnimationName = "Die";
-		dead.destroyOnDeath = new GameObject[0];
+		Dead(coyote, model, "Die", SmallCarcass);
 
 		Gaits(coyote,
 			Gait(coyote, "Idle", 0, 0.3f, 1, 0),
@@ -203,11 +191,7 @@ public static partial class Prefabs
 		defense.southPawAnimation = "swipe_left";
 		defense.rightAttackAnimation = "swipe_right";
 		defense.attackSound = Scene.Clip("grizzly_roar");
-		DeadState dead = State<DeadState>(grizzly, 0);
-		dead.carcassPrefab = Carcass;
-		dead.liveCreatureAnimationModel = model.gameObject;
-		dead.deathAnimationName = "die";
-		dead.destroyOnDeath = new GameObject[0];
+		Dead(grizzly, model, "die", Carcass);
 
 		Gaits(grizzly,
 			Gait(grizzly, "idle_all_fours", 0, 0.3f, 1, 0),

@@ -26,17 +26,6 @@ public static partial class Prefabs
 		return controller;
 	}
 
-	// The dead state of a wolf: it falls; a stranger leaves a carcass, the player's and the mate's bodies do not.
-	static DeadState WolfDeadState(GameObject wolf, Transform model, GameObject carcass)
-	{
-		DeadState dead = State<DeadState>(wolf, 0);
-		dead.liveCreatureAnimationModel = model.gameObject;
-		dead.deathAnimationName = "Fall_down_die";
-		dead.carcassPrefab = carcass;
-		dead.destroyOnDeath = new GameObject[0];
-		return dead;
-	}
-
 	// The player's wolf (NetworkController spawns it at "WolfPlayerSpawn"). WolfWalker reads the input and sets the
 	// speeds, WolfFSM runs PlayerControlState, which steers the boid toward a cursor ahead or the locked target.
 	static GameObject MakePlayerWolf()
@@ -84,7 +73,7 @@ public static partial class Prefabs
 		SeekState seek = State<SeekState>(wolf, 4);			// walking off after running from a stranger
 		seek.flockTargetWeight = 20;
 		State<EatingState>(wolf, 0).eatingAnimationName = "Eating_posture";
-		DeadState dead = WolfDeadState(wolf, model, null);
+		DeadState dead = Dead(wolf, model, "Fall_down_die", null);
 		dead.meltCarcassTime = 30;							// the body sinks away after the new wolf came
 
 		WolfGaits(wolf);
@@ -127,7 +116,7 @@ public static partial class Prefabs
 
 		State<SeekState>(mate, 12).flockTargetWeight = 5;
 		State<NullState>(mate, 0).disableBoidOnEnter = true;
-		WolfDeadState(mate, model, null);
+		Dead(mate, model, "Fall_down_die", null);
 		EatingState eating = State<EatingState>(mate, 0);
 		eating.eatingAnimationName = "Eating_posture";
 		eating.foodUnitsPerSecond = 5;
@@ -165,7 +154,7 @@ public static partial class Prefabs
 		npc.AddComponent<WolfFSM>();
 		State<NullState>(npc, 0).disableBoidOnEnter = true;
 		State<SeekState>(npc, 6).flockTargetWeight = 6;
-		WolfDeadState(npc, model, Carcass);
+		Dead(npc, model, "Fall_down_die", Carcass);
 		WolfGaits(npc);
 		WolfAnimation(npc, model);
 		ScentTrail(npc);
