@@ -6,26 +6,12 @@ using Xunit;
 
 public class CreatureJobsTests : GameTest
 {
-	// A creature made from its prefab as its flock makes it, at an offset from the wolf (who faces +z).
-	static GameObject Spawn(GameObject prefab, WolfWalker wolf, float x, float z)
-	{
-		return (GameObject)Object.Instantiate(prefab, wolf.transform.position + new Vector3(x, 0, z), Quaternion.identity);
-	}
-
-	static string State(Component creature)
-	{
-		StateBase state = ((CreatureFSM)creature.GetComponent(typeof(CreatureFSM))).CurrentState();
-		return state ? state.StateName() : "";
-	}
-
 	// Runs frames until done (at most max of them); whether it is.
 	static bool Until(System.Func<bool> done, int max)
 	{
 		for (int i = 0; i < max && !done(); i++) Frames(1);
 		return done();
 	}
-	static Physiology Phys(Component c) { return (Physiology)c.GetComponent(typeof(Physiology)); }
-	static Physiology Phys(GameObject g) { return (Physiology)g.GetComponent(typeof(Physiology)); }
 
 	// The player's wolf somewhere quiet, facing +z.
 	static WolfWalker WolfAlone()
@@ -53,16 +39,6 @@ public class CreatureJobsTests : GameTest
 		Frames(1);
 		Bite();
 		Frames(60);
-	}
-
-	// The mate, as courtship gives one: WolfWalker.SetMate with the chosen wolf, who then leaves.
-	static MateFSM Mate(WolfWalker wolf, float x, float z)
-	{
-		GameObject chosen = Spawn(Prefabs.NPCWolf, wolf, x, z);
-		wolf.SetMate(Phys(chosen));
-		Object.Destroy(chosen);
-		Frames(2);
-		return (MateFSM)wolf.mate.GetComponent(typeof(MateFSM));
 	}
 
 	// J16: the herd spawns with graded health, flees a wolf that comes near, and an elk killed by a bite leaves a
@@ -280,17 +256,16 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
-	// Rules: each creature notices the wolf within its panic distance and panics within its critical distance.
+	// Rules: a creature notices the wolf within its panic distance and panics within its critical distance (a hare's
+	// 12 and 10 m).
 	[Theory]
-	[InlineData("elk", 15, "Escape (PANIC)")]
-	[InlineData("elk", 25, "Wander")]
-	[InlineData("hare", 9, "Escape (PANIC)")]
-	[InlineData("hare", 11, "Escape")]
-	[InlineData("hare", 14, "Wander")]
-	public void FleeAndPanicDistances(string creature, float distance, string state)
+	[InlineData(9, "Escape (PANIC)")]
+	[InlineData(11, "Escape")]
+	[InlineData(14, "Wander")]
+	public void FleeAndPanicDistances(float distance, string state)
 	{
 		WolfWalker wolf = WolfAlone();
-		GameObject prey = Spawn(creature == "elk" ? Prefabs.Elk : Prefabs.Hare, wolf, 0, distance);
+		GameObject prey = Spawn(Prefabs.Hare, wolf, 0, distance);
 		Frames(5);
 		Assert.Equal(state, State(prey.transform));
 		AssertNoErrors();

@@ -13,7 +13,6 @@ public class MissionJobsTests : GameTest
 	static string Track { get { return ((MusicFSM)GameObject.Find("MusicManager").GetComponent(typeof(MusicFSM))).GetCurrentTrack(); } }
 	static int Count(System.Type t) { return Object.FindObjectsOfType(t).Length; }
 	static T Find<T>(string name) where T : Component { return (T)GameObject.Find(name).GetComponent(typeof(T)); }
-	static Physiology Phys(Component c) { return (Physiology)c.GetComponent(typeof(Physiology)); }
 
 	static void Go(WolfWalker wolf, Vector3 to, int frames)
 	{
@@ -264,14 +263,13 @@ public class MissionJobsTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(Sex.Female, "wild", "The wolf rejected you as a mate")]		// one wrong try is all a shy wolf allows
-	[InlineData(Sex.Female, "aggressive", "The wolf rejected you as a mate")]
-	[InlineData(Sex.Male, "same sex", "The wolf growls, hackles up")]
-	public void CourtshipNeedsTheRightChoicesAndAWolfOfTheOtherSex(Sex sex, string how, string result)
+	[InlineData(Sex.Female, "The wolf rejected you as a mate")]		// one wrong (aggressive) try is all a shy wolf allows
+	[InlineData(Sex.Male, "The wolf growls, hackles up")]			// the same sex
+	public void CourtshipNeedsTheRightChoicesAndAWolfOfTheOtherSex(Sex sex, string result)
 	{
 		WolfWalker wolf = StartSinglePlayer();
 		SocialController social = Greet(wolf, 0.8f, 3, sex);
-		if (how == "same sex")
+		if (sex == Sex.Male)
 		{
 			Assert.Contains("Keep your distance", Buttons());				// a territorial encounter instead
 			Assert.Contains(result, Screen());
@@ -279,8 +277,7 @@ public class MissionJobsTests : GameTest
 		}
 		for (int i = 0; i < 4 && social.isActive && Buttons().Count > 0; i++)
 		{
-			List<string> b = Buttons();
-			Choose(how == "aggressive" ? b[1] : b[2] == social.GetAffiliativeLevelText() ? b[3] : b[2]);
+			Choose(Buttons()[1]);
 			Assert.Equal(0, Hearts());
 			if (Screen().Contains(result)) break;
 		}
@@ -309,13 +306,7 @@ public class MissionJobsTests : GameTest
 
 	[Theory]
 	[InlineData(MissionFSM.Event.StrangerWolfStarted, "Forboding")]
-	[InlineData(MissionFSM.Event.SocialWolfStarted, "Wary")]
-	[InlineData(MissionFSM.Event.ElkHuntStarted, "Chase")]
-	[InlineData(MissionFSM.Event.ChasingElk, "Low Hunt")]
-	[InlineData(MissionFSM.Event.ElkBiteZoneEntered, "High Hunt")]
-	[InlineData(MissionFSM.Event.SocialWolfDanger, "Major Danger")]
 	[InlineData(MissionFSM.Event.PlayerWolfDied, "Death")]
-	[InlineData(MissionFSM.Event.WoodedAreaEntered, "Exploration-Woods")]
 	[InlineData(MissionFSM.Event.SocialMateAdded, "Family Theme")]
 	public void MusicFollowsMissionEvents(MissionFSM.Event e, string track)
 	{

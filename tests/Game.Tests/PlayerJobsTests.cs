@@ -5,21 +5,11 @@ using Xunit;
 
 public class PlayerJobsTests : GameTest
 {
-	// A creature of a prefab, at an offset from the wolf; held still (its boid off) unless it should run.
-	static Physiology Creature(GameObject prefab, WolfWalker wolf, Vector3 offset, bool still)
+	// The creature held still (its boid off).
+	static Physiology Still(GameObject creature)
 	{
-		GameObject go = (GameObject)Object.Instantiate(prefab, wolf.transform.position + offset, Quaternion.identity);
-		if (still) go.GetComponent<BoidBase>().SetBoidDisabled(true);
-		return go.GetComponent<Physiology>();
-	}
-
-	// A mate beside the wolf, as the game's editor cheat makes one (WolfWalker, key "1").
-	static GameObject Mate(WolfWalker wolf)
-	{
-		GameObject mate = MissionFSM.main.InstantiateMate(wolf.transform, wolf.transform.position + new Vector3(3, 0, 3));
-		mate.GetComponent<Physiology>().SetupMate(wolf.GetComponent<Physiology>(), "Test mate", 100, 100);
-		wolf.mate = mate;
-		return mate;
+		creature.GetComponent<BoidBase>().SetBoidDisabled(true);
+		return Phys(creature);
 	}
 
 	static Vector3 Flat(Vector3 v) { v.y = 0; return v; }
@@ -207,7 +197,7 @@ public class PlayerJobsTests : GameTest
 	public void CursorPicksLocksAndTheMateHelps()
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		Physiology elk = Creature(Prefabs.Elk, wolf, new Vector3(10, 0, 20), true);
+		Physiology elk = Still(Spawn(Prefabs.Elk, wolf, 10, 20));
 		PlayerControlState control = wolf.GetComponent<PlayerControlState>();
 		PreyData prey = (PreyData)Object.FindObjectOfType(typeof(PreyData));
 		Frames(40);
@@ -222,22 +212,23 @@ public class PlayerJobsTests : GameTest
 		Assert.InRange(wolf.transform.eulerAngles.y, 20, 40);
 		Assert.Contains("GUIText: Elk", Screen());
 
-		Physiology hare = Creature(Prefabs.Hare, wolf, Quaternion.Euler(0, -30, 0) * wolf.transform.forward * 4, true);
+		Vector3 left = Quaternion.Euler(0, -30, 0) * wolf.transform.forward * 4;
+		Physiology hare = Still(Spawn(Prefabs.Hare, wolf, left.x, left.z));
 		for (int i = 0; i < 10 && Cursor3D.hoverCreature != hare; i++)
 			Run("mouse -4 0");								// a swing off the locked elk
 		Assert.Equal(hare, Cursor3D.hoverCreature);
 		Frames(45);
 		Assert.Equal(hare.transform, control.GetLockTarget().root);
 
-		Physiology coyote = Creature(Prefabs.Coyote, wolf, new Vector3(0, 0, -40), true);
-		GameObject mate = Mate(wolf);
+		Physiology coyote = Still(Spawn(Prefabs.Coyote, wolf, 0, -40));
+		GameObject mate = Mate(wolf, 3, 3).gameObject;
 		Run("mouse 40 0");
 		Frames(45);
 		Assert.False(control.HasLock());
 		wolf.transform.position = coyote.transform.position + new Vector3(0, 0, 3);
 		Frames(3);
 		Assert.Equal(coyote.transform, control.GetLockTarget().root);
-		Assert.Equal("MateHunting", mate.GetComponent<MateFSM>().CurrentState().StateName());
+		Assert.Equal("MateHunting", State(mate.transform));
 		AssertNoErrors();
 	}
 
@@ -264,7 +255,7 @@ public class PlayerJobsTests : GameTest
 	public void BitesHangsOnAndKills()
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		Physiology elk = Creature(Prefabs.Elk, wolf, new Vector3(0, 0, 30), true);
+		Physiology elk = Still(Spawn(Prefabs.Elk, wolf, 0, 30));
 		Physiology phys = wolf.GetComponent<Physiology>();
 		Frames(2);
 		BehindOf(wolf, elk, 2);
@@ -300,7 +291,7 @@ public class PlayerJobsTests : GameTest
 		Run("press Bite");
 		Assert.False(WolfWalker.isBiting());
 
-		Physiology elk = Creature(Prefabs.Elk, wolf, new Vector3(0, 0, 30), true);
+		Physiology elk = Still(Spawn(Prefabs.Elk, wolf, 0, 30));
 		Frames(2);
 		BehindOf(wolf, elk, 4);
 		Frames(1);
@@ -363,7 +354,7 @@ public class PlayerJobsTests : GameTest
 	public void HowlsAndTheMateAnswers()
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		GameObject mate = Mate(wolf);
+		GameObject mate = Mate(wolf, 3, 3).gameObject;
 		Frames(10);
 		Input.SetAxis("Vertical", 1, 20);
 		Frames(10);
@@ -391,7 +382,7 @@ public class PlayerJobsTests : GameTest
 	public void DiesAndRespawnsWithTheMate(bool helpOpen)
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		GameObject mate = Mate(wolf);
+		GameObject mate = Mate(wolf, 3, 3).gameObject;
 		Frames(10);
 		if (helpOpen) Run("press Help");
 		wolf.GetComponent<Physiology>().Damage(500);
@@ -430,7 +421,7 @@ public class PlayerJobsTests : GameTest
 	public void ScentViewReadsTheTrail()
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		Physiology elk = Creature(Prefabs.Elk, wolf, new Vector3(0, 0, 40), false);
+		Physiology elk = Phys(Spawn(Prefabs.Elk, wolf, 0, 40));
 		Frames(120);
 		Transform scent = LatestScentOf(elk);
 		Assert.StartsWith("Female Elk", scent.name);
@@ -459,7 +450,7 @@ public class PlayerJobsTests : GameTest
 	public void ScentsExpire()
 	{
 		WolfWalker wolf = StartSinglePlayer();
-		Physiology elk = Creature(Prefabs.Elk, wolf, new Vector3(0, 0, 40), false);
+		Physiology elk = Phys(Spawn(Prefabs.Elk, wolf, 0, 40));
 		ParticleEmitter trail = elk.transform.Find("Scent Trail").particleEmitter;
 		Frames(100);
 		Transform scent = LatestScentOf(elk);

@@ -77,4 +77,29 @@ public abstract class GameTest : IDisposable
 		Frames(3);
 		return WolfWalker.singleton;
 	}
+
+	protected static Physiology Phys(Component c) { return (Physiology)c.GetComponent(typeof(Physiology)); }
+	protected static Physiology Phys(GameObject g) { return (Physiology)g.GetComponent(typeof(Physiology)); }
+
+	protected static string State(Component creature)
+	{
+		StateBase state = ((CreatureFSM)creature.GetComponent(typeof(CreatureFSM))).CurrentState();
+		return state ? state.StateName() : "";
+	}
+
+	// A creature made from its prefab as its flock makes it, at an offset from the wolf (who faces +z).
+	protected static GameObject Spawn(GameObject prefab, WolfWalker wolf, float x, float z)
+	{
+		return (GameObject)UnityEngine.Object.Instantiate(prefab, wolf.transform.position + new Vector3(x, 0, z), Quaternion.identity);
+	}
+
+	// The mate, as courtship gives one: WolfWalker.SetMate with the chosen wolf, who then leaves.
+	protected static MateFSM Mate(WolfWalker wolf, float x, float z)
+	{
+		GameObject chosen = Spawn(Prefabs.NPCWolf, wolf, x, z);
+		wolf.SetMate(Phys(chosen));
+		UnityEngine.Object.Destroy(chosen);
+		Frames(2);
+		return (MateFSM)wolf.mate.GetComponent(typeof(MateFSM));
+	}
 }
