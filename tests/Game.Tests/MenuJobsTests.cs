@@ -199,6 +199,14 @@ public class MenuJobsTests : GameTest
 		Assert.True(Find<FPSCounterAveraged>().enabled);
 		Assert.False(Find<QuestAlert>().showTutorials);
 		Assert.Equal(0.2f, Find<MusicFSM>().GetVolume(), 3);
+
+		Frames(30);
+		string figure = "GUIText: " + Find<FPSCounterAveraged>().guiText.text + System.Environment.NewLine;
+		Assert.Contains(figure, Screen());
+		Run("press Options");
+		Click("Game Settings");
+		Click("Show Framerate");							// off: its figure goes with it
+		Assert.DoesNotContain(figure, Screen());
 		AssertNoErrors();
 	}
 
@@ -410,6 +418,8 @@ public class MenuJobsTests : GameTest
 		Assert.Contains("cheat \"serial killer\" accepted!", Screen());
 		Type("make it so");
 		Assert.Equal(50, Time.timeScale);
+		Frames(60);										// the culled elk's brain switches no more
+		AssertNoErrors();
 	}
 
 	// J36: the 3D compass button answers its key, and (the cursor unlocked with ",") the hover and the click: sound,

@@ -36,23 +36,35 @@ public class MultiplayerTests : GameTest, IDisposable
 	}
 
 	// The server: the built host with its own settings, hosting the game "WolfDen" as "Shadow" (a female, pelt 3) from
-	// its menu, then these commands; it answers only while its frames run. Returns once its game is on the host list.
+	// its menu for three players, then these commands; it answers only while its frames run. Returns once its game is on the host list.
 	void StartServer(bool privateGame, params string[] then)
+	{
+		string[] host = { "frames 3", "click Multiplayer", "frames 2", "click pelt_3", "click Female", "click GrayWolf", "press backspace 8",
+			"type Shadow", "click Save Wolf & Join Game", "frames 2", privateGame ? "click New Private Game" : "click New Open Game", "frames 2",
+			"click Your pack name", "press backspace 14", "type WolfDen", "click 3", privateGame ? "click " : "", privateGame ? "type secret" : "", "click Start Game", "frames 40", "click Let's Go" };
+		server = Launch("server", serverLog, host);
+		Launch(server, then);
+		Assert.True(WaitFor(() => Directory.Exists(Path.Combine(dir, "master")) && Directory.GetFiles(Path.Combine(dir, "master"), "*.host").Length > 0, 30, false), ServerLog());
+	}
+
+	// The built host with its own settings (in a folder so named), fed these commands; what it prints goes to output.
+	Process Launch(string name, StringBuilder output, params string[] commands)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "WolfHost.dll") + "\"");
 		start.WorkingDirectory = AppContext.BaseDirectory;
 		start.RedirectStandardInput = start.RedirectStandardOutput = true;
-		start.Environment["WOLF_PREFS_DIR"] = Path.Combine(dir, "server");
-		server = Process.Start(start);
-		server.OutputDataReceived += (s, e) => { lock (serverLog) serverLog.AppendLine(e.Data); };
-		server.BeginOutputReadLine();
-		string[] host = { "frames 3", "click Multiplayer", "frames 2", "click pelt_3", "click Female", "click GrayWolf", "press backspace 8",
-			"type Shadow", "click Save Wolf & Join Game", "frames 2", privateGame ? "click New Private Game" : "click New Open Game", "frames 2",
-			"click Your pack name", "press backspace 14", "type WolfDen", privateGame ? "click " : "", privateGame ? "type secret" : "", "click Start Game", "frames 40", "click Let's Go" };
-		foreach (string line in host) server.StandardInput.WriteLine(line);
-		foreach (string line in then) server.StandardInput.WriteLine(line);
-		server.StandardInput.Flush();
-		Assert.True(WaitFor(() => Directory.Exists(Path.Combine(dir, "master")) && Directory.GetFiles(Path.Combine(dir, "master"), "*.host").Length > 0, 30, false), ServerLog());
+		start.Environment["WOLF_PREFS_DIR"] = Path.Combine(dir, name);
+		Process process = Process.Start(start);
+		process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+		process.BeginOutputReadLine();
+		return Launch(process, commands);
+	}
+
+	static Process Launch(Process process, string[] commands)
+	{
+		foreach (string line in commands) process.StandardInput.WriteLine(line);
+		process.StandardInput.Flush();
+		return process;
 	}
 
 	void StopServer()
@@ -113,7 +125,7 @@ public class MultiplayerTests : GameTest, IDisposable
 		Run("click Go Back");
 		Run("click Join Private Game");
 		Frames(2);
-		Assert.Contains("Button: WolfDen\n  Label: 1/2\n  Label: Female Leader: Shadow".Replace("\n", Environment.NewLine), Screen());
+		Assert.Contains("Button: WolfDen\n  Label: 1/3\n  Label: Female Leader: Shadow".Replace("\n", Environment.NewLine), Screen());
 		Run("click WolfDen");
 		Run("click ");
 		Run("type secret");
@@ -157,6 +169,13 @@ public class MultiplayerTests : GameTest, IDisposable
 		Assert.Contains("GrayWolf: follow me", Transcript());
 		Assert.DoesNotContain("howdy", ServerLog());
 		Assert.Contains("Player GrayWolf registered", ServerLog());
+
+		// A second player on this machine joins and leaves; the server names the one who left.
+		Process sitka = Launch("sitka", new StringBuilder(), "frames 3", "click Multiplayer", "frames 2", "click GrayWolf", "press backspace 8",
+			"type Sitka", "click Save Wolf & Join Game", "frames 2", "click Join Private Game", "frames 2", "click WolfDen", "click ", "type secret",
+			"click Join Selected Game", "wait 5", "quit");
+		Assert.True(WaitFor(() => ServerLog().Contains("Remote player Sitka disconnected"), 30), ServerLog());
+		sitka.WaitForExit(10000);
 
 		// Leaving for the menu ("New Game") disconnects: the server tells its chat.
 		Run("click Let's Go");

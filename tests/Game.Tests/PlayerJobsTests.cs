@@ -87,6 +87,7 @@ public class PlayerJobsTests : GameTest
 		float z = wolf.transform.position.z;
 		Run("axis Vertical -1 30");
 		Assert.Equal(WolfAction.Backwards, wolf.currentAction);
+		Assert.True(anim.IsPlaying("Walk_backwards"));
 		Assert.InRange(wolf.transform.position.z - z, -1.2f, -0.5f);
 
 		Run("axis Horizontal 1 15");

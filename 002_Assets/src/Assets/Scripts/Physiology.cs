@@ -433,7 +433,7 @@ public class Physiology : MonoBehaviour
 	public void LateUpdate ()
 	{
 		if(gaits)
-			currentGait = gaits.GaitForSpeed(rigidbody.velocity.magnitude, false);
+			currentGait = gaits.GaitForSpeed(rigidbody.velocity.magnitude, true);
 		
 		// only track hunger after feeding from "cloud"
 		if(hunger < startingHunger && startingHunger > 0) {

@@ -452,7 +452,7 @@ public class NetworkController : MonoBehaviour
 
 	public IEnumerator OnPlayerDisconnected(NetworkPlayer player)
 	{
-		string playerName = (string)RuntimeServices.Coerce(playerNames[player.ipAddress], typeof(string));
+		string playerName = (string)RuntimeServices.Coerce(playerNames[player], typeof(string));
 		if (playerName == null)
 		{
 			playerName = "No name";
@@ -506,7 +506,7 @@ public class NetworkController : MonoBehaviour
 	public void OnRegisterClientData(NetworkPlayer player, string nm)
 	{
 		chat.print("Player " + nm + " registered\n");
-		playerNames[player.ipAddress] = nm;
+		playerNames[player] = nm;
 		Lexicon.AddEntry(nm);
 	}
 

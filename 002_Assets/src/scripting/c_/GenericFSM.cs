@@ -61,6 +61,13 @@ public class GenericFSM : MonoBehaviour
         activeState = state;
         state.SendMessage("Activate");
     }
+
+    // Physiology broadcasts it: a dead individual's states switch no more
+    public void Death()
+    {
+        gameObject.SetActiveRecursively(false);
+    }
+
 	public void printDebug(String str)
 	{		
 		if (echoDebugs)

@@ -283,7 +283,7 @@ public class BoidBase : MonoBehaviour {
 			}
 			
 			if(!turnInProgress && !suspendMovementAnimations){
-				gaits.PlayGaitForSpeed(rigidbody.velocity.magnitude);
+				gaits.PlayGaitForSpeed(maxSpeed < 0f ? rigidbody.velocity.magnitude*-1 : rigidbody.velocity.magnitude);
 			}
 			else if(turnInProgress) {
 				gaits.ResetInterrupts();

@@ -156,7 +156,7 @@ public class QualityMenu : MonoBehaviour {
 			
 			// buttons to show/hde fps/hints
 			GUILayout.BeginHorizontal();
-			fpsCounter.enabled = GUILayout.Toggle(fpsCounter.enabled, "Show Framerate", GUILayout.Height(mainMenu.buttonHeight));
+			fpsCounter.enabled = fpsCounter.guiText.enabled = GUILayout.Toggle(fpsCounter.enabled, "Show Framerate", GUILayout.Height(mainMenu.buttonHeight));
 			GUILayout.Space(40);
 			dialogs.showTutorials = GUILayout.Toggle(dialogs.showTutorials, "Show Tutorials", GUILayout.Height(mainMenu.buttonHeight));
 			GUILayout.Space(40);
