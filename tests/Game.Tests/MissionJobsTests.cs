@@ -292,6 +292,33 @@ public class MissionJobsTests : GameTest
 		Assert.False(Mission.GetMaritalStatus());
 	}
 
+	// A female wolf that dies in a territory and comes back inside it meets the stranger as herself: a female
+	// dispersal wolf is a rival, not a suitor.
+	[Fact]
+	public void RespawnedFemaleMeetsAFemaleStrangerAsARival()
+	{
+		OpenMenu();
+		Run("click Single Player");
+		Frames(2);
+		Run("click Female");
+		WolfWalker wolf = Play("Save Wolf & Play Game");
+		Find<StrangerWolfTrigger>("Slough Creek Stranger Trigger").SetNPCsMet(3);
+		Go(wolf, new Vector3(1250, 0, 1005), 10);
+		Run("click OK");
+		Phys(GameObject.FindWithTag("SocialWolf").transform).sex = Sex.Female;
+		Phys(wolf).Damage(500);
+		for (int i = 0; i < 900 && WolfWalker.singleton == wolf; i++) Frames(1);
+		wolf = WolfWalker.singleton;
+		wolf.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Go(wolf, new Vector3(1250, 0, 1005), 10);
+		Run("click OK");									// the tutorial again: a new wolf
+		Frames(3);
+		Run("press Bite");
+		Frames(3);
+		Assert.Contains("Trot away", Buttons());
+		Assert.DoesNotContain(Find<SocialController>("Social Arena").GetAffiliativeLevelText(), Buttons());
+	}
+
 	[Fact]
 	public void StrangersComeFromThePackUntilEnoughWereMetThenDispersalWolves()
 	{

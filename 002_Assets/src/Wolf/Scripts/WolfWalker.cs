@@ -563,8 +563,8 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
         this.isHighQualityModel = false;
 
-        yield return null;
         this.SetupWolf();
+        yield return null;
     }
 
     [UnityEngine.RPC]
