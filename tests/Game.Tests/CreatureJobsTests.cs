@@ -106,8 +106,16 @@ public class CreatureJobsTests : GameTest
 		Assert.Equal(3, coyotes.Length);
 		Assert.Contains(coyotes, c => State(c) == "Eating");
 
-		Transform coyote = coyotes[0].transform;
+		// Eaten down, the carcass goes; the coyotes move on from where it lay.
 		wolf.transform.position = new Vector3(1500, 0, 1500);
+		Carcass carcass = (Carcass)Object.FindObjectOfType(typeof(Carcass));
+		Vector3 lay = carcass.transform.position;
+		carcass.foodPoints = 1;
+		Frames(300);
+		Assert.False(carcass);
+		Assert.All(coyotes, c => Assert.True(Vector3.Distance(c.transform.position, lay) > 5, State(c)));
+
+		Transform coyote = coyotes[0].transform;
 		float health = Phys(wolf).health;
 		int experience = MissionFSM.main.GetExperience();
 		BiteWeakened(wolf, coyote, 1.8f, 4);
@@ -381,7 +389,10 @@ public class CreatureJobsTests : GameTest
 			wolf.transform.position += new Vector3(i % 2 == 0 ? 0.2f : -0.2f, 0, 0);
 			Assert.False(Until(() => mate.anim.IsPlaying("Sniff_noses"), 60));
 		}
-		Assert.True(Until(() => mate.anim.IsPlaying("Sniff_noses"), 330));
+		wolf.transform.position += new Vector3(1.5f, 0, 0);			// a step off, out of wagging reach
+		Assert.True(Until(() => Screen().Contains("playing Sniff_noses"), 330));
+		Frames(30);
+		Assert.Contains("playing Sniff_noses", Screen());				// held, not cut off by its idle gait
 		Assert.True(Until(() => !mate.anim.IsPlaying("Sniff_noses") && mate.anim.IsPlaying("Tail_motion"), 450));
 		AssertNoErrors();
 	}

@@ -118,6 +118,9 @@ public class CoyoteFSM : CreatureFSM {
 			else if(IsInState(eating) && PreviousState() == escape) {
 				ChangeState(seek);
 			}
+			else if(IsInState(eating) && eating.GetEatingTarget() == null) {
+				ChangeState(wander);
+			}
 			else if (IsInState(eating)) {
 				eating.Eat();
 			}

@@ -67,6 +67,10 @@ public class MateIdleState : CreatureStateBase {
 		
 		if (lastPlayerPosition == mate.transform.position && playerIdleTime > playerIdleSniffTime) {
 			// Sniff the player.
+			if (!boid.MovementAnimationSuspended()) {
+				boid.SuspendMovementAnimation(true);
+			}
+			
 			mfsm.Animate("Sniff_noses", 1.0f);
 			
 			continueSniffingTimer -= Time.deltaTime;
@@ -74,6 +78,7 @@ public class MateIdleState : CreatureStateBase {
 			if (continueSniffingTimer <= 0f){
 				continueSniffingTimer = 3;
 				playerIdleTime = 0;
+				boid.SuspendMovementAnimation(false);
 			}
 		}
 		// Are we close, haven't started, and it isn't time to stop.
