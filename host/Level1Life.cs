@@ -80,6 +80,7 @@ public static partial class Level1
 		elk.AddComponent<ElkRandomizeStats>().randomizeSpeed = 1;		// on the template and again on each copy: 4 to 8
 		elk.AddComponent<AdjustMaxSpeed>();
 		elk.AddComponent<OnDeathDestroyCollider>();
+		Prefabs.Zone(elk, "ActionZone", "Elk", new Vector3(0, 1.2f, -0.9f), 0.6f, "Bite");	// as the herd's elk: the wolf locks on, bites
 		// Its gaits, for its breath: standing it recovers (energyRecoveryRate), moving tires it a little faster.
 		GaitController gaits = elk.AddComponent<GaitController>();
 		gaits.interruptPrefabs = new MomentaryGaitDefinition[0];
@@ -213,13 +214,16 @@ public static partial class Level1
 		return state;
 	}
 
-	// The old one-script boids: wander, keep together, keep apart, line up and steer round the boulder.
+	// The old one-script boids: wander, keep together, keep apart, line up and steer round the boulder; they make for
+	// the flock's target and scatter from the player's camera (the wolf under it) when it comes near.
 	static void LegacyBoids(Vector3 position)
 	{
 		GameObject flockObject = Scene.Make("Legacy Boid Flock", position);
 		BoidFlock flock = flockObject.AddComponent<BoidFlock>();
 		flock.maxFlockRadius = 30;
 		flock.enemyPanicDistance = 20;
+		flock.flockTarget = Scene.Make("Boid Target", flockObject.transform, new Vector3(-20, 0, 0)).transform;
+		flock.flockEnemy = cameras.Find("Main Camera");
 
 		Vector3[] starts = { new Vector3(0, 0.5f, 0), new Vector3(3, 0.5f, 1), new Vector3(-2, 0.5f, 3) };
 		for (int i = 0; i < starts.Length; i++)
@@ -231,6 +235,7 @@ public static partial class Level1
 			Boid b = boid.AddComponent<Boid>();
 			b.constrainHeight = 0.5f;
 			b.maxSpeed = 4;
+			b.velocChange = 100;										// a frame's speed-up passes the 2 m/s a boid needs to go
 		}
 
 		GameObject boulder = Scene.Make("Boulder", flockObject.transform, new Vector3(10, 1, 0));

@@ -170,7 +170,7 @@ public static partial class Prefabs
 	}
 
 	// A zone the player can target and bite (or greet), on its own child with a small trigger (none for radius 0).
-	static ActionZone Zone(GameObject creature, string name, string zoneName, Vector3 position, float radius, params string[] actions)
+	public static ActionZone Zone(GameObject creature, string name, string zoneName, Vector3 position, float radius, params string[] actions)
 	{
 		GameObject go = Scene.Make(name, creature.transform, position);
 		if (radius > 0)

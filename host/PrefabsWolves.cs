@@ -67,7 +67,7 @@ public static partial class Prefabs
 
 		wolf.AddComponent<WolfFSM>();
 		PlayerControlState control = State<PlayerControlState>(wolf, 0);
-		control.flockTargetWeight = 20;						// the arrive force toward the cursor is small: weigh it up
+		control.flockTargetWeight = 40;						// the arrive force toward the cursor is small: weigh it up to close on prey
 		control.obstacleAvoidanceWeight = 1;
 		State<NullState>(wolf, 0).disableBoidOnEnter = true;
 		SeekState seek = State<SeekState>(wolf, 4);			// walking off after running from a stranger

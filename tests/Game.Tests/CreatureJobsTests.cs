@@ -255,8 +255,6 @@ public class CreatureJobsTests : GameTest
 			Assert.True(Vector3.Distance(boids[i].transform.position, boids[(i + 1) % boids.Length].transform.position) > 1);
 		}
 
-		flock.flockTarget = new GameObject("Boid Target").transform;
-		flock.flockTarget.position = flock.StartPoint() + new Vector3(-25, 0, 0);
 		float before = Vector3.Distance(boids[0].transform.position, flock.flockTarget.position);
 		foreach (Boid b in boids) b.SetSeekTargetWeight(3);
 		Frames(150);

@@ -348,6 +348,7 @@ public class MenuJobsTests : GameTest
 		Frames(5);
 		Assert.NotEqual(0, dial.eulerAngles.y, 0);
 		Assert.InRange(Mathf.DeltaAngle(wolf.transform.Find("CompassDirection").eulerAngles.y, dial.eulerAngles.y), -3, 3);
+		Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(90, 0, 0), compass.compassCam.transform.rotation), 1);	// it watches the dial turn
 
 		MissionZone zone = missions[0].GetComponentInChildren<MissionZone>();
 		compass.SetActiveMissionIcon(missions[0]);

@@ -203,7 +203,7 @@ public class PlayerJobsTests : GameTest
 		PreyData prey = (PreyData)Object.FindObjectOfType(typeof(PreyData));
 		Frames(40);
 
-		for (int i = 0; i < 6 && !Cursor3D.singleton.activeActionZone; i++)
+		for (int i = 0; i < 8 && Cursor3D.hoverCreature != elk; i++)				// past the crowd ahead
 			Run("mouse 5 0");
 		Assert.Equal(elk, Cursor3D.hoverCreature);
 		Frames(2);
@@ -283,6 +283,31 @@ public class PlayerJobsTests : GameTest
 		Assert.Equal(100, MissionFSM.main.GetExperience());
 		Assert.Contains("Audio: Elk(Clone) plays elk_kick", log.ToString());
 		AssertNoErrors();
+	}
+
+	// J11 as a player hunts: the galloping wolf, aimed with the mouse at the weakest hare of the warren, locks on, runs it
+	// down as it bolts and bites it dead.
+	[Fact]
+	public void RunsDownAndKillsAFleeingHare()
+	{
+		WolfWalker wolf = StartSinglePlayer();
+		Physiology hare = null;												// the weakest: slowed by its wounds
+		foreach (Physiology p in Object.FindObjectsOfType(typeof(Physiology))) if (p.isHare() && (!hare || p.health < hare.health)) hare = p;
+		wolf.transform.position = hare.transform.position - Vector3.forward * 16;
+		Frames(2);
+		Run("hold Vertical 1");
+		Run("press Always Run");
+		PlayerControlState control = wolf.GetComponent<PlayerControlState>();
+		for (int i = 0; i < 600 && hare && hare.health > 0; i++)
+		{
+			float aim = Camera.main.WorldToScreenPoint(hare.transform.position).x - Cursor2D.position.x;
+			if (i % 15 == 0 && (!control.HasLock() || control.GetLockTarget().root != hare.transform))
+				Run("mouse " + (aim / Cursor2D.singleton.movementSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+			else Run(i % 6 == 0 && Vector3.Distance(wolf.transform.position, hare.transform.position) < 4 ? "press Bite" : "frames 1");	// in reach
+		}
+		Assert.True(!hare || hare.health <= 0);
+		Assert.Equal(10, MissionFSM.main.GetExperience());
+		Run("release Vertical");
 	}
 
 	// A bite needs a target in reach: nothing locked, or a locked elk too far, gives no bite; and after a bite the wolf
