@@ -94,17 +94,14 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2;
-		Vector3 lastVelocity;
 
 		public override Bounds bounds { get { return Capsule(transform, center, radius, height, 1); } }
-		public Vector3 velocity { get { return lastVelocity; } }
 
 		// Moves by motion; the terrain stops the capsule's bottom, and standing on it reports CollidedBelow.
 		public CollisionFlags Move(Vector3 motion)
 		{
 			Transform t = transform;
-			Vector3 start = t.position;
-			t.position = start + motion;
+			t.position += motion;
 			CollisionFlags flags = CollisionFlags.None;
 			float ground;
 			if (Terrain.GroundAt(t.position, out ground))
@@ -116,7 +113,6 @@ namespace UnityEngine
 					flags = CollisionFlags.CollidedBelow;
 				}
 			}
-			lastVelocity = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
 			return flags;
 		}
 	}

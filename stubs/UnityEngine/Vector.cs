@@ -60,8 +60,6 @@ namespace UnityEngine
 			float d = Dot(n, n);
 			return d < 1e-15f ? zero : n * (Dot(v, n) / d);
 		}
-		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
-		public static Vector3 Reflect(Vector3 dir, Vector3 normal) { return dir - 2 * Dot(dir, normal) * normal; }
 
 		// Spherical interpolation of direction and linear interpolation of length.
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
