@@ -80,7 +80,7 @@ public static partial class Level1
 		elk.AddComponent<ElkRandomizeStats>().randomizeSpeed = 1;		// on the template and again on each copy: 4 to 8
 		elk.AddComponent<AdjustMaxSpeed>();
 		elk.AddComponent<OnDeathDestroyCollider>();
-		Prefabs.Zone(elk, "ActionZone", "Elk", new Vector3(0, 1.2f, -0.9f), 0.6f, "Bite");	// as the herd's elk: the wolf locks on, bites
+		Prefabs.Zone(elk, "ActionZone", "Elk", new Vector3(0, 1.2f, -0.9f), 0.6f, "Bite");	// as the herd's elk: the wolf can lock on
 		// Its gaits, for its breath: standing it recovers (energyRecoveryRate), moving tires it a little faster.
 		GaitController gaits = elk.AddComponent<GaitController>();
 		gaits.interruptPrefabs = new MomentaryGaitDefinition[0];
@@ -214,8 +214,8 @@ public static partial class Level1
 		return state;
 	}
 
-	// The old one-script boids: wander, keep together, keep apart, line up and steer round the boulder; they make for
-	// the flock's target and scatter from the player's camera (the wolf under it) when it comes near.
+	// The old one-script boids: wander, keep together, keep apart, line up and steer round the boulder; the flock has a
+	// target to make for, and flees the player's camera (the wolf under it).
 	static void LegacyBoids(Vector3 position)
 	{
 		GameObject flockObject = Scene.Make("Legacy Boid Flock", position);

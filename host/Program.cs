@@ -33,9 +33,9 @@ public static class Program
 				break;
 			case "hold":											// until released, while other commands run
 				if (Valued(words)) Input.SetAxis(Name(words, 1), Float(words[words.Length - 1]), int.MaxValue);
-				else Input.Press(rest, int.MaxValue);
+				else Input.Press(Name(words, 0), int.MaxValue);
 				break;
-			case "release": Input.Release(rest); break;
+			case "release": Input.Release(Name(words, 0)); break;
 			case "press":
 				bool timed = Valued(words);
 				int pressed = timed ? int.Parse(words[words.Length - 1]) : 1;

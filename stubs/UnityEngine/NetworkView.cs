@@ -94,7 +94,8 @@ namespace UnityEngine
 		{
 			transform.localPosition = (Vector3)state[0];
 			transform.localRotation = (Quaternion)state[1];
-			if (rigidbody) rigidbody.velocity = (Vector3)state[2];
+			Rigidbody body = rigidbody;
+			if (body) body.velocity = (Vector3)state[2];
 			int next = 3;
 			foreach (Component c in Serializers())
 			{

@@ -40,7 +40,9 @@ namespace UnityEngine
 			}
 			Dictionary<long, Collider[]> now = new Dictionary<long, Collider[]>();
 			for (int i = 0; i < n; i++)
-				for (int j = 0; j < n && moves[i]; j++)
+			{
+				if (!moves[i]) continue;
+				for (int j = 0; j < n; j++)
 				{
 					if (j == i || (moves[j] && j < i)) continue;
 					Collider a = all[i], b = all[j];
@@ -50,6 +52,7 @@ namespace UnityEngine
 					now[key] = new Collider[] { a, b };
 					Notify(a, b, touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter");
 				}
+			}
 			// A pair that ended because one side was destroyed or switched off ends silently, as in Unity.
 			foreach (KeyValuePair<long, Collider[]> pair in touching)
 				if (!now.ContainsKey(pair.Key) && pair.Value[0].Live() && pair.Value[1].Live()) Notify(pair.Value[0], pair.Value[1], "OnTriggerExit");

@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -42,8 +43,7 @@ public class MultiplayerTests : GameTest, IDisposable
 		string[] host = { "frames 3", "click Multiplayer", "frames 2", "click pelt_3", "click Female", "click GrayWolf", "press backspace 8",
 			"type Shadow", "click Save Wolf & Join Game", "frames 2", privateGame ? "click New Private Game" : "click New Open Game", "frames 2",
 			"click Your pack name", "press backspace 14", "type WolfDen", "click 3", privateGame ? "click " : "", privateGame ? "type secret" : "", "click Start Game", "frames 40", "click Let's Go" };
-		server = Launch("server", serverLog, host);
-		Launch(server, then);
+		server = Launch("server", serverLog, host.Concat(then).ToArray());
 		Assert.True(WaitFor(() => Directory.Exists(Path.Combine(dir, "master")) && Directory.GetFiles(Path.Combine(dir, "master"), "*.host").Length > 0, 30, false), ServerLog());
 	}
 
@@ -57,11 +57,6 @@ public class MultiplayerTests : GameTest, IDisposable
 		Process process = Process.Start(start);
 		process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
 		process.BeginOutputReadLine();
-		return Launch(process, commands);
-	}
-
-	static Process Launch(Process process, string[] commands)
-	{
 		foreach (string line in commands) process.StandardInput.WriteLine(line);
 		process.StandardInput.Flush();
 		return process;
