@@ -17,6 +17,7 @@ public static partial class Prefabs
 		GameObject elk = Scene.Make(name);
 		Transform model = Model(elk.transform, "Elk", true).transform;
 		Zone(elk, "ActionZone", name, new Vector3(0, 1.2f, -0.9f), 0.6f, "Bite");
+		Zone(elk, "ActionZone", name, new Vector3(0, 1.2f, 1.1f), 0.6f, "Bite");	// the throat, which a standing elk turns to the wolf
 		AutopilotZone(elk, 5);
 		Transform frontLegs = Scene.Make("Front Legs", elk.transform, new Vector3(0, 0.6f, 1)).transform;
 		Transform hindLegs = Scene.Make("Hind Legs", elk.transform, new Vector3(0, 0.6f, -1)).transform;

@@ -304,6 +304,25 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
+	// Rules: an elk turning to stand its ground breaks off the wolf's aim; aimed at again, its throat is in reach.
+	[Fact]
+	public void StandingElkIsAimedAtAndBittenAtTheThroat()
+	{
+		WolfWalker wolf = WolfAlone();
+		GameObject elk = Spawn(Prefabs.Elk, wolf, 0, 2.5f);
+		elk.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Phys(elk).health = 14;
+		Frames(10);
+		Assert.Equal("StandingDefense", State(elk.transform));
+		Assert.Null(Cursor3D.singleton.activeActionZone);
+		float aim = Camera.main.WorldToScreenPoint(wolf.GetClosestActionZone(elk.transform).transform.position).x - Cursor2D.position.x;
+		Run("mouse " + (aim / Cursor2D.singleton.movementSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+		Frames(2);
+		Bite();
+		Assert.True(Phys(elk).health < 14);
+		AssertNoErrors();
+	}
+
 	// Rules: an elk's kick hurts only a biter within reach of its legs, and once per kick.
 	[Theory]
 	[InlineData(2.6f, 2)]

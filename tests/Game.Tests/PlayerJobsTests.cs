@@ -224,7 +224,7 @@ public class PlayerJobsTests : GameTest
 
 		Physiology coyote = Still(Spawn(Prefabs.Coyote, wolf, 0, -40));
 		GameObject mate = Mate(wolf, 3, 3).gameObject;
-		Run("mouse 40 0");
+		Run("mouse 60 0");
 		Frames(45);
 		Assert.False(control.HasLock());
 		Assert.DoesNotContain("GUIText: Hare", Screen());				// the panel has slid off the screen

@@ -52,9 +52,9 @@ public class Cursor3D : MonoBehaviour
 			hoverCreature = activeActionZone ? (Physiology)activeActionZone.transform.root.GetComponent(typeof(Physiology)) : null;
 			autopilotTarget = activeActionZone ? activeActionZone.transform : null;
 		}
-		else if (wasAiming && autopilotTarget && pc)
+		else if (wasAiming && autopilotTarget && pc && !lockDisabled.Contains(autopilotTarget.root))
 		{
-			// The cursor settled on a zone: lock on, the wolf turns to it.
+			// The cursor settled on a zone: lock on, the wolf turns to it (an elk standing its ground is aimed at, not locked).
 			pc.SetLock(autopilotTarget);
 		}
 		wasAiming = aiming;
@@ -65,25 +65,25 @@ public class Cursor3D : MonoBehaviour
 	}
 
 	//-----------------------------------------------
-	// The action zone nearest the 2D cursor on screen, within the pick radius.
+	// The nearest action zone under the 2D cursor on screen (within the pick radius).
 	private ActionZone PickZone()
 	{
 		ActionZone picked = null;
-		float nearest = pickRadius;
+		float nearest = Mathf.Infinity;
 		foreach (ActionZone zone in FindObjectsOfType(typeof(ActionZone)))
 		{
 			Transform root = zone.transform.root;
-			if (root == wolf.transform || lockDisabled.Contains(root))
+			if (root == wolf.transform)
 				continue;
 
 			Vector3 screenPos = Camera.main.WorldToScreenPoint(zone.transform.position);
 			if (screenPos.z <= 0)
 				continue;
 
-			float d = Mathf.Abs(screenPos.x - Cursor2D.position.x);	// the 2D cursor moves sideways only: a bearing
-			if (d < nearest)
+			// The 2D cursor moves sideways only, a bearing: of the zones on it, the nearest is in front.
+			if (Mathf.Abs(screenPos.x - Cursor2D.position.x) < pickRadius && screenPos.z < nearest)
 			{
-				nearest = d;
+				nearest = screenPos.z;
 				picked = zone;
 			}
 		}
