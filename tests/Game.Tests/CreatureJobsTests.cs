@@ -277,17 +277,24 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
+	// An elk below 15 health this far ahead of the wolf, facing it, after it has turned to stand its ground.
+	static GameObject StandingElk(WolfWalker wolf, float ahead)
+	{
+		GameObject elk = Spawn(Prefabs.Elk, wolf, 0, ahead);
+		elk.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Phys(elk).health = 14;
+		Frames(10);
+		Assert.Equal("StandingDefense", State(elk.transform));
+		return elk;
+	}
+
 	// Rules: an elk below 15 health stands its ground against a wolf within 10 m, backing off and kicking the biter;
 	// the wolf gone past 15 m, it wanders again.
 	[Fact]
 	public void BadlyHurtElkStandsItsGround()
 	{
 		WolfWalker wolf = WolfAlone();
-		GameObject elk = Spawn(Prefabs.Elk, wolf, 0, 8);
-		elk.transform.rotation = Quaternion.Euler(0, 180, 0);
-		Phys(elk).health = 14;
-		Frames(10);
-		Assert.Equal("StandingDefense", State(elk.transform));
+		GameObject elk = StandingElk(wolf, 8);
 		Frames(30);
 		Assert.True(Vector3.Distance(elk.transform.position, wolf.transform.position) > 8.5f);
 
@@ -309,14 +316,9 @@ public class CreatureJobsTests : GameTest
 	public void StandingElkIsAimedAtAndBittenAtTheThroat()
 	{
 		WolfWalker wolf = WolfAlone();
-		GameObject elk = Spawn(Prefabs.Elk, wolf, 0, 2.5f);
-		elk.transform.rotation = Quaternion.Euler(0, 180, 0);
-		Phys(elk).health = 14;
-		Frames(10);
-		Assert.Equal("StandingDefense", State(elk.transform));
+		GameObject elk = StandingElk(wolf, 2.5f);
 		Assert.Null(Cursor3D.singleton.activeActionZone);
-		float aim = Camera.main.WorldToScreenPoint(wolf.GetClosestActionZone(elk.transform).transform.position).x - Cursor2D.position.x;
-		Run("mouse " + (aim / Cursor2D.singleton.movementSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+		AimAt(wolf.GetClosestActionZone(elk.transform).transform.position);
 		Frames(2);
 		Bite();
 		Assert.True(Phys(elk).health < 14);

@@ -300,9 +300,8 @@ public class PlayerJobsTests : GameTest
 		PlayerControlState control = wolf.GetComponent<PlayerControlState>();
 		for (int i = 0; i < 600 && hare && hare.health > 0; i++)
 		{
-			float aim = Camera.main.WorldToScreenPoint(hare.transform.position).x - Cursor2D.position.x;
 			if (i % 15 == 0 && (!control.HasLock() || control.GetLockTarget().root != hare.transform))
-				Run("mouse " + (aim / Cursor2D.singleton.movementSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+				AimAt(hare.transform.position);
 			else Run(i % 6 == 0 && Vector3.Distance(wolf.transform.position, hare.transform.position) < 4 ? "press Bite" : "frames 1");	// in reach
 		}
 		Assert.True(!hare || hare.health <= 0);

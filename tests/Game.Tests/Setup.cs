@@ -45,6 +45,12 @@ public abstract class GameTest : IDisposable
 	protected static void Frames(int n) { Program.Frames(n); }
 	protected static void Run(string command) { Program.Run(command); }
 	protected static string Screen() { return Engine.ScreenText(); }
+	// Moves the mouse so that the 2D cursor comes over this point of the world (the cursor moves sideways only).
+	protected static void AimAt(Vector3 position)
+	{
+		float aim = Camera.main.WorldToScreenPoint(position).x - Cursor2D.position.x;
+		Run("mouse " + (aim / Cursor2D.singleton.movementSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0");
+	}
 	// No exception, no logged error (a missing message receiver included) since the engine was reset.
 	protected void AssertNoErrors() { Assert.True(Engine.ErrorCount == 0, log.ToString()); }
 
