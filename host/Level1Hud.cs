@@ -46,8 +46,9 @@ public static partial class Level1
 		Level0.QuestDialogs();
 	}
 
-	// The compass: its overlay and active-mission icon on the screen, and two still cameras that look down on the
-	// turning dial below the world, where the mission landmarks and the mate's heart sit.
+	// The compass: its overlay and active-mission icon on the screen, and two still cameras that look up at the turning
+	// dial below the world, where the mission landmarks and the mate's heart sit; seen from below, the bearings that
+	// CompassController mirrors east to west come out right, heading up.
 	static void Compass()
 	{
 		GameObject unit = compassUnit = Scene.Make("CompassUnit", new Vector3(0.9f, 0.82f, 0));
@@ -57,11 +58,11 @@ public static partial class Level1
 
 		GameObject dial = Scene.Make("Compass Dial", unit.transform, new Vector3(0, -2000, 0));
 		dial.AddComponent<CompassRotate>();
-		Camera compassCam = Scene.Make("Compass Camera", unit.transform, new Vector3(0, -1995, 0)).AddComponent<Camera>();
-		compassCam.transform.rotation = Quaternion.Euler(90, 0, 0);
+		Camera compassCam = Scene.Make("Compass Camera", unit.transform, new Vector3(0, -2005, 0)).AddComponent<Camera>();
+		compassCam.transform.rotation = Quaternion.Euler(-90, 180, 0);
 		compassCam.depth = 20;
-		Camera mateCam = Scene.Make("Mate Locator Camera", unit.transform, new Vector3(0, -1995, 0)).AddComponent<Camera>();
-		mateCam.transform.rotation = Quaternion.Euler(90, 0, 0);
+		Camera mateCam = Scene.Make("Mate Locator Camera", unit.transform, new Vector3(0, -2005, 0)).AddComponent<Camera>();
+		mateCam.transform.rotation = Quaternion.Euler(-90, 180, 0);
 		mateCam.depth = 19;
 		mateCam.enabled = false;											// on once there is a mate
 

@@ -257,11 +257,12 @@ public static partial class Prefabs
 		return root;
 	}
 
-	// An icon on the compass ring; the compass sets its texture.
+	// An icon on the compass dial; the compass sets its picture's texture and turns the icon about the dial's centre to
+	// its bearing less 45 degrees, so the picture sits on a child out at 45 degrees.
 	static GameObject CompassIcon(string name)
 	{
 		GameObject icon = Scene.Make(name);
-		icon.AddComponent<MeshRenderer>();
+		Scene.Make(name + " Picture", icon.transform, new Vector3(1, 0, 1)).AddComponent<MeshRenderer>();
 		return icon;
 	}
 }

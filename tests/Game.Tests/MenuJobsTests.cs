@@ -1,5 +1,6 @@
 // Menus, HUD, saves and helpers (J1, J2, J28-J37): each job from the start menu or the wild, then the rules they rest on.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -330,8 +331,9 @@ public class MenuJobsTests : GameTest
 		AssertNoErrors();
 	}
 
-	// J33: a landmark per fixed mission with its icon, the dial turns with the wolf, the active mission's icon, the mate's
-	// heart seen by its own camera below the compass camera.
+	// J33: a landmark per fixed mission with its icon, the dial turns with the wolf and each picture on it lies on its
+	// mission's (or the mate's) bearing from the heading the dial shows, as the compass camera sees it; the active
+	// mission's icon, the mate's heart seen by its own camera below the compass camera.
 	[Fact]
 	public void CompassShowsMissionsAndTheMate()
 	{
@@ -339,16 +341,24 @@ public class MenuJobsTests : GameTest
 		CompassController compass = CompassController.main;
 		GameObject[] missions = Find<Missions>().fixedMissions;
 		Transform dial = CompassRotate.main.transform;
-		int landmarks = 0;
-		foreach (Transform t in dial) if (t.name.StartsWith("Compass Landmark")) landmarks++;
+		List<Transform> landmarks = new List<Transform>();
+		foreach (Transform t in dial) if (t.name.StartsWith("Compass Landmark")) landmarks.Add(t);
 		Assert.True(missions.Length > 0);
-		Assert.Equal(missions.Length, landmarks);
+		Assert.Equal(missions.Length, landmarks.Count);
+		Func<Transform, Transform, float> offBearing = (icon, target) =>
+		{
+			Camera cam = compass.compassCam;
+			Vector3 onDial = cam.WorldToScreenPoint(icon.GetComponentInChildren<Renderer>().transform.position) - cam.WorldToScreenPoint(dial.position);
+			Vector3 bearing = target.position - wolf.transform.position;
+			Assert.True(onDial.magnitude > 5);
+			return Mathf.DeltaAngle(Mathf.Atan2(onDial.x, onDial.y) * Mathf.Rad2Deg, Mathf.Atan2(bearing.x, bearing.z) * Mathf.Rad2Deg - dial.eulerAngles.y);
+		};
 
 		Run("axis Horizontal 1 15");
 		Frames(5);
 		Assert.NotEqual(0, dial.eulerAngles.y, 0);
 		Assert.InRange(Mathf.DeltaAngle(wolf.transform.Find("CompassDirection").eulerAngles.y, dial.eulerAngles.y), -3, 3);
-		Assert.Equal(0, Quaternion.Angle(Quaternion.Euler(90, 0, 0), compass.compassCam.transform.rotation), 1);	// it watches the dial turn
+		for (int i = 0; i < missions.Length; i++) Assert.InRange(offBearing(landmarks[i], missions[i].transform), -1, 1);
 
 		MissionZone zone = missions[0].GetComponentInChildren<MissionZone>();
 		compass.SetActiveMissionIcon(missions[0]);
@@ -357,8 +367,11 @@ public class MenuJobsTests : GameTest
 		compass.HideActiveMissionIcon(missions[0]);
 		Assert.False(compass.activeMissionIcon.enabled);
 
-		compass.RegisterMate(GameObject.Find("NPC Follower").transform);
+		Transform mate = GameObject.Find("NPC Follower").transform;
+		compass.RegisterMate(mate);
 		Assert.True(compass.mateLocatorCam.enabled);
+		Frames(1);
+		Assert.InRange(offBearing(GameObject.Find("Compass Heart(Clone)").transform, mate), -1, 1);
 		Assert.True(compass.mateLocatorCam.rect.yMax <= compass.compassCam.rect.yMin + 0.001f);
 		Assert.True(compass.mateLocatorCam.rect.height > 0);
 		AssertNoErrors();
