@@ -235,7 +235,6 @@ public static partial class Level1
 			Boid b = boid.AddComponent<Boid>();
 			b.constrainHeight = 0.5f;
 			b.maxSpeed = 4;
-			b.velocChange = 100;										// a frame's speed-up passes the 2 m/s a boid needs to go
 		}
 
 		GameObject boulder = Scene.Make("Boulder", flockObject.transform, new Vector3(10, 1, 0));
@@ -281,7 +280,6 @@ public static partial class Level1
 		OnKeyPress press = state.gameObject.AddComponent<OnKeyPress>();
 		press.triggerKey = key;
 		press.targetState = target;
-		press.updateInterval = 0.01f;										// look at the keys every frame
 	}
 
 	static void SendOnActivate(State state, GameObject messagee, string message)

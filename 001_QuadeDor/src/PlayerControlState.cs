@@ -37,7 +37,7 @@ public class PlayerControlState : CreatureStateBase {
 	public override void Enter(GameObject go) { 
 		base.Enter(go);
 		
-		cursor = new GameObject();
+		if (!cursor) cursor = new GameObject();
 		cursor.transform.position = transform.position + transform.TransformDirection(Vector3.forward) * 10;
 		
 		seek.SetTarget(cursor.transform);

@@ -53,7 +53,7 @@ public class StandingDefenseState : CreatureStateBase {
 		elk.Animate("Walk",1f);
 	}
 	
-	private static float lerpSpeed;
+	private float lerpSpeed;
 	
 	private bool kicking;
 	

@@ -171,7 +171,7 @@ public class Carcass : MonoBehaviour
 
 	public IEnumerator Vanish()
 	{
-		if (this.vanishDestroyGO)
+		if (this.vanishDestroyGO && !this.vanishing)
 		{
 			this.vanishing = true;
 			float bodyY = this.vanishDestroyGO.transform.position.y;

@@ -43,7 +43,7 @@ public class IK : MonoBehaviour {
 			var heading = targetPoint - curTransform.position;
 
 			var length = chidlTransform.localPosition.z;
-			curForward = Vector3.RotateTowards(curForward, heading, length * maxAnglePerUnit, 0);
+			curForward = Vector3.RotateTowards(curForward, heading, length * maxAnglePerUnit * Mathf.Deg2Rad, 0);
 			curTransform.rotation = Quaternion.LookRotation( curForward );
 		}
 	}

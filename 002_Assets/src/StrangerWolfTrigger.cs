@@ -88,7 +88,7 @@ public class StrangerWolfTrigger : MonoBehaviour
 	bool HasLivingMember()
 	{
 		foreach (NPCWolfDefinition member in this.pack.packMembers)
-			if (!member.isDead) return true;
+			if (member && !member.isDead) return true;
 		return false;
 	}
 

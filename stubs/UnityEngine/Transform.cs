@@ -36,6 +36,7 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
+		public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t.parentT) if (t == parent) return true; return false; }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }

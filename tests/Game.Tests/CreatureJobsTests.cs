@@ -236,6 +236,11 @@ public class CreatureJobsTests : GameTest
 		float energy = Phys(elk).energy;
 		Frames(240);
 		Assert.True(Phys(elk).energy > energy);
+
+		Phys(elk).energy = 0;											// spent and standing: it cannot run, but can turn
+		elk.rigidbody.velocity = Vector3.zero;
+		Frames(1);
+		Assert.Equal(90, elk.GetComponent<CrowdAgent>().maxTurnSpeed);
 		AssertNoErrors();
 	}
 
@@ -259,6 +264,13 @@ public class CreatureJobsTests : GameTest
 		foreach (Boid b in boids) b.SetSeekTargetWeight(3);
 		Frames(150);
 		Assert.True(Vector3.Distance(boids[0].transform.position, flock.flockTarget.position) < before - 5);
+
+		Assert.True(Vector3.Distance(flock.flockEnemy.position, boids[0].transform.position) > flock.enemyPanicDistance);
+		Assert.Equal(Vector3.zero, boids[0].FleeEnemies());				// the enemy beyond its panic distance
+		boids[0].LinkOut();												// out of the flock, it wanders on alone
+		start = boids[0].transform.position;
+		Frames(60);
+		Assert.True(Vector3.Distance(start, boids[0].transform.position) > 1);
 		AssertNoErrors();
 	}
 
@@ -459,5 +471,105 @@ public class CreatureJobsTests : GameTest
 		Frames(5);
 		Assert.Equal("Wander", State(elk.transform));
 		AssertNoErrors();
+	}
+
+	// Rules: a creature or the mate left without its optional debug text lives as well.
+	[Fact]
+	public void CreaturesRunWithoutTheirDebugText()
+	{
+		WolfWalker wolf = WolfAlone();
+		Spawn(Prefabs.Hare, wolf, -20, 40).GetComponent<HareFSM>().debugText = null;
+		Spawn(Prefabs.Elk, wolf, 0, 40).GetComponent<ElkFSM>().debugText = null;
+		Spawn(Prefabs.Grizzly, wolf, 20, 40).GetComponent<GrizzlyFSM>().debugText = null;
+		Mate(wolf, 3, 0).debugText = null;
+		Frames(5);
+		AssertNoErrors();
+	}
+
+	// Rules: a grizzly running off for good runs on when the wolf it fled lies dead.
+	[Fact]
+	public void FleeingGrizzlyRunsOnPastADeadWolf()
+	{
+		WolfWalker wolf = WolfAlone();
+		GameObject grizzly = Spawn(Prefabs.Grizzly, wolf, 0, 8);
+		Phys(grizzly).health = Phys(grizzly).maxHealth * 0.18f;
+		Assert.True(Until(() => State(grizzly.transform) == "Seek", 60));
+		Phys(wolf).Kill();
+		Vector3 from = grizzly.transform.position;
+		Frames(30);
+		Assert.True(Vector3.Distance(from, grizzly.transform.position) > 2);
+		AssertNoErrors();
+	}
+
+	// Rules: a grizzly defending with no carcass left backs off a wolf right in front of it; out of its defense, it
+	// runs free.
+	[Fact]
+	public void GrizzlyBacksOffThenRunsFree()
+	{
+		WolfWalker wolf = WolfAlone();
+		GameObject carcass = Spawn(Prefabs.Carcass, wolf, 0, 20);
+		GameObject grizzly = Spawn(Prefabs.Grizzly, wolf, 0, 19);
+		Frames(30);
+		wolf.transform.position += new Vector3(0, 0, 12);
+		Assert.True(Until(() => State(grizzly.transform) == "Grizzly Defense", 100));
+		Object.Destroy(carcass);
+		wolf.transform.position = grizzly.transform.position + grizzly.transform.forward * 2.5f;
+		Assert.True(Until(() => State(grizzly.transform).StartsWith("Escape"), 150));
+		Frames(60);
+		Assert.True(Vector3.Distance(grizzly.transform.position, wolf.transform.position) > 8);
+		AssertNoErrors();
+	}
+
+	// A thin post on the obstacle layer at this point.
+	static void Post(Vector3 at)
+	{
+		GameObject post = new GameObject("Post");
+		post.layer = Layers.obstacles;
+		post.transform.position = at;
+		post.AddComponent<BoxCollider>().size = new Vector3(0.3f, 3, 0.3f);
+	}
+
+	// Rules: the look-ahead rays span the whole cone: a creature sees a thin post dead ahead, a legacy boid one on
+	// the right edge of its cone.
+	[Fact]
+	public void LookAheadRaysSpanTheCone()
+	{
+		WolfWalker wolf = WolfAlone();
+		GameObject elk = Spawn(Prefabs.Elk, wolf, 0, 40);
+		Frames(1);
+		Post(elk.transform.position + elk.transform.forward * 10);
+		Assert.NotEqual(Vector3.zero, elk.GetComponent<SteeringAvoidObstacles>().CalculateForce());
+
+		Boid boid = GameObject.Find("Legacy Boid Flock").GetComponentInChildren<Boid>();
+		boid.transform.position = new Vector3(1600, 0.5f, 1600);
+		Post(boid.transform.position + boid.transform.rotation * Quaternion.Euler(0, 15, 0) * Vector3.forward * 4);
+		Assert.NotEqual(Vector3.zero, boid.AvoidObstacles());
+	}
+
+	// Rules: prey flees every enemy within its panic distance at once.
+	[Fact]
+	public void PreyFleesEveryEnemyInReach()
+	{
+		WolfWalker wolf = WolfAlone();
+		GameObject coyote = Spawn(Prefabs.Coyote, wolf, 0, -30);
+		GameObject hare = Spawn(Prefabs.Hare, wolf, 0, 30);
+		Frames(1);
+		wolf.transform.position = hare.transform.position + new Vector3(-8, 0, 0);
+		coyote.transform.position = hare.transform.position + new Vector3(0, 0, -8);
+		Vector3 flee = hare.GetComponent<SteeringFleeEnemies>().CalculateForce();
+		Assert.True(flee.x > 0.5f && flee.z > 0.5f, flee.ToString());
+		AssertNoErrors();
+	}
+
+	// Rules: a herd elk standing on the same spot as another keeps a separation force that is a number.
+	[Fact]
+	public void HerdMatesOnOneSpotKeepASaneSeparation()
+	{
+		StartSinglePlayer();
+		ArrayList members = GameObject.Find("Elk Herd").GetComponent<FlockBase>().GetMembers();
+		Transform a = ((Component)members[0]).transform, b = ((Component)members[1]).transform;
+		b.position = a.position;
+		Vector3 apart = b.GetComponent<SteeringSeparation>().CalculateForce();
+		Assert.False(float.IsNaN(apart.x + apart.y + apart.z));
 	}
 }

@@ -266,6 +266,7 @@ public class MenuJobsTests : GameTest
 		stranger.creatureName = "Rosa";
 		wolf.SetMate(stranger);
 		MissionFSM.main.PlaceCarcass(new Vector3(1020, 0, 1010), 40);
+		Find<NPCPackDefinition>().packMembers[1] = null;						// a pack with an empty slot saves its others
 		Frames(1);
 		Save("den");
 		File.SetLastWriteTime(folder + "den.wolfquest", DateTime.Now.AddMinutes(-5));
@@ -485,7 +486,7 @@ public class MenuJobsTests : GameTest
 		Assert.DoesNotContain("GrayScale Toggle", Screen());
 	}
 
-	// J37: the elk's neck turns its head to the camera, its ragdoll is held still, a hoof notes its lowest step, the
+	// J37: the elk's neck turns its head toward the camera, its ragdoll is held still, a hoof notes its lowest step, the
 	// follower trots with the keys, the test cube swings, "c" turns the view, and a dead elk loses its collider.
 	[Fact]
 	public void SmallSceneHelpers()
@@ -494,7 +495,8 @@ public class MenuJobsTests : GameTest
 		GameObject elk = GameObject.Find("Crowd Herd").GetComponentInChildren<Physiology>().gameObject;
 		Transform head = elk.GetComponentInChildren<IK>().transform;
 		Vector3 toCamera = GameObject.Find("Cameras").transform.position - head.parent.position;
-		Assert.True(Vector3.Angle(head.parent.forward, toCamera) < 5);
+		// the neck turns toward the camera behind, as far as its length (0.6) allows at 30 degrees a unit
+		Assert.Equal(Vector3.Angle(head.parent.parent.forward, toCamera) - 0.6f * 30, Vector3.Angle(head.parent.forward, toCamera), 1);
 		Assert.True(elk.transform.Find("Model/Neck").rigidbody.isKinematic);
 		Footfalls hoof = elk.GetComponentInChildren<Footfalls>();
 		hoof.transform.localPosition -= new Vector3(0, 0.2f, 0);						// the step goes down

@@ -244,6 +244,19 @@ public class MissionJobsTests : GameTest
 	}
 
 	// By the stranger's temper (its level) and the player's choices: who leaves, and what the mission records.
+	// Rules: a stranger on its third level bites a player who holds still.
+	[Fact]
+	public void StrangerOnItsThirdLevelBitesAStillPlayer()
+	{
+		WolfWalker wolf = StartSinglePlayer();
+		Greet(wolf, 0.8f, 0, Sex.Male);
+		Assert.Contains("Label: The wolf growls, hackles up", Screen());
+		float health = Phys(wolf).health;
+		Choose("Keep your distance");
+		Assert.True(Phys(wolf).health < health - 1, Screen());
+		AssertNoErrors();
+	}
+
 	[Theory]
 	[InlineData(0.2f, "3", "The wolf ran away", 25, 0)]				// calm: holding firm makes it go
 	[InlineData(0.5f, "2 2", "The wolf ran away", 50, 0)]			// wary: staring it down, it gives way, then goes

@@ -206,6 +206,41 @@ public class MultiplayerTests : GameTest, IDisposable
 		Assert.DoesNotContain("TimeoutCheck", log.ToString());
 	}
 
+	// J4: a chosen game that is gone when the list is refreshed leaves the list, and nothing is joined.
+	[Fact]
+	public void RefreshedListDropsAGoneGame()
+	{
+		StartServer(true, "wait 60");
+		OpenJoinList(true);
+		Assert.Contains("Button: WolfDen", Screen());
+		Run("click WolfDen");
+		StopServer();
+		Run("click Refresh");
+		Frames(2);
+		Assert.DoesNotContain("WolfDen", Screen());
+		Run("click Join Selected Game");
+		Frames(2);
+		Assert.Equal(0, Application.loadedLevel);
+		AssertNoErrors();
+	}
+
+	// J3: a password typed for a private game, left for an open one, does not lock the open game.
+	[Fact]
+	public void OpenGameAfterBackingOutOfAPrivateOneHasNoPassword()
+	{
+		OpenMenu();
+		foreach (string command in new string[] { "click Multiplayer", "click Join Game", "click New Private Game", "click ",
+			"type secret", "click Go Back", "click New Open Game", "click Your pack name", "press backspace 14", "type WolfDen", "click Start Game" })
+		{
+			Run(command);
+			Frames(2);
+		}
+		Frames(40);
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(Network.isServer);
+		Assert.Equal("", Network.incomingPassword);
+	}
+
 	// J6: the connection tester reports what this machine can do, and retests.
 	[Fact]
 	public void ConnectionTesterReportsAndRetests()

@@ -118,6 +118,7 @@ public class DeadState : CreatureStateBase {
 		isDying = true;
 		
 		timeOfDeath = Time.time;
+		originalPosition = transform.position;
 	
 		base.Enter(go); // boid and steering gets destroyed at the end
 		
@@ -132,17 +133,17 @@ public class DeadState : CreatureStateBase {
 			Destroy(transform.rigidbody);
 		}
 		
-		if (!carcassHasSwitched)
-		{
-			// transition from live to carcass model
-			SwitchToCarcass(attacker);
-		}
-		
 		// because the elk gets replaced with carcass, we can't rely on it
 		// knowing where it died
 		if (GetComponent(typeof(ElkFSM)))
 		{
 			isElk = true;
+		}
+		
+		if (!carcassHasSwitched)
+		{
+			// transition from live to carcass model
+			SwitchToCarcass(attacker);
 		}
 				
 		// go away, wolf!

@@ -50,7 +50,7 @@ public class EscapeState : CreatureStateBase {
 		}
 		
 		enemyTransform = null;
-		if (enemyTransform)
+		if (!enemyTransform)
 		{
 			enemyTransform = e;
 		}

@@ -135,7 +135,7 @@ public class GrizzlyDefense : CreatureStateBase {
 		{			
 			if (lastAngle < 20.0f)
 			{
-				if ((defenseTarget.position - transform.position).magnitude < stepBackRange)
+				if (defenseTarget && (defenseTarget.position - transform.position).magnitude < stepBackRange)
 				{
 					StartCoroutine("StepBack");
 				}
@@ -176,6 +176,8 @@ public class GrizzlyDefense : CreatureStateBase {
 	public override void Exit(GameObject go)
 	{
 		base.Exit (go);
+		CancelInvoke ("Posturing");
+		steppingBack = false;
 		boid.UpRoot();
 		lastAngle = 500.0f;
 	}

@@ -56,6 +56,7 @@ public class LayDownScentTrail : MonoBehaviour {
 				{
 					print("couldn't find a Physiology script!");
 					enabled = false;
+					CancelInvoke("LayScent");
 				}
 		}
 		gameObject.layer = Layers.scent;
@@ -109,7 +110,7 @@ public class LayDownScentTrail : MonoBehaviour {
 		int distCounter = (int)(triggerRadius / spokeDropSpacing);
 		int totalParticlesPerRow = distCounter * numSpokes;
 		
-		float angleIncr = 360/numSpokes;
+		float angleIncr = 360f/numSpokes;
 		
 		ParticleEmitter otherEmitter = (ParticleEmitter)GetComponent(typeof(ParticleEmitter));
 		

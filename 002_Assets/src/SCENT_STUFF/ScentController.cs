@@ -52,7 +52,7 @@ public class ScentController : MonoBehaviour {
 		bool newActive = WolfCamera.scentToggle;
 		for(int i = 0; i < allScents.length; i++)
 		{
-			if((ScentInfo)allScents[i] && ((ScentInfo)allScents[i]).CheckScentAge())	//if it returns true, remove that sucker from the list because the particle handling object was destroyed
+			if(!(ScentInfo)allScents[i] || ((ScentInfo)allScents[i]).CheckScentAge())	//if it returns true, remove that sucker from the list because the particle handling object was destroyed
 			{
 				allScents.RemoveAt(i);
 				i--; //make sure to iterate back to the same index after removing it from the array

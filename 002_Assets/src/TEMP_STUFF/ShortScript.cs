@@ -6,6 +6,6 @@ public class ShortScript : MonoBehaviour
 	public void Update()
 	{
 		if(Input.GetKeyDown("c"))
-		Camera.main.transform.Rotate(0,Camera.main.transform.rotation.y+90,0);
+		Camera.main.transform.Rotate(0,90,0);
 	}
 }

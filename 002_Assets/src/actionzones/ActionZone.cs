@@ -69,7 +69,7 @@ public class ActionZone : MonoBehaviour
 
 	public float getLifebarValue()
 	{
-		Physiology phys = ((Physiology)(this.target.GetComponentInChildren(typeof(Physiology))));
+		Physiology phys = this.target ? ((Physiology)(this.target.GetComponentInChildren(typeof(Physiology)))) : null;
 		if (phys)
 		{
 			return phys.getHealthFraction();

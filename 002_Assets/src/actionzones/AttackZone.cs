@@ -23,7 +23,7 @@ public class AttackZone : MonoBehaviour
 
 	public void OnTriggerEnter(Collider col)
 	{
-		if (!(col.gameObject.layer == Layers.scape) && !(col.gameObject.layer == Layers.obstacles))
+		if (!(col.gameObject.layer == Layers.scape) && !(col.gameObject.layer == Layers.obstacles) && !(this.ignoreChildrenOf && col.transform.IsChildOf(this.ignoreChildrenOf)))
 		{
 			this.threats.Add(col);
 		}
@@ -39,8 +39,8 @@ public class AttackZone : MonoBehaviour
 				{
 					global::UnityScript.Lang.UnityRuntimeServices.Invoke(global::Boo.Lang.Runtime.RuntimeServices.GetProperty(this.threats[i], "gameObject"), "BroadcastMessage", new object[]{"Damage", ((!this.wasAttacking) ? this.damageOnEntrance : ((this.damagePerSecond * Time.deltaTime))), SendMessageOptions.DontRequireReceiver}, typeof(MonoBehaviour));
 				}
-				this.wasAttacking = true;
 			}
+			this.wasAttacking = true;
 		}
 		else
 		{

@@ -38,7 +38,7 @@ public class SteeringAvoidObstacles : SteeringBase {
 		
 		for(int i = 0; i < lookaheadRays; i++) {
 			// calculate ray location
-			tmp = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2 + i * lookaheadAngle / lookaheadRays, Vector3.up) * Vector3.forward;
+			tmp = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2 + i * lookaheadAngle / (lookaheadRays - 1), Vector3.up) * Vector3.forward;
 
 			// for debugging
 			if(debug) {
@@ -59,7 +59,7 @@ public class SteeringAvoidObstacles : SteeringBase {
 				}
 				// default to right
 				else {
-					currentObstacleToAvoid = transform.TransformDirection(Vector3.right) * 3f;
+					currentObstacleToAvoid += transform.TransformDirection(Vector3.right) * 3f;
 				}
 			}
 		}

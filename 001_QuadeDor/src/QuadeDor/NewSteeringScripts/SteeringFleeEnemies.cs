@@ -128,8 +128,9 @@ public class SteeringFleeEnemies : SteeringBase, IFlockTarget, IFlockMember {
 		}
 		
 		bool foundEnemy = false;
+		bool updateFlee = Time.time > nextUpdateTime;
 		for(int i = 0; i < enemies.Count; i++) {
-			enemy = enemies[i] as Transform;
+			Transform enemy = enemies[i] as Transform;
 			
 			if(enemy) {
 				Vector3 dist = enemy.position - transform.position;
@@ -141,7 +142,7 @@ public class SteeringFleeEnemies : SteeringBase, IFlockTarget, IFlockMember {
 						nextEnemyReminderAt = Time.time + 2f;
 					}
 					
-					if(Time.time > nextUpdateTime) {
+					if(updateFlee) {
 						currentFleeVector += (transform.position - enemy.position).normalized * maxSpeed;
 						nextUpdateTime = Time.time + updateFleeInterval;
 					}

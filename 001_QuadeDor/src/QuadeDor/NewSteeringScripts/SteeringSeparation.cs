@@ -46,7 +46,8 @@ public class SteeringSeparation : SteeringBase, IFlockMember {
 				// find vector to the friend
 				Vector3 vectTo = transform.position - friend.transform.position;
 				
-				calculatedForce += vectTo.normalized / vectTo.magnitude;
+				if(vectTo.magnitude > 0)
+					calculatedForce += vectTo.normalized / vectTo.magnitude;
 			}
 		}
 		

@@ -88,6 +88,7 @@ public class MusicFSM : StateMachine
     {
         try
         {
+            if( !musicStates.ContainsKey( mn ) ) throw new System.Collections.Generic.KeyNotFoundException( mn );
             return (MusicStateBase)musicStates[mn];
         }catch(System.Exception){
             print ("Request for non-existant music state: " + mn);

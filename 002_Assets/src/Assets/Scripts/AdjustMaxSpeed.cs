@@ -28,7 +28,8 @@ public class AdjustMaxSpeed : MonoBehaviour
 			return;
 		
 		agent.maxSpeed = Mathf.Lerp (0,origSpeed,phys.getEnergyFraction());
-		agent.maxTurnSpeed = Mathf.Lerp (origTurnSpeed,0,agent.moveTransform.rigidbody.velocity.magnitude/agent.maxSpeed);
+		float speed = agent.moveTransform.rigidbody.velocity.magnitude;
+		agent.maxTurnSpeed = Mathf.Lerp (origTurnSpeed,0,speed > 0 ? speed/agent.maxSpeed : 0);
 		phys.maxEnergy = Mathf.Lerp (0, origEnergy, phys.getHealthFraction());
 	}
 

@@ -328,7 +328,7 @@ public class Boid : MonoBehaviour
 			if(debugText) debugText.text += " / " + magnitude; //write current magnitude before clamping and acceleration
 
 			magnitude = Mathf.Clamp(magnitude, 0.0f, currentMaxSpeed);
-      		if(magnitude < 2) magnitude = 0;
+      		if(magnitude < minSpeed) magnitude = minSpeed;
       		if(debugText) debugText.text += " / " + magnitude; //0write current magnitude after clamping and acceleration (:->
 			
 			
@@ -381,7 +381,7 @@ public class Boid : MonoBehaviour
 	}
 	
 	public void LateUpdate () {
-		if(!boidDisabled) EnforceNonPenetrationConstraint ();
+		if(!boidDisabled && myFlock) EnforceNonPenetrationConstraint ();
 	}
 
   
@@ -408,7 +408,7 @@ public class Boid : MonoBehaviour
   public Vector3 Wander () {			
   float wanderAngle = 45;
 
-		if((myFlock.StartPoint() - transform.position).magnitude > myFlock.maxFlockRadius)
+		if(myFlock && (myFlock.StartPoint() - transform.position).magnitude > myFlock.maxFlockRadius)
 			wanderVector = (myFlock.StartPoint() - transform.position).normalized; //Steer in direction of the center of the map if outside flocking sphere
 		else if((Time.time - lastWanderTime) > wanderUpdateInterval)
 		{
@@ -483,7 +483,7 @@ public class Boid : MonoBehaviour
    }//end if near
    else{
    enemySighted = false;
-    Ffleer = Flee(myFlock.flockEnemy.position);
+    Ffleer = Vector3.zero;
     }
     return Ffleer;
   }//end FleeEnemies()
@@ -541,7 +541,7 @@ public class Boid : MonoBehaviour
 	for (var i = 0; i < lookaheadRays; i++) { 
 		//Cast out three rays at a time to look for obstacles
 		//Figure out direction of outside rays based on center ray
-		rayVector = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2  + i*lookaheadAngle / lookaheadRays, Vector3.up) * Vector3.forward;		
+		rayVector = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2  + i*lookaheadAngle / (lookaheadRays - 1), Vector3.up) * Vector3.forward;		
 		switch(i)
 		{
 			case 0:

@@ -378,7 +378,7 @@ public class LoadSaveGame : UnityEngine.MonoBehaviour
 	  System.Collections.ArrayList sta = new System.Collections.ArrayList();
 	  foreach( NPCPackDefinition cpd in UnityEngine.Object.FindObjectsOfType( typeof( NPCPackDefinition ) ) ) {
 		for( int i = 0 ; i < cpd.packMembers.Length ; i += 1 ) {
-		  if( cpd.packMembers[i] == null ) { UnityEngine.MonoBehaviour.print( "No member here!" ); }
+		  if( cpd.packMembers[i] == null ) { UnityEngine.MonoBehaviour.print( "No member here!" ); continue; }
 		  SaveGameFacade.StrangerWolf st = new SaveGameFacade.StrangerWolf();
 		  st.packName = cpd.gameObject.name;
 		  st.name = cpd.packMembers[i].gameObject.name;

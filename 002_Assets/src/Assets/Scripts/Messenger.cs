@@ -55,7 +55,7 @@ public class Messenger : MonoBehaviour
 			this.guiText.text = newText;
 		}
 		yield return new WaitForSeconds(this.postingDelay);
-		if (this.guiText)
+		if (this.guiText && this.guiText.text == newText)
 		{
 			this.guiText.text = string.Empty;
 		}

@@ -17,7 +17,7 @@ public class NPCPackDefinition : MonoBehaviour
 		ArrayList livingMembers = new ArrayList();
 
 		foreach(var member in packMembers) {
-			if( member.isDead == false)
+			if( member && member.isDead == false)
 				livingMembers.Add(member);
 		}
 
@@ -40,7 +40,7 @@ public class NPCPackDefinition : MonoBehaviour
 	
 	public NPCWolfDefinition GetMemberByName(string nm) {
 		foreach(var member in packMembers) {
-			if (member.name == nm)
+			if (member && member.name == nm)
 				return member;
 		}
 		

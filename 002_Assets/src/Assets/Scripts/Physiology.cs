@@ -397,7 +397,7 @@ public class Physiology : MonoBehaviour
 		psStats += "Exp: " + experience.ToString("#,##0") + "\n";
 		psStats += "Health: " + health.ToString("#,##0") + "/" + maxHealth.ToString("#,###") + "\n";
 		psStats += "Energy: " + energy.ToString("#,##0") + "/" + maxEnergy.ToString("#,###") + "\n";
-		psStats += "Aggr: " + aggressiveness.ToString("#,##0") + "/" + naturalAggressiveness.ToString("0.0#") + "\n";
+		psStats += "Aggr: " + aggressiveness.ToString("0.0#") + "/" + naturalAggressiveness.ToString("0.0#") + "\n";
 		psStats += "Home: " + (isHome ? "True" : "False");
 		return psStats;
 	}

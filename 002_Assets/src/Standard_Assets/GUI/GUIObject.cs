@@ -59,6 +59,8 @@ public class GUIObject : MonoBehaviour {
 		Quaternion initLocalRot = transform.localRotation;
 		Vector3 initLocalScale = transform.localScale;
 		Component[] rends = GetComponentsInChildren(typeof(Renderer));
+		Hashtable initColors = new Hashtable();
+		foreach (Renderer mesh in rends) foreach (Material mat in mesh.materials) initColors[mat] = mat.color;
 		for (float u = 0.0f; u<duration; u += Time.deltaTime) {
 			float p = u/duration;
 			switch(style) {
@@ -89,7 +91,7 @@ public class GUIObject : MonoBehaviour {
 				case FlashStyle.Red:
 					foreach (Renderer mesh in rends) {
 						foreach (Material mat in mesh.materials) {
-							Color tempColor = mat.color;
+							Color tempColor = (Color)initColors[mat];
 							switch(style) {
 								case FlashStyle.Gold:
 									mat.color = Color.Lerp(new Color(tempColor.r, tempColor.g, tempColor.b,tempColor.a), Color.yellow, Mathf.PingPong(p*2, 0.5f));
@@ -110,6 +112,8 @@ public class GUIObject : MonoBehaviour {
 		transform.localPosition = initLocalPos;
 		transform.localRotation = initLocalRot;
 		transform.localScale = initLocalScale;
+		foreach (Material mat in initColors.Keys) mat.color = (Color)initColors[mat];
+		if (style == FlashStyle.Blink) foreach (Renderer rend in rends) rend.enabled = true;
 		yield return null;
 	}
 	

@@ -203,7 +203,7 @@ public class JoinMultiplayerWindow : MonoBehaviour {
 				} 
 				
 				GUILayout.Space(10);
-				if (selectedGame == -1) {
+				if (selectedGame == -1 || selectedGame >= hostData.Length) {
 					if (GUILayout.Button ("Join Selected Game", "button_disabled")) {
 					}
 				} else {
@@ -221,6 +221,7 @@ public class JoinMultiplayerWindow : MonoBehaviour {
 					MasterServer.RequestHostList(NetworkController.gameType);
 					roleIndexForHost = new Hashtable();
 					filtered = null;
+					selectedGame = -1;
 				} 
 				GUILayout.FlexibleSpace();
 				GUILayout.EndHorizontal();

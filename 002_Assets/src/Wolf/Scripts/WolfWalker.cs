@@ -636,8 +636,8 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                 ChatWindow.main.println("Sending pelt id\n");
             }
 
-            this.networkView.RPC("SetGhostPelt", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, UnityEngine.PlayerPrefs.GetInt("Wolf Pelt Number", 0), new UnityEngine.Vector3(UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt R"), UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt G"), UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt B")));
-            this.networkView.RPC("SetGhostScale", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, UnityEngine.PlayerPrefs.GetFloat("Wolf Size"));
+            this.networkView.RPC("SetGhostPelt", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, UnityEngine.PlayerPrefs.GetInt("Wolf Pelt Number", 0), new UnityEngine.Vector3(UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt R", UnityEngine.Color.grey.r), UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt G", UnityEngine.Color.grey.g), UnityEngine.PlayerPrefs.GetFloat("Wolf Pelt B", UnityEngine.Color.grey.b)));
+            this.networkView.RPC("SetGhostScale", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, UnityEngine.PlayerPrefs.GetFloat("Wolf Size", 1));
             this.networkView.RPC("SetGhostName", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, GetName());
         }
         else
@@ -932,7 +932,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                     if (localMovement < 0)
                     {
                         //start the backwards animation
-                        StartCoroutine_Auto(ChangeAction(WolfAction.Backwards));
+                        if (currentAction != WolfAction.Backwards) StartCoroutine_Auto(ChangeAction(WolfAction.Backwards));
                         isBackwards = true;
                         this.galloping = false;
                         this.pc.SetMaxSpeed(this.backwardsSpeed);

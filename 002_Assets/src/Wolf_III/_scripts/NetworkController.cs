@@ -123,7 +123,7 @@ public class NetworkController : MonoBehaviour
 
 	public void ClientConnect()
 	{
-		Network.Connect("192.168.15.10", 38038, "testing");
+		Network.Connect(serverIP, 38038, "testing");
 	}
 
 	public void StartServer()
@@ -241,7 +241,7 @@ public class NetworkController : MonoBehaviour
 		Transform localPlayer = GetLocalPlayer();
 		QuestAlert questAlert = (QuestAlert)UnityEngine.Object.FindObjectOfType(typeof(QuestAlert));
 		questAlert.RegisterListener(gameObject);
-		if (RuntimeServices.ToBool(RuntimeServices.Invoke(localPlayer.GetComponent(typeof(WolfCamera)), "CameraAtStart", new object[0])))
+		if (!(bool)localPlayer || RuntimeServices.ToBool(RuntimeServices.Invoke(localPlayer.GetComponent(typeof(WolfCamera)), "CameraAtStart", new object[0])))
 		{
 			questAlert.ShowDialog(5);
 		}
@@ -283,9 +283,9 @@ public class NetworkController : MonoBehaviour
 		{
 			mission.SetMultiPlayer();
 			Application.runInBackground = true;
-			chat.print("Main game level loaded.\n");
 			if ((bool)chat)
 			{
+				chat.print("Main game level loaded.\n");
 				chat.println("Initializing server...");
 			}
 			yield return null;
@@ -293,7 +293,7 @@ public class NetworkController : MonoBehaviour
 			serverWolf.name = "WolfPlayer (Server)";
 			AddStrangerWolvesToLexicon();
 			Lexicon.AddEntry(gameName);
-			ChatWindow.main.SetGameName(gameName);
+			if ((bool)chat) ChatWindow.main.SetGameName(gameName);
 			InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
 		}
 		else if (lvl == mainGameLevel && !doNetworking)

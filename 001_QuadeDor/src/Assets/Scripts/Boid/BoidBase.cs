@@ -441,7 +441,7 @@ public class BoidBase : MonoBehaviour {
 		
 		// Ground position
 		if(constrainToGround){
-			if(rearEnd){
+			if(rearEnd && terrainData){
 				transform.position = new Vector3(transform.position.x, terrainData.GetInterpolatedHeight(transform.position.x/terrainData.size.x, transform.position.z/terrainData.size.z)+groundHeight, transform.position.z);
 				RaycastHit mouseHitInfo;
 				

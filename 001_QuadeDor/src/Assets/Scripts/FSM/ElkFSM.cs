@@ -211,6 +211,8 @@ public class ElkFSM : CreatureFSM {
 	// =============================================================================
 	void LateUpdate() {
 		
+		if(!debugText)
+			return;
 		debugText.text = "";
 		debugText.text += CurrentState().StateName();
 		if( PreviousState() ) {

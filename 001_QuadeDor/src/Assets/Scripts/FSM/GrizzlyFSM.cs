@@ -368,7 +368,7 @@ public class GrizzlyFSM : CreatureFSM {
 				seek.maxSpeedForState = escape.maxSpeedForState + 3.0f;
 				ChangeState(seek);
 			}
-			else {
+			else if( et ) {
 				disappearTarget.position = (et.position + et.TransformDirection(Vector3.forward)*1000);
 			}
 			
@@ -403,6 +403,8 @@ public class GrizzlyFSM : CreatureFSM {
 	
 	void LateUpdate() {
 		
+		if(!debugText)
+			return;
 		debugText.text = CurrentState().StateName();
 		if( PreviousState() ) {
 			debugText.text += ", "+ PreviousState().StateName();

@@ -49,6 +49,7 @@ public class MateGrizzlyAttack : CreatureStateBase {
 		base.Execute(go);
 		
 		if (!attackTarget) {
+			attackFinished = true;
 			return;
 		}
 		

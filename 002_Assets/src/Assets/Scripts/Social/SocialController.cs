@@ -1829,6 +1829,8 @@ public class SocialController : MonoBehaviour
         float attackMod = 0.0f;
         if (npcBehaviorLevel == 4)
             attackMod = damageModifierLv4;
+        else if (npcBehaviorLevel == 3)
+            attackMod = damageModifierLv3;
         float totalDamage = npcWolf.AttackForce() * attackMod - playerWolf.DefenseForce();
         if (totalDamage < 0)
             totalDamage = 0;

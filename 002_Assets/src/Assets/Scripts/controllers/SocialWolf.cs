@@ -422,9 +422,9 @@ public class Cheats : MonoBehaviour {
 			var currChar = str.Substring(i,1);
 			if (currChar == " ") currChar = "space";
 			if (currChar == "\n") currChar = "return";
-			while (!Input.GetKeyDown(currChar)) {
+			do {
 				yield return null;
-			}
+			} while (!Input.GetKeyDown(currChar));
 			i++;
 		}
 		Messenger.Post("cheat \""+str+"\" accepted!");

@@ -37,7 +37,8 @@ public class StatsWindow : MonoBehaviour
 			SaveGameFacade.WolfStats stats = missionManager.GetPlayerStats();
 			GUILayout.Space (30);
 			StatLine("Experience", missionManager.GetExperience());
-			StatLine("Time in game", TimeSpan.FromSeconds(stats.timeInGame).ToString(@"h\:mm\:ss"));
+			TimeSpan played = TimeSpan.FromSeconds(stats.timeInGame);
+			StatLine("Time in game", (int)played.TotalHours + played.ToString(@"\:mm\:ss"));
 			StatLine("Elk hunts", stats.elkHunts);
 			StatLine("Cow elk killed", stats.cowElkKilled);
 			StatLine("Bull elk killed", stats.bullElkKilled);

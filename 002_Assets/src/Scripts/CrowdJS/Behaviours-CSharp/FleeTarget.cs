@@ -31,7 +31,7 @@ public class FleeTarget : MonoBehaviour {
 		
 		
 		currentTarget = beh.getTarget();
-		
+		if(!currentTarget)return;
 		
 		target = currentTarget.position - beh.agent.moveTransform.position;
 		

@@ -31,6 +31,7 @@ public class Pursuit : MonoBehaviour {
 		Vector3 targetVelocity;
 		
 		currentTarget = beh.getTarget();
+		if(!currentTarget)return;
 		if(currentTarget.rigidbody)targetVelocity = currentTarget.rigidbody.velocity;else targetVelocity = Vector3.zero;
 		if(rigidbody) myvelocity = rigidbody.velocity;else myvelocity = Vector3.zero;
 		

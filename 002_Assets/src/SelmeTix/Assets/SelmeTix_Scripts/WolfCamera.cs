@@ -355,8 +355,8 @@ public class WolfCamera : MonoBehaviour
 	
 	public IEnumerator FlyCameraToPlayer(Transform start)
 	{
-		bool initShowTutorialVal = dialogs.showTutorials;
-		dialogs.showTutorials = false;
+		bool initShowTutorialVal = dialogs && dialogs.showTutorials;
+		if(dialogs) dialogs.showTutorials = false;
 		cameraTargetIsOn = false;
 		flyingCamera = true;
 		while(!WolfWalker.singleton)
@@ -446,7 +446,7 @@ public class WolfCamera : MonoBehaviour
 			((CompassController)FindObjectOfType(typeof(CompassController))).BringCompassCamsForward();		
 			uiCam.GetComponent<Camera>().depth = 50;
 			
-			if(!((MissionFSM)FindObjectOfType(typeof(MissionFSM))).GetMaritalStatus())
+			if(dialogs && !((MissionFSM)FindObjectOfType(typeof(MissionFSM))).GetMaritalStatus())
 				dialogs.ShowDialog(0);
 			
 			openingFlyby = false;

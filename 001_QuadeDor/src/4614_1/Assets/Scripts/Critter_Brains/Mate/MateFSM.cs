@@ -344,7 +344,7 @@ public class MateFSM : CreatureFSM
 						// guard the carcass
 						guard.SetCarcassTarget (elk);
 						ChangeState (guard);
-						hunting.SetHuntingTarget (null);
+						elkHunting.SetHuntingTarget (null);
 					}
 				}
 			} else if (IsInState (guard)) {
@@ -417,6 +417,8 @@ public class MateFSM : CreatureFSM
 
 	private void LateUpdate ()
 	{
+		if (!debugText)
+			return;
 		string s = CurrentState ().StateName ();
 		debugText.text = s;
 		if (PreviousState ()) {

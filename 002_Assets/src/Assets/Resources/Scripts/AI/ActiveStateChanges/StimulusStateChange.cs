@@ -117,15 +117,23 @@ public class OnKeyPress : MonoBehaviour
 		{
 			print("No state script attached!");
 			enabled = false; //turn off this script component
+			CancelInvoke();
 		}
 		
+	}
+	
+	//a key-down lasts one frame: look for it every frame
+	public void Update ()
+	{
+		if( firstFrameOnly && triggerKey != string.Empty && Input.GetKeyDown(triggerKey) )
+			state.fsm.StartCoroutine( state.fsm.ActivateState( targetState ) );
 	}
 	
 	//perform the ai update check to see if anything happens
 	public void AIUpdate ()
 	{
 	    if( triggerKey == string.Empty ) return;
-		if( firstFrameOnly ? Input.GetKeyDown(triggerKey) : Input.GetKey (triggerKey) )
+		if( !firstFrameOnly && Input.GetKey (triggerKey) )
 			state.fsm.StartCoroutine( state.fsm.ActivateState( targetState ) );
 	}
 	
@@ -396,7 +404,7 @@ public class PredatorRangeWeighted : MonoBehaviour
 				
 				//if we are traversing the child list check if we have a child, if so, add it to the list, otherwise
 				//do nothing
-				if(traverseChildren && targets[i].childCount > 0)
+				if(traverseChildren && targets[i] && targets[i].childCount > 0)
 				{
 					foreach(Transform chld in targets[i])
 					{
@@ -426,6 +434,7 @@ public class PredatorRangeWeighted : MonoBehaviour
 		
 		for(var i=0; i < realTargets.Length; i++) //foreach lop has a bug and won't do this on typed array :-/
 		{
+			if(!realTargets[i]) continue; //skip if null
 			var lookTarget = realTargets[i].position - state.fsm.phys.transform.position;
 			var dist = lookTarget.magnitude;
 			
@@ -510,7 +519,7 @@ public class WithinRange : MonoBehaviour
 				
 				//if we are traversing the child list check if we have a child, if so, add it to the list, otherwise
 				//do nothing
-				if(traverseChildren && targets[i].childCount > 0)
+				if(traverseChildren && targets[i] && targets[i].childCount > 0)
 				{
 					foreach(Transform chld in targets[i])
 					{
@@ -538,6 +547,7 @@ public class WithinRange : MonoBehaviour
 		
 		for(var i=0; i < realTargets.Length; i++) //foreach lop has a bug and won't do this on typed array :-/
 		{
+			if(!realTargets[i]) continue; //skip if null
 			var lookTarget = realTargets[i].position - state.fsm.phys.transform.position;
 			var dist = lookTarget.magnitude;
 			
@@ -624,7 +634,7 @@ public class WithinRangeWeighted : MonoBehaviour
 				
 				//if we are traversing the child list check if we have a child, if so, add it to the list, otherwise
 				//do nothing
-				if(traverseChildren && targets[i].childCount > 0)
+				if(traverseChildren && targets[i] && targets[i].childCount > 0)
 				{
 					foreach(Transform chld in targets[i])
 					{
@@ -653,6 +663,7 @@ public class WithinRangeWeighted : MonoBehaviour
 		
 		for(var i=0; i < realTargets.Length; i++) //foreach lop has a bug and won't do this on typed array :-/
 		{
+			if(!realTargets[i]) continue; //skip if null
 			var lookTarget = realTargets[i].position - state.fsm.phys.transform.position;
 			var dist = lookTarget.magnitude;
 			

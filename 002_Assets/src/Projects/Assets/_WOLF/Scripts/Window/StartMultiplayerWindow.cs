@@ -53,6 +53,7 @@ public class StartMultiplayerWindow : MonoBehaviour
 		else{
 			windowName = "Start an Open Multiplayer Game";
 			privateLabelText = "";
+			password = "";
 		}
 		
 	}

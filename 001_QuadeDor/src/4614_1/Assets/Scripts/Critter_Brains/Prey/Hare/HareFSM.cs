@@ -102,6 +102,8 @@ public class HareFSM : CreatureFSM
 
 	private void LateUpdate ()
 	{
+		if (!debugText)
+			return;
 		debugText.text = CurrentState ().StateName ();
 		if (PreviousState ()) {
 			debugText.text += ", " + PreviousState ().StateName ();
