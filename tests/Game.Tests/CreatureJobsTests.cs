@@ -222,7 +222,8 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
-	// Rules: crowd elk run at sane, positive speeds; a spent one goes to rest with the herd and gets its breath back.
+	// Rules: crowd elk run at sane, positive speeds; a spent one goes to rest with the herd and gets its breath back;
+	// spent to nothing and standing, it can still turn.
 	[Fact]
 	public void SpentCrowdElkRestsAndRecovers()
 	{
@@ -244,7 +245,8 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
-	// J22: the legacy boids wander as a flock, keep apart and seek their flock's target.
+	// J22: the legacy boids wander as a flock, keep apart and seek their flock's target; they flee only an enemy within
+	// their panic distance, and one out of the flock wanders on alone.
 	[Fact]
 	public void LegacyBoidsFlockAndSeekTheirTarget()
 	{

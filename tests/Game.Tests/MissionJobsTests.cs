@@ -244,9 +244,9 @@ public class MissionJobsTests : GameTest
 	}
 
 	// By the stranger's temper (its level) and the player's choices: who leaves, and what the mission records.
-	// Rules: a stranger on its third level bites a player who holds still.
+	// Rules: a stranger on its third level bites a player who keeps its distance.
 	[Fact]
-	public void StrangerOnItsThirdLevelBitesAStillPlayer()
+	public void StrangerOnItsThirdLevelBitesAPlayerKeepingItsDistance()
 	{
 		WolfWalker wolf = StartSinglePlayer();
 		Greet(wolf, 0.8f, 0, Sex.Male);

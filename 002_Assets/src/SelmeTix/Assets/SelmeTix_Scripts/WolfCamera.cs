@@ -264,6 +264,8 @@ public class WolfCamera : MonoBehaviour
 	{
 		if(wolfWalker.GetIsDead())
 			return;
+		if(NetworkController.main.doNetworking && !networkView.isMine)
+			return;
 
 		if(!flyingCamera &&
 			((dialogs && !dialogs.doGUIStuff)
