@@ -541,7 +541,7 @@ public class Boid : MonoBehaviour
 	for (var i = 0; i < lookaheadRays; i++) { 
 		//Cast out three rays at a time to look for obstacles
 		//Figure out direction of outside rays based on center ray
-		rayVector = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2  + i*lookaheadAngle / (lookaheadRays - 1), Vector3.up) * Vector3.forward;		
+		rayVector = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2  + i*angleBetweenRays, Vector3.up) * Vector3.forward;		
 		switch(i)
 		{
 			case 0:
