@@ -563,7 +563,8 @@ public class CreatureJobsTests : GameTest
 		AssertNoErrors();
 	}
 
-	// Rules: a herd elk standing on the same spot as another keeps a separation force that is a number.
+	// Rules: a herd elk, or a legacy boid, on the same spot as another keeps a separation force and a place that are
+	// numbers.
 	[Fact]
 	public void HerdMatesOnOneSpotKeepASaneSeparation()
 	{
@@ -573,5 +574,13 @@ public class CreatureJobsTests : GameTest
 		b.position = a.position;
 		Vector3 apart = b.GetComponent<SteeringSeparation>().CalculateForce();
 		Assert.False(float.IsNaN(apart.x + apart.y + apart.z));
+
+		Boid[] boids = GameObject.Find("Legacy Boid Flock").GetComponentsInChildren<Boid>();
+		Frames(160);													// the boids have looked round for friends (every 5 s)
+		boids[1].transform.position = boids[0].transform.position;
+		apart = boids[1].Separation();
+		boids[0].EnforceNonPenetrationConstraint();
+		Vector3 at = boids[1].transform.position;
+		Assert.False(float.IsNaN(apart.x + apart.y + apart.z + at.x + at.y + at.z));
 	}
 }

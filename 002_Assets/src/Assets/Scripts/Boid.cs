@@ -373,7 +373,7 @@ public class Boid : MonoBehaviour
 				Vector3 penVector = b.transform.position - transform.position;	// see if the bounding spheres are trying to occupy the same space
 				float magPenVec = penVector.magnitude;							//find out how far apart they are
 				float penetrationDepth = 1 + 1 - magPenVec;						//make sure they can't be further apart than should be according to friendship (:-> Sheesh, what kind of crazy committment are these guys (:-< anyhoo, may they get respect for how close they want to be (:->
-				if(penetrationDepth >= 0){
+				if(penetrationDepth >= 0 && magPenVec > 0){
 					b.transform.position += (penVector / magPenVec) * penetrationDepth;	//separate the boids in the direction of their separation vector (:->
 				}
 			}//end foreach a
@@ -499,6 +499,7 @@ public class Boid : MonoBehaviour
     foreach (var b in visibleFriends){
       if(b != null && b != this){ 
 		Vector3 currentBoidToOtherBoid = transform.position - b.transform.position; //find if they are penetrating each other
+        if(currentBoidToOtherBoid.magnitude > 0)
         Fsep += currentBoidToOtherBoid.normalized / currentBoidToOtherBoid.magnitude; //attribute desire to accelerate away from that fella (:->
         }
       }
