@@ -512,6 +512,9 @@ public class MenuJobsTests : GameTest
 		Vector3 view = Camera.main.transform.forward;
 		Run("press c");
 		Assert.InRange(Vector3.Angle(view, Camera.main.transform.forward), 80, 100);
+		view = Camera.main.transform.forward;
+		Run("press c");													// a quarter turn each time
+		Assert.Equal(90, Vector3.Angle(view, Camera.main.transform.forward), 0);
 
 		elk.GetComponent<Physiology>().Kill();
 		Frames(2);
