@@ -167,9 +167,7 @@ public class CoyoteFSM : CreatureFSM {
 	}
 	
 	private void Death() {
-		GameObject Manager = GameObject.Find("MissionManager");
-
-		Manager.SendMessage("RegisterCoyoteDeath", gameObject);
+		GameObject.Find("MissionManager").SendMessage("RegisterCoyoteDeath", gameObject);
 		CancelInvoke();	
 		
 		// manage events correctly

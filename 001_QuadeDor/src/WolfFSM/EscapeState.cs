@@ -128,9 +128,7 @@ public class EscapeState : CreatureStateBase {
 		base.Execute (go);
 		
 		// if we're above safe distance, return to (paused3) state
-		bool inRange = false;
-		inRange = EnemyInRange();
-		if (!inRange)
+		if (!EnemyInRange())
 		{
 			fsm.RevertToPreviousState();
 		}

@@ -33,28 +33,28 @@ public class SteeringAvoidObstacles : SteeringBase {
 	// move to the right between obstacles. target between rock and cliff. default to right.
 	public override Vector3 CalculateForce () {
 		Vector3 calculatedForce = Vector3.zero;
-		Vector3 tmp;
+		Vector3 rayDirection;
 		
 		
 		for(int i = 0; i < lookaheadRays; i++) {
 			// calculate ray location
-			tmp = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2 + i * lookaheadAngle / (lookaheadRays - 1), Vector3.up) * Vector3.forward;
+			rayDirection = transform.rotation * Quaternion.AngleAxis(-1 * lookaheadAngle / 2 + i * lookaheadAngle / (lookaheadRays - 1), Vector3.up) * Vector3.forward;
 
 			// for debugging
 			if(debug) {
-				Debug.DrawRay(transform.position, tmp * forwardSensorRange, Color.black);
+				Debug.DrawRay(transform.position, rayDirection * forwardSensorRange, Color.black);
 			}
 
 			RaycastHit hitInfo;			
-			if(Physics.Raycast(transform.position, tmp, out hitInfo, forwardSensorRange, (int)obstacleLayers)) {
+			if(Physics.Raycast(transform.position, rayDirection, out hitInfo, forwardSensorRange, (int)obstacleLayers)) {
 				currentObstacleToAvoid = hitInfo.point;
 				
 				// test angle between ray to the right to the obstacle, to see which side of the obstacle the collision side is on
-				if(Vector3.Angle(tmp, transform.TransformDirection(-Vector3.right)) < 89f) {
+				if(Vector3.Angle(rayDirection, transform.TransformDirection(-Vector3.right)) < 89f) {
 					currentObstacleToAvoid += transform.TransformDirection(-Vector3.right) * 4f;
 				}
 				// test collision to the left of the obstacle
-				else if(Vector3.Angle(tmp, transform.TransformDirection(Vector3.right)) < 89f) {
+				else if(Vector3.Angle(rayDirection, transform.TransformDirection(Vector3.right)) < 89f) {
 					currentObstacleToAvoid += transform.TransformDirection(Vector3.right) * 4f;
 				}
 				// default to right

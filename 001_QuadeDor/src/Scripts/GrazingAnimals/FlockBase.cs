@@ -294,8 +294,8 @@ public abstract class FlockBase : MonoBehaviour
 	{
 		if (flockMembers == null)
 			return;
-		Vector3 vec = Vector3.zero;
-		int num = 0;
+		Vector3 positionSum = Vector3.zero;
+		int count = 0;
 		for (int i = 0; i < flockMembers.Count; i++)
 		{
 			BoidBase boid = (BoidBase)flockMembers[i];
@@ -305,13 +305,13 @@ public abstract class FlockBase : MonoBehaviour
 				{
 					continue;
 				}
-				vec += ((BoidBase)flockMembers[i]).transform.position;
-				num++;
+				positionSum += ((BoidBase)flockMembers[i]).transform.position;
+				count++;
 			}
 		}
-		if (num > 0)
+		if (count > 0)
 		{
-			transform.position = vec / (float)num;
+			transform.position = positionSum / count;
 		}
 		else if (destroyOnEmpty)
 		{

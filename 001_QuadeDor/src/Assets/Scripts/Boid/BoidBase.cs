@@ -165,8 +165,7 @@ public class BoidBase : MonoBehaviour {
 				return;
 			}
 			
-			Vector3 tempSpeed = transform.rigidbody.velocity;
-			float speed = tempSpeed.magnitude;
+			float speed = transform.rigidbody.velocity.magnitude;
 
 			Vector3 boidForward = transform.TransformDirection(Vector3.forward) * speed;
 			Debug.DrawRay(transform.position, boidForward, Color.green);
@@ -257,9 +256,7 @@ public class BoidBase : MonoBehaviour {
 			Debug.DrawRay(transform.position+(Vector3.up*7f), rigidbody.velocity, Color.blue);
 			Debug.DrawRay(transform.position+(Vector3.up*7.1f), transform.TransformDirection(Vector3.forward)*maxSpeed, Color.red);
 			
-			Vector3 testvelocity = rigidbody.velocity;
-			
-			if(testvelocity.magnitude < 0.5f){
+			if(rigidbody.velocity.magnitude < 0.5f){
 				Debug.DrawRay(transform.position+(Vector3.up*7f), -5f * transform.TransformDirection(Vector3.forward), Color.blue);
 				Debug.DrawRay(transform.position+(Vector3.up*7.1f), -maxSpeed * transform.TransformDirection(Vector3.forward), Color.red);
 				
@@ -443,11 +440,11 @@ public class BoidBase : MonoBehaviour {
 		if(constrainToGround){
 			if(rearEnd && terrainData){
 				transform.position = new Vector3(transform.position.x, terrainData.GetInterpolatedHeight(transform.position.x/terrainData.size.x, transform.position.z/terrainData.size.z)+groundHeight, transform.position.z);
-				RaycastHit mouseHitInfo;
+				RaycastHit groundHit;
 				
-				if(Physics.Raycast(rearEnd.position+Vector3.up*5f, Vector3.down, out mouseHitInfo, Mathf.Infinity, terrainMask)){
+				if(Physics.Raycast(rearEnd.position+Vector3.up*5f, Vector3.down, out groundHit, Mathf.Infinity, terrainMask)){
 						Vector3 boidForward = transform.TransformDirection(Vector3.forward);
-						Vector3 boidVertical = (mouseHitInfo.normal);
+						Vector3 boidVertical = (groundHit.normal);
 						
 						Vector3.OrthoNormalize (ref boidVertical, ref boidForward);
 						Quaternion newrot = Quaternion.identity;

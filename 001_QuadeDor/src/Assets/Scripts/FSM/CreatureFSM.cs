@@ -50,7 +50,6 @@ public class CreatureFSM : StateMachine{
 		Vector3 pos = transform.position;
 		Transform closestCritter = null;
 		closestDistance = 999.0f;
-		closestDistance = 999;
 		float cdist = 999;
 		CreatureFSM[] critters = (CreatureFSM[])FindObjectsOfType(critterType);
 		for( int i = 0 ; i < critters.Length ; i++ ) {

@@ -233,8 +233,8 @@ public class GrizzlyFSM : CreatureFSM {
 		
 		ArrayList enemies = escape.GetEnemies();
 		
-		for (int num = 0; num < enemies.Count; num++) {
-			enemy = (Transform) enemies[num];
+		for (int i = 0; i < enemies.Count; i++) {
+			enemy = (Transform) enemies[i];
 			if( enemy ) {
 				d = (enemy.position - transform.position).magnitude;
 				CreatureFSM fsm = (CreatureFSM) enemy.GetComponent( typeof(CreatureFSM) );

@@ -419,8 +419,7 @@ public class MateFSM : CreatureFSM
 	{
 		if (!debugText)
 			return;
-		string s = CurrentState ().StateName ();
-		debugText.text = s;
+		debugText.text = CurrentState ().StateName ();
 		if (PreviousState ()) {
 			debugText.text += ", " + PreviousState ().StateName ();
 		}
