@@ -90,12 +90,12 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     public float castZoneVerticalOffset;
     public float castZoneForwardOffset;
     public float biteRotationSpeed;
-    private ActionZone aaz;
+    private ActionZone targetZone;
     private Physiology targetPhys;
     private CreatureFSM targetCreature;
     public UnityEngine.Transform deathCameraDestination;
     private bool isDead;
-    private float respawnBehindDistance1;
+    private float respawnBehindDistance;
     private UnityEngine.Transform lastLock;
     private float reclaimCarcassLockTime;
     private float carcassLockMaxDistance;
@@ -158,7 +158,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
         this.castZoneForwardOffset = 1f;
         this.biteRotationSpeed = 5f;
         this.isDead = false;
-        this.respawnBehindDistance1 = 10;
+        this.respawnBehindDistance = 10;
         this.reclaimCarcassLockTime = 0.75f;
         this.carcassLockMaxDistance = 1;
     }
@@ -587,8 +587,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             WolfPelts peltScript = (WolfPelts)this.transform.GetComponentInChildren(typeof(WolfPelts));
 
             peltScript.SetPeltTexture(plt, this.wolfAnim.transform);
-            UnityEngine.Color temp = new UnityEngine.Color(col.x, col.y, col.z, 1);
-            peltScript.SetPeltColor(temp, this.wolfAnim.transform);
+            peltScript.SetPeltColor(new UnityEngine.Color(col.x, col.y, col.z, 1), this.wolfAnim.transform);
             peltScript.DestroyPelts();
         }
     }
@@ -891,15 +890,15 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             if (!Convert.ToBoolean(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) || this.networkView.isMine)
             {
 
-                UnityEngine.Transform ttt;
+                UnityEngine.Transform zoneParent;
                 if (Cursor3D.singleton.activeActionZone)
-                    ttt = Cursor3D.singleton.activeActionZone.transform.parent;
+                    zoneParent = Cursor3D.singleton.activeActionZone.transform.parent;
                 else
-                    ttt = null;
+                    zoneParent = null;
 
                 if (Cursor3D.singleton.activeActionZone
-                    && ttt
-                    && ttt.tag == "SocialWolf"
+                    && zoneParent
+                    && zoneParent.tag == "SocialWolf"
                     && Cursor2D.singleton.cursor.enabled)
                 {
                     UnityScript.Lang.UnityRuntimeServices.Invoke(RuntimeServices.Invoke(Cursor3D.singleton.activeActionZone.transform.root.GetComponent(typeof(Physiology)), "GetSWTrigger", new object[0]), "BroadcastMessage", new object[] {
@@ -1123,10 +1122,9 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     [UnityEngine.RPC]
     public void NetworkChangeAction(UnityEngine.NetworkViewID vid, int act)
     {
-        WolfAction castAct = (WolfAction)act;
         if (vid == this.networkView.viewID && !this.networkView.isMine)
         {
-            StartCoroutine_Auto(ChangeAction(castAct));
+            StartCoroutine_Auto(ChangeAction((WolfAction)act));
         }
     }
 
@@ -1134,8 +1132,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     {
         if (Convert.ToBoolean(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")) && this.networkView.isMine)
         {
-            int network_act = (int)act;
-            this.networkView.RPC("NetworkChangeAction", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, network_act);
+            this.networkView.RPC("NetworkChangeAction", UnityEngine.RPCMode.OthersBuffered, this.networkView.viewID, (int)act);
         }
 
         if (this.prevAction == WolfAction.Eat && act != WolfAction.Eat)
@@ -1259,10 +1256,10 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     public void LateUpdate()
     {
         //move player towards animal, if they are biting
-        if (this.isInBiteProcess && this.targetPhys && this.targetPhys.isElk() && this.aaz)
+        if (this.isInBiteProcess && this.targetPhys && this.targetPhys.isElk() && this.targetZone)
         {
             UnityEngine.Vector3 bitingBone = this.wolfBiteZone.position + new UnityEngine.Vector3(0, this.castZoneVerticalOffset, 0) + this.wolfBiteZone.transform.TransformDirection(UnityEngine.Vector3.forward * this.castZoneForwardOffset);
-            UnityEngine.Vector3 targetBone = this.aaz.transform.position;
+            UnityEngine.Vector3 targetBone = this.targetZone.transform.position;
 
             UnityEngine.Debug.DrawLine(bitingBone, targetBone, UnityEngine.Color.red);
 
@@ -1295,17 +1292,17 @@ public class WolfWalker : UnityEngine.MonoBehaviour
     public IEnumerator Bite()
     {
 
-        this.aaz = Cursor3D.singleton.activeActionZone;
+        this.targetZone = Cursor3D.singleton.activeActionZone;
 
         //where we're aiming with the mouse
-        if (this.aaz) if ((this.aaz.transform.position - this.wolfBiteZone.transform.position).magnitude > this.maxBiteRange)
+        if (this.targetZone) if ((this.targetZone.transform.position - this.wolfBiteZone.transform.position).magnitude > this.maxBiteRange)
         {
             this.isInBiteProcess = false;
             yield break;
         }
-        if (Cursor3D.hoverCreature && Cursor3D.hoverCreature.transform && this.aaz && this.aaz.transform.root == Cursor3D.hoverCreature.transform) //is it a living creature?
+        if (Cursor3D.hoverCreature && Cursor3D.hoverCreature.transform && this.targetZone && this.targetZone.transform.root == Cursor3D.hoverCreature.transform) //is it a living creature?
         {
-            if (this.aaz.actionIsAvailable("Bite"))
+            if (this.targetZone.actionIsAvailable("Bite"))
             {
 
 
@@ -1340,7 +1337,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                 target.SendMessage("OnBitten", this.transform);
 
                 //do the initial damage
-                if (this.aaz.canTakeDamage) this.phys.DoAttack(this.initialBiteDamage, this.initialBiteDrain, this.targetPhys);
+                if (this.targetZone.canTakeDamage) this.phys.DoAttack(this.initialBiteDamage, this.initialBiteDrain, this.targetPhys);
                 else
                 {
                     this.phys.UseEnergy(this.initialBiteDrain);
@@ -1375,16 +1372,16 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                         Messenger.PostDebug("Bite ending - attack/defense force timeout");
                         break;
                     }
-                    if (this.aaz)
+                    if (this.targetZone)
                     {
                         //calc the differences between the wolf and the target
-                        UnityEngine.Vector3 targetPos = this.aaz.transform.position;
+                        UnityEngine.Vector3 targetPos = this.targetZone.transform.position;
                         targetPos.y = 0;
                         UnityEngine.Vector3 myPos = this.transform.position;
                         myPos.y = 0;
 
                         //calc the damage hook-up
-                        if (this.aaz.canTakeDamage) this.phys.DoAttack(this.sustainedDamagePerSecond * UnityEngine.Time.deltaTime, this.bitingEnergyDrain * UnityEngine.Time.deltaTime, this.targetPhys);
+                        if (this.targetZone.canTakeDamage) this.phys.DoAttack(this.sustainedDamagePerSecond * UnityEngine.Time.deltaTime, this.bitingEnergyDrain * UnityEngine.Time.deltaTime, this.targetPhys);
                         else
                         {
                             this.phys.UseEnergy(this.bitingEnergyDrain * UnityEngine.Time.deltaTime);
@@ -1439,9 +1436,9 @@ public class WolfWalker : UnityEngine.MonoBehaviour
 
             this.wolfAnim.Stop("Hang_on_rear_walk_forward");
         }
-        else if (this.aaz && this.aaz.actionIsAvailable("Eat"))    	//is it a non-living object?
+        else if (this.targetZone && this.targetZone.actionIsAvailable("Eat"))    	//is it a non-living object?
         {
-            ActionZone hover = this.aaz;
+            ActionZone hover = this.targetZone;
             UnityEngine.Transform carcassRoot = hover.transform.root;
             Carcass hoverCarcass = (Carcass)hover.GetComponent(typeof(Carcass));
 
@@ -1581,18 +1578,16 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             float spawnXLimit_max = UnityEngine.GameObject.Find("Outer fence 2k/Right").transform.position.x;
 
             UnityEngine.Transform spawnPos = UnityEngine.GameObject.Find("WolfPlayerSpawn").transform;
-            spawnPos.position = ((UnityEngine.GameObject)this.gameObject).transform.position;
-            float temp = UnityEngine.Mathf.Clamp(spawnPos.position.x - 10, spawnXLimit_min + 2.0f, spawnXLimit_max - 2.0f);
-            spawnPos.position = new UnityEngine.Vector3(temp, spawnPos.position.y, spawnPos.position.z);
+            spawnPos.position = this.gameObject.transform.position;
+            spawnPos.position = new UnityEngine.Vector3(UnityEngine.Mathf.Clamp(spawnPos.position.x - this.respawnBehindDistance, spawnXLimit_min + 2.0f, spawnXLimit_max - 2.0f), spawnPos.position.y, spawnPos.position.z);
 
             //put reticle back on screen
             Cursor3D.singleton.gameObject.SetActiveRecursively(true);
 
             //normalize the camera
             UnityEngine.Camera.main.transform.localPosition = UnityEngine.Vector3.zero;
-            UnityEngine.Vector3 euler = UnityEngine.Vector3.zero;
             UnityEngine.Quaternion cameraRotation = UnityEngine.Camera.main.transform.localRotation;
-            cameraRotation.eulerAngles = euler;
+            cameraRotation.eulerAngles = UnityEngine.Vector3.zero;
             UnityEngine.Camera.main.transform.localRotation = cameraRotation;
 
             if (!Convert.ToBoolean(RuntimeServices.GetProperty(NetworkController.main, "doNetworking")))
@@ -1608,8 +1603,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                 //set mate
                 if (this.mate)
                 {
-                    UnityEngine.GameObject copiedMate = this.mate;
-                    WolfWalker.singleton.mate = copiedMate;
+                    WolfWalker.singleton.mate = this.mate;
                     this.mate.BroadcastMessage("SetMate", pWolf.transform);
                 }
 
@@ -1626,7 +1620,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             }
 
             //put the controls back online
-            Cursor2D.singleton.ResetPC((PlayerControlState)((UnityEngine.GameObject)WolfWalker.singleton.gameObject).GetComponent(typeof(PlayerControlState)));
+            Cursor2D.singleton.ResetPC((PlayerControlState)WolfWalker.singleton.gameObject.GetComponent(typeof(PlayerControlState)));
             this.meters.SetHealth(1);
             this.meters.SetEnergy(1);
             playerWolfDeath = true;
@@ -1645,7 +1639,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
             {
                 if (Convert.ToBoolean(RuntimeServices.Invoke(RuntimeServices.GetProperty(zone.collider, "bounds"), "Contains", new object[] { this.transform.position })))
                 {
-                    zone.OnTriggerEnter((UnityEngine.Collider)RuntimeServices.Coerce(WolfWalker.singleton.collider, typeof(UnityEngine.Collider)));
+                    zone.OnTriggerEnter(WolfWalker.singleton.collider);
                 }
             }
 
@@ -1656,7 +1650,7 @@ public class WolfWalker : UnityEngine.MonoBehaviour
                 if (Convert.ToBoolean(RuntimeServices.Invoke(RuntimeServices.GetProperty(trigger.collider, "bounds"), "Contains", new object[] { this.transform.position }))
                     || trigger.GetTriggerCreatures().Contains(this.gameObject))
                 {
-                    trigger.OnTriggerEnter((UnityEngine.Collider)RuntimeServices.Coerce(WolfWalker.singleton.collider, typeof(UnityEngine.Collider)));
+                    trigger.OnTriggerEnter(WolfWalker.singleton.collider);
                 }
             }
 

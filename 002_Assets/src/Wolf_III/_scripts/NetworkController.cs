@@ -51,7 +51,7 @@ public class NetworkController : MonoBehaviour
 
 	private int playerCount;
 
-	void __initialize_fields()
+	void InitializeFields()
 	{
 		entityManagementInterval = 0.5f;
 		inactiveThreshold = 100;
@@ -65,7 +65,7 @@ public class NetworkController : MonoBehaviour
 
 	public NetworkController()
 	{
-		__initialize_fields();
+		InitializeFields();
 	}
 
 	public static bool IsLocalPlayer(Transform t)
@@ -88,19 +88,19 @@ public class NetworkController : MonoBehaviour
 	{
 		if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(main, "localPlayer")))
 		{
-			int num = 0;
-			GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
+			int i = 0;
+			GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 			while (true)
 			{
-				if (num >= array.Length)
+				if (i >= players.Length)
 				{
 					break;
 				}
-				if (IsLocalPlayer(array[num].transform))
+				if (IsLocalPlayer(players[i].transform))
 				{
-					RuntimeServices.SetProperty(main, "localPlayer", array[num].transform);
+					RuntimeServices.SetProperty(main, "localPlayer", players[i].transform);
 				}
-				num++;
+				i++;
 			}
 		}
 		return (Transform)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "localPlayer"), typeof(Transform));
@@ -147,53 +147,53 @@ public class NetworkController : MonoBehaviour
 
 	public float DistanceFromLocalPlayer(Vector3 pos)
 	{
-		if ((bool)localPlayer)
+		if (localPlayer)
 		{
 			return (pos - localPlayer.position).magnitude;
 		}
-		int num = 0;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Player");
+		int i = 0;
+		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
 		while (true)
 		{
-			if (num >= array.Length)
+			if (i >= players.Length)
 			{
 				break;
 			}
-			if (IsLocalPlayer(array[num].transform))
+			if (IsLocalPlayer(players[i].transform))
 			{
-				RuntimeServices.SetProperty(main, "localPlayer", array[num].transform);
+				RuntimeServices.SetProperty(main, "localPlayer", players[i].transform);
 			}
-			num++;
+			i++;
 		}
 		return 0f;
 	}
 
 	public void AddStrangerWolvesToLexicon()
 	{
-		NPCPackDefinition[] array = (NPCPackDefinition[])UnityEngine.Object.FindObjectsOfType(typeof(NPCPackDefinition));
-		int num = 0;
+		NPCPackDefinition[] packs = (NPCPackDefinition[])UnityEngine.Object.FindObjectsOfType(typeof(NPCPackDefinition));
+		int i = 0;
 		while (true)
 		{
-			if (num >= array.Length)
+			if (i >= packs.Length)
 			{
 				break;
 			}
-			Lexicon.AddEntry(array[num].name);
-			num++;
+			Lexicon.AddEntry(packs[i].name);
+			i++;
 		}
 	}
 
 	public void SetEntityStatus(DeadState ent, bool stat)
 	{
-		if ((bool)ent.transform)
+		if (ent.transform)
 		{
 			SkinnedMeshRenderer skinnedMeshRenderer = (SkinnedMeshRenderer)ent.GetComponentInChildren(typeof(SkinnedMeshRenderer));
-			if ((bool)skinnedMeshRenderer)
+			if (skinnedMeshRenderer)
 			{
 				skinnedMeshRenderer.enabled = stat;
 			}
 			Animation animation = (Animation)ent.GetComponentInChildren(typeof(Animation));
-			if ((bool)animation)
+			if (animation)
 			{
 				animation.enabled = stat;
 			}
@@ -202,27 +202,26 @@ public class NetworkController : MonoBehaviour
 
 	public void ManageEntities()
 	{
-		NetworkController networkController = this;
-		UnityEngine.Component[] array = (UnityEngine.Component[])UnityEngine.Object.FindObjectsOfType(typeof(DeadState));
-		int num = 0;
+		UnityEngine.Component[] entities = (UnityEngine.Component[])UnityEngine.Object.FindObjectsOfType(typeof(DeadState));
+		int i = 0;
 		while (true)
 		{
-			if (num >= array.Length)
+			if (i >= entities.Length)
 			{
 				break;
 			}
-			if (!RuntimeServices.EqualityOperator(array[num].transform, RuntimeServices.GetProperty(main, "localPlayer")) && !((DeadState)array[num]).IsDying())
+			if (!RuntimeServices.EqualityOperator(entities[i].transform, RuntimeServices.GetProperty(main, "localPlayer")) && !((DeadState)entities[i]).IsDying())
 			{
-				if (networkController.DistanceFromLocalPlayer(array[num].transform.position) > inactiveThreshold && array[num].gameObject.active)
+				if (this.DistanceFromLocalPlayer(entities[i].transform.position) > inactiveThreshold && entities[i].gameObject.active)
 				{
-					networkController.SetEntityStatus((DeadState)array[num], stat: false);
+					this.SetEntityStatus((DeadState)entities[i], stat: false);
 				}
-				else if (!(networkController.DistanceFromLocalPlayer(array[num].transform.position) > inactiveThreshold) && array[num].gameObject.active)
+				else if (!(this.DistanceFromLocalPlayer(entities[i].transform.position) > inactiveThreshold) && entities[i].gameObject.active)
 				{
-					networkController.SetEntityStatus((DeadState)array[num], stat: true);
+					this.SetEntityStatus((DeadState)entities[i], stat: true);
 				}
 			}
-			num++;
+			i++;
 		}
 	}
 
@@ -241,7 +240,7 @@ public class NetworkController : MonoBehaviour
 		Transform localPlayer = GetLocalPlayer();
 		QuestAlert questAlert = (QuestAlert)UnityEngine.Object.FindObjectOfType(typeof(QuestAlert));
 		questAlert.RegisterListener(gameObject);
-		if (!(bool)localPlayer || RuntimeServices.ToBool(RuntimeServices.Invoke(localPlayer.GetComponent(typeof(WolfCamera)), "CameraAtStart", new object[0])))
+		if (!localPlayer || RuntimeServices.ToBool(RuntimeServices.Invoke(localPlayer.GetComponent(typeof(WolfCamera)), "CameraAtStart", new object[0])))
 		{
 			questAlert.ShowDialog(5);
 		}
@@ -259,11 +258,11 @@ public class NetworkController : MonoBehaviour
 		{
 			UnityEngine.Object.Destroy(gameObject);
 		}
-		if ((bool)GameObject.Find("Chat Window"))
+		if (GameObject.Find("Chat Window"))
 		{
 			chat = (ChatWindow)GameObject.Find("Chat Window").GetComponent(typeof(ChatWindow));
 		}
-		if (!(bool)mission)
+		if (!mission)
 		{
 			mission = (MissionFSM)UnityEngine.Object.FindObjectOfType(typeof(MissionFSM));
 		}
@@ -283,7 +282,7 @@ public class NetworkController : MonoBehaviour
 		{
 			mission.SetMultiPlayer();
 			Application.runInBackground = true;
-			if ((bool)chat)
+			if (chat)
 			{
 				chat.print("Main game level loaded.\n");
 				chat.println("Initializing server...");
@@ -293,7 +292,7 @@ public class NetworkController : MonoBehaviour
 			serverWolf.name = "WolfPlayer (Server)";
 			AddStrangerWolvesToLexicon();
 			Lexicon.AddEntry(gameName);
-			if ((bool)chat) ChatWindow.main.SetGameName(gameName);
+			if (chat) ChatWindow.main.SetGameName(gameName);
 			InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
 		}
 		else if (lvl == mainGameLevel && !doNetworking)
@@ -317,44 +316,43 @@ public class NetworkController : MonoBehaviour
 
 	public static GameObject CreateWolfMate(Vector3 pos, Quaternion rot)
 	{
-		GameObject gameObject = null;
+		GameObject mate = null;
 		if (RuntimeServices.ToBool(RuntimeServices.GetProperty(main, "doNetworking")))
 		{
 			return (GameObject)Network.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "wolfMate"), typeof(UnityEngine.Object)), pos, rot, 0);
 		}
-		gameObject = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "wolfMate"), typeof(UnityEngine.Object)), pos, rot);
-		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(CompassController)), "RegisterMate", new object[1] { gameObject.transform }, typeof(MonoBehaviour));
-		return gameObject;
+		mate = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(RuntimeServices.GetProperty(main, "wolfMate"), typeof(UnityEngine.Object)), pos, rot);
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(CompassController)), "RegisterMate", new object[1] { mate.transform }, typeof(MonoBehaviour));
+		return mate;
 	}
 
 	public GameObject CreateOfflineWolf()
 	{
-		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation);
-		LevelData.singleton.playerWolf = gameObject.transform;
-		CompassController.main.SetTrackByObject(gameObject);
-		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
-		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));
-		return gameObject;
+		Transform spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
+		GameObject wolf = (GameObject)UnityEngine.Object.Instantiate(wolfGhost, spawnPoint.position, spawnPoint.rotation);
+		LevelData.singleton.playerWolf = wolf.transform;
+		CompassController.main.SetTrackByObject(wolf);
+		CompassRotate.main.SetTrackByObject(wolf.transform.Find("CompassDirection"));
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { wolf }, typeof(MonoBehaviour));
+		return wolf;
 	}
 
 	public GameObject CreateNetworkWolf()
 	{
-		Transform transform = GameObject.Find("WolfPlayerSpawn").transform;
-		GameObject gameObject = (GameObject)Network.Instantiate((UnityEngine.Object)wolfGhost, transform.position, transform.rotation, 0);
-		LevelData.singleton.playerWolf = gameObject.transform;
-		CompassController.main.SetTrackByObject(gameObject);
-		CompassRotate.main.SetTrackByObject(gameObject.transform.Find("CompassDirection"));
-		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { gameObject }, typeof(MonoBehaviour));
+		Transform spawnPoint = GameObject.Find("WolfPlayerSpawn").transform;
+		GameObject wolf = (GameObject)Network.Instantiate(wolfGhost, spawnPoint.position, spawnPoint.rotation, 0);
+		LevelData.singleton.playerWolf = wolf.transform;
+		CompassController.main.SetTrackByObject(wolf);
+		CompassRotate.main.SetTrackByObject(wolf.transform.Find("CompassDirection"));
+		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(WolfMeters)), "SetPlayerWolf", new object[1] { wolf }, typeof(MonoBehaviour));
 		_ = UnityRuntimeServices.Invoke(UnityEngine.Object.FindObjectOfType(typeof(QuestAlert)), "ShowDialog", new object[1] { 3 }, typeof(MonoBehaviour));
-		RuntimeServices.SetProperty(main, "localPlayer", gameObject.transform);
-		return gameObject;
+		RuntimeServices.SetProperty(main, "localPlayer", wolf.transform);
+		return wolf;
 	}
 
 	public static string EncodeGameParams()
 	{
-		string text = ((PlayerPrefs.GetInt("Wolf Sex", 0) != 0) ? "FL" : "ML");
-		return text + ";" + localWolfName;
+		return ((PlayerPrefs.GetInt("Wolf Sex", 0) != 0) ? "FL" : "ML") + ";" + localWolfName;
 	}
 
 	public void OnApplicationQuit()
@@ -367,15 +365,14 @@ public class NetworkController : MonoBehaviour
 
 	public void OnGUI()
 	{
-		NetworkController networkController = this;
 		if (getServerIP)
 		{
 			GUILayout.BeginHorizontal();
-			networkController.serverIP = GUILayout.TextField(networkController.serverIP);
+			this.serverIP = GUILayout.TextField(this.serverIP);
 			if (GUILayout.Button("Connect"))
 			{
-				networkController.getServerIP = false;
-				networkController.ClientConnect();
+				this.getServerIP = false;
+				this.ClientConnect();
 			}
 			GUILayout.EndHorizontal();
 		}
@@ -384,7 +381,7 @@ public class NetworkController : MonoBehaviour
 	public void Start()
 	{
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
-		if ((bool)GameObject.Find("Chat Window"))
+		if (GameObject.Find("Chat Window"))
 		{
 			chat = (ChatWindow)GameObject.Find("Chat Window").GetComponent(typeof(ChatWindow));
 		}
@@ -402,7 +399,6 @@ public class NetworkController : MonoBehaviour
 
 	public void Update()
 	{
-		NetworkController networkController = this;
 		if (!Application.isEditor)
 		{
 			return;
@@ -410,41 +406,40 @@ public class NetworkController : MonoBehaviour
 		if (Input.GetKeyDown("f10"))
 		{
 			print("Start network server");
-			networkController.StartServer();
+			this.StartServer();
 		}
 		if (Input.GetKeyDown("f11"))
 		{
 			print("Connect to server");
-			networkController.getServerIP = true;
+			this.getServerIP = true;
 		}
 		if (Input.GetKeyDown("f12"))
 		{
 			print("Creating mate");
 			WolfWalker.singleton.mate = CreateWolfMate(WolfWalker.singleton.transform.position + WolfWalker.singleton.transform.TransformDirection(Vector3.forward) * 5, WolfWalker.singleton.transform.rotation);
-			Physiology physiology = (Physiology)WolfWalker.singleton.mate.GetComponent(typeof(Physiology));
-			Physiology physiology2 = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
-			physiology.sex = ((physiology2.sex == Sex.Male) ? Sex.Female : Sex.Male);
-			physiology.creatureName = "Test mate";
-			WolfPelts wolfPelts = (WolfPelts)physiology.GetComponentInChildren(typeof(WolfPelts));
-			wolfPelts.SetPeltColor(Color.black, physiology.transform);
-			wolfPelts.SetPeltTexture(2, physiology.transform);
+			Physiology matePhys = (Physiology)WolfWalker.singleton.mate.GetComponent(typeof(Physiology));
+			Physiology playerPhys = (Physiology)WolfWalker.singleton.GetComponent(typeof(Physiology));
+			matePhys.sex = ((playerPhys.sex == Sex.Male) ? Sex.Female : Sex.Male);
+			matePhys.creatureName = "Test mate";
+			WolfPelts wolfPelts = (WolfPelts)matePhys.GetComponentInChildren(typeof(WolfPelts));
+			wolfPelts.SetPeltColor(Color.black, matePhys.transform);
+			wolfPelts.SetPeltTexture(2, matePhys.transform);
 		}
 	}
 
 	public void OnPlayerConnected(NetworkPlayer player)
 	{
 		chat.print("Remote player connected from: " + player.ipAddress + "\n");
-		string prefix = "Player ";
-		int num = playerCount;
-		playerCount = num + 1;
-		Debug.Log(prefix + num + " connected from " + player.ipAddress + ":" + player.port);
+		int playerNumber = playerCount;
+		playerCount = playerNumber + 1;
+		Debug.Log("Player " + playerNumber + " connected from " + player.ipAddress + ":" + player.port);
 	}
 
 	public void OnServerInitialized()
 	{
 		print("Initializing server...");
 		Lexicon.AddEntry(localWolfName);
-		if ((bool)chat)
+		if (chat)
 		{
 			chat.print("Server initialized and ready\n");
 		}
@@ -467,14 +462,13 @@ public class NetworkController : MonoBehaviour
 
 	public void OnConnectedToServer()
 	{
-		NetworkController networkController = this;
 		Debug.Log("Connected to server, loaded level: " + Application.loadedLevel);
 		ChatWindow.main.SetGameName(hostData.gameName);
 		chat.print("Connected to server: " + hostData.gameName + "\n");
-		GameObject gameObject = networkController.CreateNetworkWolf();
-		gameObject.name = "WolfPlayer (Client)";
+		GameObject clientWolf = this.CreateNetworkWolf();
+		clientWolf.name = "WolfPlayer (Client)";
 		Lexicon.AddEntry(localWolfName);
-		networkController.networkView.RPC("OnRegisterClientData", RPCMode.OthersBuffered, Network.player, localWolfName);
+		this.networkView.RPC("OnRegisterClientData", RPCMode.OthersBuffered, Network.player, localWolfName);
 		InvokeRepeating("ManageEntities", entityManagementInterval, entityManagementInterval);
 	}
 

@@ -345,12 +345,12 @@ public class WolfCamera : MonoBehaviour
 			            terrainY + 1 + 2 * cameraHeightMod, 
 			            cameras.transform.position.z);
 		
-		float prev = Mathf.Clamp(cameras.transform.position.y, 
+		float clampedY = Mathf.Clamp(cameras.transform.position.y, 
 			                     terrainY + .2f, 
 			                     cameras.transform.position.y);
 
 		cameras.transform.position = new Vector3(cameras.transform.position.x, 
-			                                     prev, 
+			                                     clampedY, 
 			                                     cameras.transform.position.z);
 
 	}

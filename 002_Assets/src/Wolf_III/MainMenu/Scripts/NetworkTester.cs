@@ -13,7 +13,7 @@ public class NetworkTester : MonoBehaviour
 
 	public bool doConnectionTester;
 
-	void __initialize_fields()
+	void InitializeFields()
 	{
 		filterNATHosts = false;
 		doneProbingPublicIP = false;
@@ -23,7 +23,7 @@ public class NetworkTester : MonoBehaviour
 
 	public NetworkTester()
 	{
-		__initialize_fields();
+		InitializeFields();
 	}
 
 	public void OnGUI()

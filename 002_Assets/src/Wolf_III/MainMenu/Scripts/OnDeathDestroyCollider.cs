@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -7,7 +6,7 @@ public class OnDeathDestroyCollider : MonoBehaviour
 {
 	public void Death()
 	{
-		UnityEngine.Object.Destroy((UnityEngine.Object)RuntimeServices.Coerce(collider, typeof(UnityEngine.Object)));
+		UnityEngine.Object.Destroy(collider);
 	}
 
 	public void Main()

@@ -6,14 +6,14 @@ public class OnKeyToggleAnimation : MonoBehaviour
 {
 	public string theKey;
 
-	void __initialize_fields()
+	void InitializeFields()
 	{
 		theKey = "1";
 	}
 
 	public OnKeyToggleAnimation()
 	{
-		__initialize_fields();
+		InitializeFields();
 	}
 
 	public void Update()

@@ -8,7 +8,7 @@ public class OscillateYPos : MonoBehaviour
 
 	public float speed;
 
-	void __initialize_fields()
+	void InitializeFields()
 	{
 		amount = 1f;
 		speed = 1f;
@@ -16,7 +16,7 @@ public class OscillateYPos : MonoBehaviour
 
 	public OscillateYPos()
 	{
-		__initialize_fields();
+		InitializeFields();
 	}
 
 	public void Update()
