@@ -42,7 +42,7 @@ public class RaycastForScents : MonoBehaviour {
 			
 			Vector3 playerDir = scentCam.transform.TransformDirection(Vector3.forward);
 			
-			if (Physics.Raycast (scentCam.transform.position, playerDir, out hit, maxDist, (int)Layers.CreateInclusiveMask(new int[]{Layers.scent})))
+			if (Physics.Raycast (scentCam.transform.position, playerDir, out hit, maxDist, Layers.CreateInclusiveMask(new int[]{Layers.scent})))
 			{
 				scentScript = hit.collider.GetComponent(typeof(ScentInfo)) as ScentInfo;
 				

@@ -244,7 +244,7 @@ public class Boid : MonoBehaviour
 			Vector3 dir = Vector3.down;
 			//set up a ray that hits the scenery.
 			RaycastHit hit = new RaycastHit();
-			if(Physics.Raycast(transform.position,dir, out hit, Mathf.Infinity, (int)Layers.CreateInclusiveMask(Layers.scape)))//found howto special layermask usage from http://answers.unity3d.com/questions/8715/how-do-i-use-layermasks.html
+			if(Physics.Raycast(transform.position,dir, out hit, Mathf.Infinity, Layers.CreateInclusiveMask(Layers.scape)))//found howto special layermask usage from http://answers.unity3d.com/questions/8715/how-do-i-use-layermasks.html
 			  groundNormal = hit.normal; //assign last know surface normal (:->
 
 			//keep the boid facing in a constant direction.
@@ -284,13 +284,13 @@ public class Boid : MonoBehaviour
 		if(constrainToGround)
 		 {
 		 	Vector3 newGroundNormal = transform.TransformDirection(Vector3.up);
-		 	float newGroundMagnitude = desiredDirection.magnitude;
+		 	float desiredMagnitude = desiredDirection.magnitude;
 		 	Vector3.OrthoNormalize(ref newGroundNormal, ref desiredDirection);
-		 	desiredDirection *= newGroundMagnitude;
+		 	desiredDirection *= desiredMagnitude;
 
-		 	float reccomended = currentDirection.magnitude;
+		 	float currentMagnitude = currentDirection.magnitude;
 		 	Vector3.OrthoNormalize(ref newGroundNormal, ref currentDirection);
-		 	currentDirection *= reccomended; 
+		 	currentDirection *= currentMagnitude; 
 		 }
 
   //apply the truncated(vector magnitude clamping) weighted sum of moveToward calculations to the current movement
@@ -342,16 +342,15 @@ public class Boid : MonoBehaviour
 		{
 			//fix height above the ground
 			RaycastHit hit = new RaycastHit();
-			if(Physics.Raycast(transform.position, transform.TransformDirection(Vector3.down),out hit, Mathf.Infinity, (int)Layers.CreateInclusiveMask(Layers.scape))){
+			if(Physics.Raycast(transform.position, transform.TransformDirection(Vector3.down),out hit, Mathf.Infinity, Layers.CreateInclusiveMask(Layers.scape))){
 				if(hit.distance != constrainHeight)
 				transform.position = Vector3.Slerp(transform.position, hit.point + (hit.normal * constrainHeight), 0.85f * Time.deltaTime);
 			}
 		
 			//y rotation only
-			float g = 0f;
 			Quaternion rot = transform.rotation;
 			var eulerAngles = rot.eulerAngles;
-			eulerAngles.z = g;
+			eulerAngles.z = 0f;
 			rot.eulerAngles = eulerAngles;
 			transform.rotation = rot;
 		}
@@ -557,7 +556,7 @@ public class Boid : MonoBehaviour
 		}
 
 		RaycastHit hit = new RaycastHit();
-		if(Physics.Raycast(transform.position,rayVector, out hit, forwardSensorRange, (int)Layers.CreateInclusiveMask(Layers.obstacles))){
+		if(Physics.Raycast(transform.position,rayVector, out hit, forwardSensorRange, Layers.CreateInclusiveMask(Layers.obstacles))){
 			currentObstacleToAvoid = hit.point; //save point of hit for later. Avoiding obstacles comes second, as it should (:->
 			break;
 		}//end if found obstacle in a ray

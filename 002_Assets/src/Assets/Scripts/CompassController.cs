@@ -82,7 +82,7 @@ public class CompassController : MonoBehaviour
 			
 			rend = (Renderer)landMark.GetComponentInChildren(typeof(Renderer));
 			landmarkRenderers.Add(rend);		// We use the renderers to set transparency for icons when offscreen.
-			rend.material.mainTexture = getIconTextureFromMissionType((FixedMissionType)(((MissionZone)missions.fixedMissions[i].GetComponentInChildren(typeof(MissionZone))).myMissionType));
+			rend.material.mainTexture = getIconTextureFromMissionType(((MissionZone)missions.fixedMissions[i].GetComponentInChildren(typeof(MissionZone))).myMissionType);
 
 			landmarks.Add(landMark);
 		}
@@ -223,7 +223,7 @@ public class CompassController : MonoBehaviour
 	//---------------------------------------------------------------------
 	public void SetActiveMissionIcon(GameObject mission)
 	{
-		FixedMissionType missionType = (FixedMissionType)((MissionZone)mission.GetComponentInChildren(typeof(MissionZone))).myMissionType;
+		FixedMissionType missionType = ((MissionZone)mission.GetComponentInChildren(typeof(MissionZone))).myMissionType;
 		if(missionType != FixedMissionType.None)
 		{
 			iconBG.enabled = true;

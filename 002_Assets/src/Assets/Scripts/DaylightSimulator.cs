@@ -78,6 +78,6 @@ public class DaylightSimulator : MonoBehaviour {
 		if (overrideTimeOfDay != -1)
 			return overrideTimeOfDay;
 		else
-			return date.TimeOfDay.Ticks / 10000000L;
+			return date.TimeOfDay.Ticks / System.TimeSpan.TicksPerSecond;
 	}
 }

@@ -287,9 +287,9 @@ public class LoadSaveGame : UnityEngine.MonoBehaviour
 		if ( o != null ) {
 
 		  NPCPackDefinition pdef = o.GetComponent( typeof( NPCPackDefinition ) ) as NPCPackDefinition;
-		  NPCWolfDefinition pate = pdef.GetMemberByName( sw.name );
+		  NPCWolfDefinition member = pdef.GetMemberByName( sw.name );
 
-		  pate.isDead = !sw.isAlive;
+		  member.isDead = !sw.isAlive;
 		}
 	  }
 

@@ -12,9 +12,8 @@ public class MateHealthUpdate : MonoBehaviour
 	
 	public void Start()
 	{
-		var self_ = this;
 		this.meters = (WolfMeters) UnityEngine.Object.FindObjectOfType(typeof(WolfMeters));
-		self_.SetHealthPercentage(RuntimeServices.Invoke(this.gameObject.GetComponent(typeof(Physiology)), "getHealthFraction", new object[0]));
+		this.SetHealthPercentage(RuntimeServices.Invoke(this.gameObject.GetComponent(typeof(Physiology)), "getHealthFraction", new object[0]));
 	}
 	
     public void SetHealthPercentage(object percent)

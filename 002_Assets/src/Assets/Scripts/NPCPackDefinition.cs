@@ -21,7 +21,7 @@ public class NPCPackDefinition : MonoBehaviour
 				livingMembers.Add(member);
 		}
 
-        var wolf = (GameObject) ((NPCWolfDefinition) livingMembers[ Random.Range(0, livingMembers.Count)]).InstantiateNPC( tr );
+        var wolf = ((NPCWolfDefinition) livingMembers[ Random.Range(0, livingMembers.Count)]).InstantiateNPC( tr );
         Physiology p = (Physiology) wolf.GetComponent(typeof(Physiology));
 		p.packName = name;
         
@@ -30,7 +30,7 @@ public class NPCPackDefinition : MonoBehaviour
     
     public GameObject InstantiateRandomWolf(Transform tr)
     {
-        var wolf = (GameObject) randomWolfBase.InstantiateRandomNPC(tr);
+        var wolf = randomWolfBase.InstantiateRandomNPC(tr);
         Physiology p = (Physiology) wolf.GetComponent(typeof(Physiology));
         
         p.packName = name;

@@ -43,7 +43,7 @@ public class Physiology : MonoBehaviour
 	
 	public int networkUpdateFrequency = 2;
 	private float lastNetUpdate = 0;
-	private float netUpdateFreq;
+	private float netUpdateInterval;
 	
 	private float startDamage = 0; // when damaged before network would be fully startup
 
@@ -77,7 +77,7 @@ public class Physiology : MonoBehaviour
 	public Transform[] targetPoints;
 	
 	public void Awake() {
-		netUpdateFreq = 1f / networkUpdateFrequency;
+		netUpdateInterval = 1f / networkUpdateFrequency;
 		if (health == 0)
 			health = maxHealth;
 	
@@ -96,7 +96,7 @@ public class Physiology : MonoBehaviour
 	bool startFinished = false;
 	
 	public void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info) {
-		if(lastNetUpdate + netUpdateFreq > Time.time)
+		if(lastNetUpdate + netUpdateInterval > Time.time)
 			return;
 
 		if(stream.isWriting )

@@ -114,7 +114,7 @@ public class QualityMenu : MonoBehaviour {
 			GUILayout.Label("Terrain & Tree Draw Distance: " + Mathf.Round(Camera.main.farClipPlane) + "m");
 			GUILayout.BeginHorizontal();
 				GUILayout.Label("Near");
-				drawDist = GUILayout.HorizontalSlider(Camera.main.farClipPlane, 100.0f, drawDistances[5], GUILayout.Width(300));
+				drawDist = GUILayout.HorizontalSlider(Camera.main.farClipPlane, 100.0f, drawDistances[(int)QualityLevel.Fantastic], GUILayout.Width(300));
 				GUILayout.Label("Far");
 				GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();
@@ -124,7 +124,7 @@ public class QualityMenu : MonoBehaviour {
 			GUILayout.Label("Grass Draw Distance: " + Mathf.Round(theTerrain.detailObjectDistance) + "m");
 			GUILayout.BeginHorizontal();
 				GUILayout.Label("Near");
-				detailDist = GUILayout.HorizontalSlider(theTerrain.detailObjectDistance, 0.0f, detailDrawDistances[5], GUILayout.Width(300));
+				detailDist = GUILayout.HorizontalSlider(theTerrain.detailObjectDistance, 0.0f, detailDrawDistances[(int)QualityLevel.Fantastic], GUILayout.Width(300));
 				GUILayout.Label("Far");
 				GUILayout.FlexibleSpace();
 			GUILayout.EndHorizontal();

@@ -961,18 +961,18 @@ public class SocialController : MonoBehaviour
                 animationLength -= Time.deltaTime;
                 checked
                 {
-                    IEnumerator enumerator1 = UnityRuntimeServices.GetEnumerator(currentAnim);
-                    while (enumerator1.MoveNext())
+                    IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(currentAnim);
+                    while (enumerator.MoveNext())
                     {
-                        UnityEngine.AnimationState anim = ((UnityEngine.AnimationState)(RuntimeServices.Coerce(enumerator1.Current, typeof(UnityEngine.AnimationState))));
+                        UnityEngine.AnimationState anim = ((UnityEngine.AnimationState)(RuntimeServices.Coerce(enumerator.Current, typeof(UnityEngine.AnimationState))));
                         float animationTime = anim.normalizedTime;
-                        UnityRuntimeServices.Update(enumerator1, anim);
+                        UnityRuntimeServices.Update(enumerator, anim);
                         if (anim.name == "Avert_Gaze")
                         {
                             if (anim.time >= (anim.length * (2.0f / 3.0f)))
                             {
                                 anim.speed = 0;
-                                UnityRuntimeServices.Update(enumerator1, anim);
+                                UnityRuntimeServices.Update(enumerator, anim);
                             }
                         }
                         else if ((anim.name == "Ears_pricked") || (anim.name == "Ears_back") || ((anim.name == "Crouch_only") && (!isBowPlaying)) || (anim.name == "Roll"))
@@ -980,7 +980,7 @@ public class SocialController : MonoBehaviour
                             if (anim.time >= (anim.length * 0.5f))
                             {
                                 anim.speed = 0;
-                                UnityRuntimeServices.Update(enumerator1, anim);
+                                UnityRuntimeServices.Update(enumerator, anim);
                             }
                         }
                         else if ((anim.name == "T1") || (anim.name == "T2") || (anim.name == "T3") || (anim.name == "T3.5") || (anim.name == "T4"))
@@ -988,7 +988,7 @@ public class SocialController : MonoBehaviour
                             if (anim.time >= (anim.length * (2.0f / 5.0f)))
                             {
                                 anim.speed = 0;
-                                UnityRuntimeServices.Update(enumerator1, anim);
+                                UnityRuntimeServices.Update(enumerator, anim);
                             }
                         }
                         else if (anim.name == "Lunge_forward_bite")
@@ -1005,7 +1005,7 @@ public class SocialController : MonoBehaviour
                         else if ((anim.name == "Grin") && (isBowFirstTime) && (anim.time >= (anim.length / 3.0f)))
                         {
                             anim.speed = 0;
-                            UnityRuntimeServices.Update(enumerator1, anim);
+                            UnityRuntimeServices.Update(enumerator, anim);
                             currentAnim["Crouch_only"].speed = 0;
                             currentAnim["Grin"].speed = 0;
                             isAnimationWaiting = true;
@@ -1677,14 +1677,14 @@ public class SocialController : MonoBehaviour
 
             switch (tempOldLevel)
             {
-                case 0 + 1:
+                case 1:
                     playerModel.animation.CrossFade("Avert_Gaze");
                     playerModel.animation.CrossFade("T3.5");
                     if (whineSound != null)
                         playerAudio.PlayOneShot(whineSound);
                     break;
 
-                case 1 + 1:
+                case 2:
                     playerModel.animation.CrossFade("Avert_Gaze");
                     playerModel.animation.CrossFade("Idle_head_down");
                     playerModel.animation.CrossFade("Ears_back");
@@ -1693,7 +1693,7 @@ public class SocialController : MonoBehaviour
                         playerAudio.PlayOneShot(whineSound);
                     break;
 
-                case 2 + 1:
+                case 3:
                     playerModel.animation.CrossFade("Avert_Gaze");
                     playerModel.animation.CrossFade("Idle_head_down");
                     playerModel.animation.CrossFade("Ears_back");
@@ -1703,7 +1703,7 @@ public class SocialController : MonoBehaviour
                         playerAudio.PlayOneShot(whineSound);
                     break;
 
-                case 3 + 1:
+                case 4:
                     playerModel.animation.CrossFade("Roll");
                     playerModel.animation.CrossFade("T4");
                     if (whineSound != null)
@@ -1732,11 +1732,11 @@ public class SocialController : MonoBehaviour
                 level = 4;
             switch (level)
             {
-                case 0 + 1:
+                case 1:
                     playerModel.animation.CrossFade("Tail_motion");
                     break;
 
-                case 1 + 1:
+                case 2:
                     playerModel.animation.CrossFade("Trot");
                     isSniffPlaying = true;
                     isSniffReverse = false;
@@ -1745,17 +1745,17 @@ public class SocialController : MonoBehaviour
                         playerAudio.PlayOneShot(sniffNosesSound);
                     break;
 
-                case 2 + 1:
+                case 3:
                     playerModel.animation.CrossFade("Crouch_only");
                     playerModel.animation.CrossFade("Grin");
                     isBowFirstTime = true;
                     isBowPlaying = true;
-                    bowLastTime = 00;
+                    bowLastTime = 0;
                     if (grinSound != null)
                         playerAudio.PlayOneShot(grinSound);
                     break;
 
-                case 3 + 1:
+                case 4:
                     playerModel.animation.CrossFade("Trot");
                     isFoodBegPlaying = true;
                     isFoodBegReverse = false;
@@ -2023,13 +2023,13 @@ public class SocialController : MonoBehaviour
                     int oldLevel = npcBehaviorLevel + 1;
                     switch (oldLevel)
                     {
-                        case 0 + 1:
+                        case 1:
                             npcModel.animation.CrossFade("Avert_Gaze");
                             npcModel.animation.CrossFade("T3.5");
                             if (whineSound != null)
                                 npcAudio.PlayOneShot(whineSound);
                             break;
-                        case 1 + 1:
+                        case 2:
                             npcModel.animation.CrossFade("Avert_Gaze");
                             npcModel.animation.CrossFade("Idle_head_down");
                             npcModel.animation.CrossFade("Ears_back");
@@ -2037,7 +2037,7 @@ public class SocialController : MonoBehaviour
                             if (whineSound != null)
                                 npcAudio.PlayOneShot(whineSound);
                             break;
-                        case 2 + 1:
+                        case 3:
                             npcModel.animation.CrossFade("Avert_Gaze");
                             npcModel.animation.CrossFade("Idle_head_down");
                             npcModel.animation.CrossFade("Ears_back");
@@ -2046,7 +2046,7 @@ public class SocialController : MonoBehaviour
                             if (whineSound != null)
                                 npcAudio.PlayOneShot(whineSound);
                             break;
-                        case 3 + 1:
+                        case 4:
                             npcModel.animation.CrossFade("Roll");
                             npcModel.animation.CrossFade("T4");
                             if (whineSound != null)
@@ -2084,11 +2084,11 @@ public class SocialController : MonoBehaviour
                         oldLevel = 4;
                     switch (oldLevel)
                     {
-                        case 0 + 1:
+                        case 1:
                             npcModel.animation.CrossFade("Tail_motion");
                             break;
 
-                        case 1 + 1:
+                        case 2:
                             npcModel.animation.CrossFade("Trot");
                             isSniffPlaying = true;
                             isSniffReverse = false;
@@ -2097,7 +2097,7 @@ public class SocialController : MonoBehaviour
                                 npcAudio.PlayOneShot(sniffNosesSound);
                             break;
 
-                        case 2 + 1:
+                        case 3:
                             npcModel.animation.CrossFade("Crouch_only");
                             npcModel.animation.CrossFade("Grin");
                             isBowFirstTime = true;
@@ -2107,7 +2107,7 @@ public class SocialController : MonoBehaviour
                                 npcAudio.PlayOneShot(grinSound);
                             break;
 
-                        case 3 + 1:
+                        case 4:
                             npcModel.animation.CrossFade("Trot");
                             isFoodBegPlaying = true;
                             isFoodBegReverse = false;

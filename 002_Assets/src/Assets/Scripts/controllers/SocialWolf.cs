@@ -162,9 +162,9 @@ public class ChatWindow : MonoBehaviour
 	private bool focusChat = false;
 
 	public void Start() {
-		map=(WorldMap)UnityEngine.Object.FindObjectOfType<WorldMap>();
-		help=(KeyboardLegendWindow)UnityEngine.Object.FindObjectOfType<KeyboardLegendWindow>();
-		textHelp=(HelpWindow)UnityEngine.Object.FindObjectOfType<HelpWindow>();
+		map=UnityEngine.Object.FindObjectOfType<WorldMap>();
+		help=UnityEngine.Object.FindObjectOfType<KeyboardLegendWindow>();
+		textHelp=UnityEngine.Object.FindObjectOfType<HelpWindow>();
 		doGUIStuff=NetworkController.main.doNetworking;
 		
 		//Set a global reference to this
@@ -382,8 +382,8 @@ public class Cheats : MonoBehaviour {
 	public IEnumerator WaitForKillElkCheat() {
 		while (true) {
 			yield return StartCoroutine(WaitForCheat("serial killer"));
-			var self=LevelData.getPreyHerds()[0];
-			var mem = self.GetComponentsInChildren(typeof(Physiology));
+			var herd=LevelData.getPreyHerds()[0];
+			var mem = herd.GetComponentsInChildren(typeof(Physiology));
 			int victimIndex = UnityEngine.Random.Range(0,mem.Length);
 			((Physiology)mem[victimIndex]).Kill();
 		}
