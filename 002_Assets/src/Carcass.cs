@@ -133,13 +133,13 @@ public class Carcass : MonoBehaviour
 	{
 		if ((this.bodyRenderer) && this.bodyTextureNames != null)
 		{
-			int textureIdx = ((int)(this.foodPoints * global::UnityScript.Lang.Extensions.get_length((global::System.Array)(this.bodyTextureNames)) / this.maxFoodPoints - 0.5f));
-			this.bodyRenderer.renderer.material.mainTexture = ((Texture)global::Boo.Lang.Runtime.RuntimeServices.Coerce(Resources.Load(this.bodyTextureNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex((global::System.Array)(this.bodyTextureNames), textureIdx)]), typeof(Texture)));
-			if (this.animationStageNames != null && global::UnityScript.Lang.Extensions.get_length((global::System.Array)(this.animationStageNames)) > 0 && this.lastPlayedIndex > textureIdx)
+			int textureIdx = ((int)(this.foodPoints * global::UnityScript.Lang.Extensions.get_length(this.bodyTextureNames) / this.maxFoodPoints - 0.5f));
+			this.bodyRenderer.renderer.material.mainTexture = ((Texture)global::Boo.Lang.Runtime.RuntimeServices.Coerce(Resources.Load(this.bodyTextureNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex(this.bodyTextureNames, textureIdx)]), typeof(Texture)));
+			if (this.animationStageNames != null && global::UnityScript.Lang.Extensions.get_length(this.animationStageNames) > 0 && this.lastPlayedIndex > textureIdx)
 			{
 				this.lastPlayedIndex = textureIdx;
-				this.animationObject.animation[this.animationStageNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex((global::System.Array)(this.animationStageNames), textureIdx)]].wrapMode = WrapMode.Once;
-				this.animationObject.animation.Play(this.animationStageNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex((global::System.Array)(this.animationStageNames), textureIdx)]);
+				this.animationObject.animation[this.animationStageNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex(this.animationStageNames, textureIdx)]].wrapMode = WrapMode.Once;
+				this.animationObject.animation.Play(this.animationStageNames[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex(this.animationStageNames, textureIdx)]);
 				yield return new WaitForSeconds(this.animationObject.animation.clip.length);
 			}
 		}

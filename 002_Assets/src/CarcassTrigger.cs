@@ -76,7 +76,7 @@ public class CarcassTrigger : MonoBehaviour
 			{
 				if (!playerExited)
 				{
-					this.missionManager.RegisterStandaloneCarcass(this.carcassInstance.transform, this.destroyCoyoteOnEnemyDistance, ((GameObject)(this.gameObject)), (((this.spawnsCoyote) ? CreatureType.Coyote : CreatureType.Grizzly)));
+					this.missionManager.RegisterStandaloneCarcass(this.carcassInstance.transform, this.destroyCoyoteOnEnemyDistance, this.gameObject, (((this.spawnsCoyote) ? CreatureType.Coyote : CreatureType.Grizzly)));
 				}
 			}
 		}

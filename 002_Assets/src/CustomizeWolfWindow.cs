@@ -260,7 +260,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 				ToggleGUI();
 				// Show the alert for the first quest
 				(FindObjectOfType(typeof(QuestAlert)) as QuestAlert).ShowAlert(4);
-				Application.LoadLevel (1);
+				Application.LoadLevel (NetworkController.mainGameLevel);
 			}
 		}
 		
@@ -330,7 +330,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 		newScale = (newStrength - 0.5f) * 0.2f + 1f - sexScale;
 		transform.localScale = new Vector3(newScale, newScale, newScale);
 		
-		float temp = totalBonus - newStrength;
+		float bonusLeft = totalBonus - newStrength;
 
 		// Update the dual scaling algorithm
 		if (selectedStrength != newStrength || (sexChanged && selectedSex != 0))
@@ -361,7 +361,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 				newStamina -= diff;
 			}
 			
-			if (newSpeed + newStamina <= temp)
+			if (newSpeed + newStamina <= bonusLeft)
 			{
 				selectedStamina = newStamina;
 				selectedSpeed = newSpeed;
@@ -378,12 +378,12 @@ public class CustomizeWolfWindow : MonoBehaviour
 			// If stamina changes, remainder must be speed
 			if (newSpeed >= 1f)
 			{
-				selectedStamina = Mathf.Clamp(newStamina, temp-1f, 1f);	
+				selectedStamina = Mathf.Clamp(newStamina, bonusLeft-1f, 1f);	
 			}
 			
 			else if (newSpeed <= 0f)
 			{
-				selectedStamina = Mathf.Clamp(newStamina, 0f, temp);
+				selectedStamina = Mathf.Clamp(newStamina, 0f, bonusLeft);
 			}
 			
 			else
@@ -391,7 +391,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 				selectedStamina = newStamina;
 			}
 			
-			selectedSpeed = temp - selectedStamina;
+			selectedSpeed = bonusLeft - selectedStamina;
 		}
 		
 		else if (selectedSpeed != newSpeed)
@@ -399,12 +399,12 @@ public class CustomizeWolfWindow : MonoBehaviour
 			// If Speed changes, remainder must be stamina
 			if (newStamina >= 1f)
 			{
-				selectedSpeed = Mathf.Clamp(newSpeed, temp-1f, 1f);
+				selectedSpeed = Mathf.Clamp(newSpeed, bonusLeft-1f, 1f);
 			}
 			
 			else if (newStamina <= 0f)
 			{
-				selectedSpeed = Mathf.Clamp(newSpeed, 0f, temp);
+				selectedSpeed = Mathf.Clamp(newSpeed, 0f, bonusLeft);
 			}
 			
 			else
@@ -412,7 +412,7 @@ public class CustomizeWolfWindow : MonoBehaviour
 				selectedSpeed = newSpeed;
 			}
 			
-			selectedStamina = temp - selectedSpeed;
+			selectedStamina = bonusLeft - selectedSpeed;
 		}
 		
 		selectedSpeed = Mathf.Clamp(selectedSpeed, 0f, 1f);

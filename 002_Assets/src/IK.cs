@@ -35,14 +35,14 @@ public class IK : MonoBehaviour {
 		
 		
 		var curForward = ikRoot.forward;
-		Transform chidlTransform;
+		Transform childTransform;
 		for(var idx = 0; idx < stack.length-1; ++idx ) {
 			Transform curTransform = stack[idx] as Transform;
-			chidlTransform = stack[idx+1] as Transform;
+			childTransform = stack[idx+1] as Transform;
 			
 			var heading = targetPoint - curTransform.position;
 
-			var length = chidlTransform.localPosition.z;
+			var length = childTransform.localPosition.z;
 			curForward = Vector3.RotateTowards(curForward, heading, length * maxAnglePerUnit * Mathf.Deg2Rad, 0);
 			curTransform.rotation = Quaternion.LookRotation( curForward );
 		}

@@ -105,8 +105,8 @@ public class MissionZone : MonoBehaviour {
 	public static bool PlayersInZone(Collider trigBy) {
 		//if any of the players are still within the trigger volume, dont remove the scent
 		var players = GameObject.FindGameObjectsWithTag("Player");
-		for(int ua = 0; ua < players.Length; ++ua)
-			if((trigBy.bounds.center - players[ua].transform.position).magnitude < (trigBy.bounds.extents.magnitude / 2))
+		for(int i = 0; i < players.Length; ++i)
+			if((trigBy.bounds.center - players[i].transform.position).magnitude < (trigBy.bounds.extents.magnitude / 2))
 				return true;
 		return false;
 	}

@@ -12,13 +12,13 @@ public class Missions : MonoBehaviour {
 		
 		//disable the territory challenge
 		//can not test it in the time we have for the proj.
-		for(int ua_0 = 0; ua_0<fixedMissions.Length; ++ua_0){
-			var missType = (fixedMissions [ ua_0 ].GetComponent ( typeof(MissionZone) ) as MissionZone).myMissionType;
+		for(int i = 0; i<fixedMissions.Length; ++i){
+			var missType = (fixedMissions [ i ].GetComponent ( typeof(MissionZone) ) as MissionZone).myMissionType;
 			
 			if( missType == FixedMissionType.TerritoryChallenge ) {
-				(fixedMissions [ ua_0 ].GetComponent ( typeof(MissionZone) ) as MissionZone).myMissionType = FixedMissionType.None ;
-				fixedMissions [ ua_0 ].transform.Find("Collider").gameObject.active = false;
-				fixedMissions [ ua_0 ].transform.Find("MapMarker").gameObject.active = false;
+				(fixedMissions [ i ].GetComponent ( typeof(MissionZone) ) as MissionZone).myMissionType = FixedMissionType.None ;
+				fixedMissions [ i ].transform.Find("Collider").gameObject.active = false;
+				fixedMissions [ i ].transform.Find("MapMarker").gameObject.active = false;
 			}
 				
 		}

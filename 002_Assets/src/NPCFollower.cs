@@ -19,10 +19,10 @@ public class NPCFollower : MonoBehaviour {
 	}
 	
 	public void Update () {
-		GameObject tup = Instantiate(ahead, playerWolf.transform.position, playerWolf.transform.rotation) as GameObject;
-		tup.transform.Translate(0, 0, distanceAhead);
-		transform.LookAt(tup.transform);
-		Destroy(tup);
+		GameObject aheadPoint = Instantiate(ahead, playerWolf.transform.position, playerWolf.transform.rotation) as GameObject;
+		aheadPoint.transform.Translate(0, 0, distanceAhead);
+		transform.LookAt(aheadPoint.transform);
+		Destroy(aheadPoint);
 		
 		
 		Vector3 moveDirection = Vector3.zero;

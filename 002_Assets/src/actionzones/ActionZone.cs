@@ -35,11 +35,9 @@ public class ActionZone : MonoBehaviour
 
 	public bool actionIsAvailable(string act)
 	{
-		for (int i = 0; i < global::UnityScript.Lang.Extensions.get_length((global::System.Array)(this.actions)); i++)
+		for (int i = 0; i < global::UnityScript.Lang.Extensions.get_length(this.actions); i++)
 		{
-			string theAct = act;
-			string[] acts = this.actions;
-			if (theAct == acts[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex((global::System.Array)(acts), i)])
+			if (act == this.actions[global::Boo.Lang.Runtime.RuntimeServices.NormalizeArrayIndex(this.actions, i)])
 			{
 				return true;
 			}
@@ -55,7 +53,7 @@ public class ActionZone : MonoBehaviour
 	public void OnObjectInaccessible()
 	{
 		GameObject.Destroy(this);
-		GameObject.Destroy((UnityEngine.Object)global::Boo.Lang.Runtime.RuntimeServices.Coerce(this.collider, typeof(UnityEngine.Object)));
+		GameObject.Destroy(this.collider);
 	}
 
 	public void Death()
@@ -63,7 +61,7 @@ public class ActionZone : MonoBehaviour
 		if (this.destroyOnCreatureDeath)
 		{
 			GameObject.Destroy(this);
-			GameObject.Destroy((UnityEngine.Object)global::Boo.Lang.Runtime.RuntimeServices.Coerce(this.collider, typeof(UnityEngine.Object)));
+			GameObject.Destroy(this.collider);
 		}
 	}
 

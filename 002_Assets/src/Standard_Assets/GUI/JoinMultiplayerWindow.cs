@@ -135,10 +135,10 @@ public class JoinMultiplayerWindow : MonoBehaviour {
 							
 							GUILayout.BeginHorizontal();
 							
-							string alertMssg = "small_text";
+							string rowStyle = "small_text";
 							
 							if (selectedGame == i) {
-								alertMssg = "small_text_hilite";
+								rowStyle = "small_text_hilite";
 								if (GUILayout.Button ((string)filtered[item.gameName], "button_selected", GUILayout.Width (buttonWidth))) {
 								}
 							
@@ -147,7 +147,7 @@ public class JoinMultiplayerWindow : MonoBehaviour {
 							}
 							
 							GUILayout.Space(20);
-							GUILayout.Label (item.connectedPlayers+"/"+item.playerLimit, alertMssg, GUILayout.Width(playerCountWidth));
+							GUILayout.Label (item.connectedPlayers+"/"+item.playerLimit, rowStyle, GUILayout.Width(playerCountWidth));
 							string[] info = item.comment.Split(";"[0]);
 							string savedInfo = null;
 							
@@ -165,7 +165,7 @@ public class JoinMultiplayerWindow : MonoBehaviour {
 								}
 							}
 							
-							GUILayout.Label (savedInfo, alertMssg, GUILayout.Width(leaderInfoWidth));
+							GUILayout.Label (savedInfo, rowStyle, GUILayout.Width(leaderInfoWidth));
 							GUILayout.FlexibleSpace();
 							GUILayout.EndHorizontal();
 							GUILayout.Space(buttonVSpace);

@@ -148,6 +148,6 @@ public class CompareFileInfo:System.Collections.IComparer
         FileInfo file2 = null;
         file1 = (System.IO.FileInfo) Boo.Lang.Runtime.RuntimeServices.Coerce(y, typeof(System.IO.FileInfo));
         file2 = (System.IO.FileInfo) Boo.Lang.Runtime.RuntimeServices.Coerce(x, typeof(System.IO.FileInfo));
-        return System.DateTime.Compare(((System.IO.FileSystemInfo)file1).LastWriteTime, ((System.IO.FileSystemInfo)file2).LastWriteTime);
+        return System.DateTime.Compare(file1.LastWriteTime, file2.LastWriteTime);
     }
 }

@@ -32,7 +32,7 @@ public class KeyboardLegendWindow : MonoBehaviour
 	
 	public void Start()
 	{
-		if ((bool)NetworkController.main.doNetworking)
+		if (NetworkController.main.doNetworking)
 		{	
 			guiSkin.customStyles[28].normal.background = (Texture2D)Resources.Load("keyboard_multiplayer");
 			guiSkin.customStyles[28].hover.background = (Texture2D)Resources.Load("keyboard_multiplayer");
@@ -138,7 +138,7 @@ public class KeyboardLegendWindow : MonoBehaviour
 		}
 		
 		//tell the mission system whether the window was opened or closed
-		if((bool)missionManager)
+		if(missionManager)
 			if(doGUIStuff)
 				missionManager.RegisterEvent(MissionFSM.Event.WindowOpen);
 			else
